@@ -21,8 +21,6 @@ using Microsoft.Identity.Client;
 
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Services;
-using Google.Apis.Requests;
-using Google.Apis.Auth.OAuth2.Flows;
 
 using Aspose.Email;
 using Aspose.Email.Clients;

@@ -9,8 +9,6 @@ using Foundation;
 
 
 using Aspose.Email.Clients.Imap;
-using Aspose.Email.Clients.Pop3;
-using Aspose.Email.Clients.Smtp;
 using Aspose.Email.Clients.Exchange.WebService;
 using Aspose.Words;
 
@@ -516,7 +514,7 @@ namespace MacMBoxExport
             Tab2WaitMessage.StringValue = "";
             Tab2StopButton.Enabled = true;
 
-            var VCTabItem = TabView.Item((System.nint)1);
+            var VCTabItem = TabView.Item((nint)1);
             TabView.Select(VCTabItem);
         }
 
@@ -528,7 +526,7 @@ namespace MacMBoxExport
 
             StartEmailBackupClick(this);
 
-            var VCTabItem = TabView.Item((System.nint)1);
+            var VCTabItem = TabView.Item((nint)1);
             TabView.Select(VCTabItem);
         }
 
@@ -543,7 +541,7 @@ namespace MacMBoxExport
 
             HideTab2TreeStatusUI();
 
-            var VCTabItem = TabView.Item((System.nint)1);
+            var VCTabItem = TabView.Item((nint)1);
             TabView.Select(VCTabItem);
         }
 

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
 using System.IO;
-using ExchangeWebService;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Xml;
 using System.Security;
 using System.Security.Cryptography.X509Certificates;
-using ExchangeWebService.Common;
 
 using Foundation;
 using AppKit;
@@ -129,7 +127,7 @@ namespace MacMBoxExport
                 {
                     try
                     {
-                        if (Tab1NextThread_LoginForLib1(out imap) == 1)
+                        if (Tab1NextThread_LoginForLib1(ref imap) == 1)
                         {
                             Connection1AlertResponse = 0;
                             BeginInvokeOnMainThread(() =>
@@ -150,7 +148,7 @@ namespace MacMBoxExport
                     {
                         try
                         {
-                            Tab1NextThread_Login(out imapClient);
+                            Tab1NextThread_Login(ref imapClient);
                         }
                         catch (Exception ex35)
                         {
@@ -169,7 +167,7 @@ namespace MacMBoxExport
                 {
                     try
                     {
-                        Tab1NextThread_Login(out imapClient);
+                        Tab1NextThread_Login(ref imapClient);
                     }
                     catch (Exception ex35)
                     {
@@ -203,7 +201,7 @@ namespace MacMBoxExport
                     {
                         if (bResume)
                         {
-                            Log.FindEntryInInfoFile(sScanInfoStr, out lStartPoint, out btmp1);
+                            Log.FindEntryInInfoFile(sScanInfoStr, ref lStartPoint, ref btmp1);
                         }
                     }
                     catch (Exception ex75)
@@ -437,7 +435,7 @@ namespace MacMBoxExport
                                     imap = null;
                                     try
                                     {
-                                        Tab1NextThread_LoginForLib1(out imap);
+                                        Tab1NextThread_LoginForLib1(ref imap);
                                     }
                                     catch (Exception ex35)
                                     {
@@ -1303,6 +1301,1668 @@ namespace MacMBoxExport
                     EnableStartBackupButton();
                 });
             }
+        }
+
+        // Folder paths of the EWS source tree (FillDataForTab2TreeEWS) and their folder URIs
+        private Dictionary<string, string> EWSFolderUriList = new Dictionary<string, string>();
+
+        private bool IsIMAPDestType(int iType)
+        {
+            return iType == 13 || iType == 14 || iType == 15 || iType == 16 || iType == 17 || iType == 18 || iType == 19 || iType == 23;
+        }
+
+        private Aspose.Email.Storage.Pst.FolderInfo GetPSTFolder(Aspose.Email.Storage.Pst.PersonalStorage pst, string strFolderPath)
+        {
+            Aspose.Email.Storage.Pst.FolderInfo folderInfo = pst.RootFolder;
+            foreach (string strName in strFolderPath.Split('/'))
+            {
+                if (strName.Length == 0)
+                {
+                    continue;
+                }
+                Aspose.Email.Storage.Pst.FolderInfo subFolder = null;
+                try
+                {
+                    subFolder = folderInfo.GetSubFolder(strName);
+                }
+                catch (Exception exGPF01)
+                {
+                    string strMsg1 = string.Format("{0} exception caught", exGPF01);
+                    Log.WriteErrorLog(" " + strMsg1 + " in VC.GPF01");
+                }
+                if (subFolder == null)
+                {
+                    subFolder = folderInfo.AddSubFolder(strName);
+                }
+                folderInfo = subFolder;
+            }
+            return folderInfo;
+        }
+
+        // Prepares, for the folder at iForIndex, the output the export switch of retry expects.
+        private void AddFolderOutputPlaceholders()
+        {
+            inputListFinPSTFolderInfo.Add(null);
+            inputListFinMBOXFileInfo.Add(null);
+            inputListFinTBFileInfo.Add(null);
+            inputListFinCSVFolderInfo.Add("");
+            inputListFinCSVAttFolderInfo.Add("");
+            inputListFinOLMFolderInfo.Add("");
+        }
+
+        private void CreateFolderOutput(string folder, string strFolderPath, string strRunName, Aspose.Email.Storage.Pst.PersonalStorage pst)
+        {
+            if (iExportType == 0)
+            {
+                inputListFinPSTFolderInfo[iForIndex] = GetPSTFolder(pst, strFolderPath);
+            }
+            else if (iExportType == 4)
+            {
+                string strMboxFile = strDestFilePath + "/" + strFolderPath + ".mbox";
+                Directory.CreateDirectory(Path.GetDirectoryName(strMboxFile));
+                inputListFinMBOXFileInfo[iForIndex] = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(strMboxFile, false);
+            }
+            else if (iExportType == 8)
+            {
+                string strTBParent = strDestFilePath + ".sbd";
+                string[] strSegs = strFolderPath.Split('/');
+                for (int k = 0; k < strSegs.Length; k++)
+                {
+                    string strTBFile = strTBParent + "/" + strSegs[k];
+                    if (k < strSegs.Length - 1)
+                    {
+                        if (!File.Exists(strTBFile))
+                        {
+                            File.Create(strTBFile).Close();
+                        }
+                        strTBParent = strTBFile + ".sbd";
+                        Directory.CreateDirectory(strTBParent);
+                    }
+                    else
+                    {
+                        inputListFinTBFileInfo[iForIndex] = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(strTBFile, false);
+                    }
+                }
+            }
+            else if (iExportType == 7)
+            {
+                string strCsvDir = strDestFilePath + "/" + strFolderPath;
+                Directory.CreateDirectory(strCsvDir + "/Attachments");
+                strCsvFileName = strCsvDir + "/" + Path.GetFileName(strFolderPath) + ".csv";
+                inputListFinCSVFolderInfo[iForIndex] = strCsvFileName;
+                inputListFinCSVAttFolderInfo[iForIndex] = strCsvDir + "/Attachments";
+            }
+            else if (iExportType == 9)
+            {
+                string strOLMDir = strDestFilePath + "/Local/com.microsoft.__Messages/" + strFolderPath;
+                Directory.CreateDirectory(strOLMDir);
+                inputListFinOLMFolderInfo[iForIndex] = strOLMDir;
+            }
+            else if (IsIMAPDestType(iExportType))
+            {
+                string strIMAPDir = strFolderPath;
+                if (!bDefaultFolder)
+                {
+                    strIMAPDir = strRunName + "/" + strFolderPath;
+                }
+                if (CreateIMAPFolder(ref strIMAPDir, imapClientDest) == 1)
+                {
+                    throw new Exception("Create folder failed: " + strIMAPDir);
+                }
+                IMAPDestPath = strIMAPDir;
+            }
+            else if (iExportType == 20 || iExportType == 21)
+            {
+                Directory.CreateDirectory(Constants.strDestRoot + "/" + strRunName + "/" + strFolderPath);
+            }
+            else
+            {
+                Directory.CreateDirectory(strDestFilePath + "/" + strFolderPath);
+            }
+        }
+
+        private void CloseFolderOutput(int index)
+        {
+            try
+            {
+                if (iExportType == 4 && inputListFinMBOXFileInfo[index] != null)
+                {
+                    inputListFinMBOXFileInfo[index].Dispose();
+                }
+                if (iExportType == 8 && inputListFinTBFileInfo[index] != null)
+                {
+                    inputListFinTBFileInfo[index].Dispose();
+                }
+            }
+            catch (Exception exCFO01)
+            {
+                string strMsg1 = string.Format("{0} exception caught", exCFO01);
+                Log.WriteErrorLog(" " + strMsg1 + " in VC.CFO01");
+            }
+        }
+
+        // One message through the export switch of retry; counts it once.
+        // Returns 0 converted, 1 failed, 2 not saved (filtered out, stopped or trial limit).
+        private int ExportMessageThroughRetry(ref Imap imap, string folder, int iMsgNo, int iDummy, bool bCounted)
+        {
+            int iConv0 = ConvertedEMailsPerFolderCountList[iDummy];
+            int iFail0 = FailedEMailsPerFolderCountList[iDummy] - (bCounted ? 1 : 0);
+            int iTotFail0 = iTotFailedEmailsCount - (bCounted ? 1 : 0);
+            int iTotConv0 = iTotConvertedEmailsCount;
+            FailedEMailsPerFolderCountList[iDummy] = iFail0 + 1;
+            iTotFailedEmailsCount = iTotFail0 + 1;
+            FailedList.Clear();
+            FailedList.Add(iMsgNo);
+            iCurConvertedEMailsPerFolder = iConv0;
+            try
+            {
+                retry(imap, folder, iMsgNo);
+            }
+            catch (Exception exERT01)
+            {
+                string strMsg1 = string.Format("{0} exception caught", exERT01);
+                Log.WriteErrorLog(" " + strMsg1 + " in VC.ERT01");
+            }
+            bool bDownloadFailed = NewFailedList.Contains(iMsgNo);
+            int iRet;
+            if (ConvertedEMailsPerFolderCountList[iDummy] > iConv0)
+            {
+                iRet = 0;
+                ConvertedEMailsPerFolderCountList[iDummy] = iConv0 + 1;
+                iTotConvertedEmailsCount = iTotConv0 + 1;
+                FailedEMailsPerFolderCountList[iDummy] = iFail0;
+                iTotFailedEmailsCount = iTotFail0;
+            }
+            else if (bDownloadFailed || FailedEMailsPerFolderCountList[iDummy] > iFail0 + 1)
+            {
+                iRet = 1;
+                FailedEMailsPerFolderCountList[iDummy] = iFail0 + 1;
+                iTotFailedEmailsCount = iTotFail0 + 1;
+            }
+            else
+            {
+                iRet = 2;
+                FailedEMailsPerFolderCountList[iDummy] = iFail0;
+                iTotFailedEmailsCount = iTotFail0;
+            }
+            iCurConvertedEMailsPerFolder = ConvertedEMailsPerFolderCountList[iDummy];
+            if (bDownloadFailed)
+            {
+                // retry reconnects only its own copy of the connection
+                try
+                {
+                    imap.Disconnect();
+                }
+                catch (Exception exERT02)
+                {
+                    string strMsg1 = string.Format("{0} exception caught", exERT02);
+                    Log.WriteErrorLog(" " + strMsg1 + " in VC.ERT02");
+                }
+                try
+                {
+                    Imap imapNew = null;
+                    if (Tab1NextThread_LoginForLib1(ref imapNew) == 0 && imapNew != null)
+                    {
+                        imap = imapNew;
+                        imap.SelectFolder(folder);
+                    }
+                }
+                catch (Exception exERT03)
+                {
+                    string strMsg1 = string.Format("{0} exception caught", exERT03);
+                    Log.WriteErrorLog(" " + strMsg1 + " in VC.ERT03");
+                }
+            }
+            BeginInvokeOnMainThread(() =>
+            {
+                UpdateExportStatus();
+            });
+            return iRet;
+        }
+
+        // A message fetched by the thread itself (Dropbox/GoogleDrive, IMAP destinations with the Aspose source).
+        // Returns 0 saved, 1 failed, 2 not saved (filtered out).
+        private int ExportFetchedMessage(Aspose.Email.MailMessage mm1, int iDummy, string strUploadDir, bool bCounted)
+        {
+            int iRet = 1;
+            try
+            {
+                bool bDummy = true;
+                if (T3C1)
+                {
+                    bDummy = CheckMessageSave(mm1.From.ToString(), mm1.To.ToString(), mm1.Subject.ToString(), mm1.Date);
+                }
+                if (!bDummy)
+                {
+                    if (bCounted)
+                    {
+                        FailedEMailsPerFolderCountList[iDummy]--;
+                        iTotFailedEmailsCount--;
+                    }
+                    return 2;
+                }
+                try
+                {
+                    mm1.BodyEncoding = Encoding.UTF8;
+                }
+                catch (Exception exEFM01)
+                {
+                    string strMsg1 = string.Format("{0} exception caught", exEFM01);
+                    Log.WriteErrorLog(" " + strMsg1 + " in VC.EFM01");
+                }
+                if (T3C2 && T3C22)
+                {
+                    try
+                    {
+                        mm1.Body = "";
+                        mm1.HtmlBody = "";
+                        if (mm1.Attachments != null && mm1.Attachments.Count > 0)
+                        {
+                            mm1.Attachments.Clear();
+                        }
+                        if (mm1.LinkedResources != null && mm1.LinkedResources.Count > 0)
+                        {
+                            mm1.LinkedResources.Clear();
+                        }
+                    }
+                    catch (Exception exEFM02)
+                    {
+                        string strMsg1 = string.Format("{0} exception caught", exEFM02);
+                        Log.WriteErrorLog(" " + strMsg1 + " in VC.EFM02");
+                    }
+                }
+                if (iExportType == 20 || iExportType == 21)
+                {
+                    string strName = string.Empty;
+                    try
+                    {
+                        Aspose.Email.Mapi.MapiMessage msg1 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mm1, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+                        strName = GetSavingName(msg1, mm1, ConvertedEMailsPerFolderCountList[iDummy] + Constants.lUploadFiles.Count);
+                    }
+                    catch (Exception exEFM03)
+                    {
+                        string strMsg1 = string.Format("{0} exception caught", exEFM03);
+                        Log.WriteErrorLog(" " + strMsg1 + " in VC.EFM03");
+                    }
+                    strName = ToEmlFileName(strName);
+                    if (string.IsNullOrEmpty(strName))
+                    {
+                        strName = Constants.lUploadFiles.Count.ToString();
+                    }
+                    string strEmlPath = strUploadDir + "/" + strName + ".eml";
+                    int itmp = 1;
+                    while (File.Exists(strEmlPath))
+                    {
+                        strEmlPath = strUploadDir + "/" + strName + "_" + itmp + ".eml";
+                        itmp++;
+                    }
+                    mm1.Save(strEmlPath, Aspose.Email.SaveOptions.DefaultEml);
+                    Constants.lUploadFiles.Add(strEmlPath);
+                    iUploadCount++;
+                    iRet = 0;
+                }
+                else if (IsIMAPDestType(iExportType))
+                {
+                    imapClientDest.AppendMessages(IMAPDestPath, new List<Aspose.Email.MailMessage> { mm1 });
+                    ConvertedEMailsPerFolderCountList[iDummy]++;
+                    iTotConvertedEmailsCount++;
+                    iRet = 0;
+                }
+                else
+                {
+                    Log.WriteErrorLog("The " + GetExportTypeString(iExportType) + " export needs the MailBee connection (retry) in VC.EFM04");
+                }
+            }
+            catch (Exception exEFM05)
+            {
+                string strMsg1 = string.Format("{0} exception caught", exEFM05);
+                Log.WriteErrorLog(" " + strMsg1 + " in VC.EFM05");
+                iRet = 1;
+            }
+            if (iRet == 0 && bCounted)
+            {
+                FailedEMailsPerFolderCountList[iDummy]--;
+                iTotFailedEmailsCount--;
+            }
+            if (iRet == 1 && !bCounted)
+            {
+                FailedEMailsPerFolderCountList[iDummy]++;
+                iTotFailedEmailsCount++;
+            }
+            BeginInvokeOnMainThread(() =>
+            {
+                UpdateExportStatus();
+            });
+            return iRet;
+        }
+
+        private void UploadFolderFiles()
+        {
+            if ((iExportType != 20 && iExportType != 21) || Constants.lUploadFiles.Count <= Constants.iLastUpload)
+            {
+                return;
+            }
+            try
+            {
+                bIsThreadRunning = true;
+                Thread uploadThread;
+                if (iExportType == 20)
+                {
+                    uploadThread = new Thread(ThreadDPUpload);
+                }
+                else
+                {
+                    uploadThread = new Thread(ThreadGDUpload);
+                }
+                uploadThread.Start();
+                while (bIsThreadRunning)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            catch (Exception exUFF01)
+            {
+                string strMsg1 = string.Format("{0} exception caught", exUFF01);
+                Log.WriteErrorLog(" " + strMsg1 + " in VC.UFF01");
+                bIsThreadRunning = false;
+            }
+        }
+
+        private void bkThreadTab4Next_DoWork(object sender, DoWorkEventArgs eArgs)
+        {
+            Aspose.Email.Clients.Imap.ImapClient imapClientSrc = null;
+            Imap imap = null;
+            Aspose.Email.Storage.Pst.PersonalStorage pst = null;
+            try
+            {
+                Log.WriteLog("\n\n");
+                Log.WriteLog("----------------------------------------------");
+                Log.WriteLog("Start Date & Time : " + DateTime.Now.ToString());
+                Log.WriteLog("----------------------------------------------");
+                Log.WriteLog("\n");
+            }
+            catch (Exception exTH01)
+            {
+                string strMsg1 = string.Format("{0} exception caught", exTH01);
+                Log.WriteErrorLog(" " + strMsg1 + " in VC.TH01");
+            }
+
+            try
+            {
+                string strExpType1 = GetExportTypeString(iExportType);
+                Log.WriteLog("Saving Type : " + strExpType1);
+                Log.WriteLog("\n");
+                ThreadInitializaion();
+
+                Constants.iFileIndexForProgress = 0;
+                Constants.iLastUpload = 0;
+                Constants.lUploadFiles.Clear();
+                iUploadCount = 0;
+                bIsThreadRunning = false;
+
+                DateTime v1 = DateTime.Now;
+                String[] sss = v1.GetDateTimeFormats();
+                string strdate = sss[15].Replace('/', '-').Replace(':', '-');
+                string strRunName = "TalsaTix_" + strdate;
+                Constants.strDestRoot = strDestFilePathTab3;
+                Constants.PathForDropBox = strRunName;
+                Constants.RootPathForDropBox = strdate;
+                if (iExportType < 13)
+                {
+                    strDestFilePath = strDestFilePathTab3 + "/" + strRunName;
+                }
+                else
+                {
+                    strDestFilePath = strRunName;
+                }
+                try
+                {
+                    if (iExportType == 8)
+                    {
+                        Directory.CreateDirectory(strDestFilePath + ".sbd");
+                        File.Create(strDestFilePath).Close();
+                    }
+                    else if (iExportType < 13)
+                    {
+                        Directory.CreateDirectory(strDestFilePath);
+                    }
+                    if (iExportType == 0)
+                    {
+                        pst = Aspose.Email.Storage.Pst.PersonalStorage.Create(strDestFilePath + "/" + Tab1SourceEmail + ".pst", Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
+                    }
+                }
+                catch (Exception exTH02)
+                {
+                    string strNemsg = string.Format("{0} exception caught", exTH02);
+                    Log.WriteErrorLog(" " + strNemsg + " in VC.TH02");
+                    bMainThreadComplete = true;
+                    BeginInvokeOnMainThread(() =>
+                    {
+                        OnExportCompleteInCaseOfError();
+                    });
+                    BeginInvokeOnMainThread(() =>
+                    {
+                        EnableStartBackupButton();
+                    });
+                    return;
+                }
+
+                iForIndex = 0;
+                IntermediateProgress = 0;
+                iCurMsgFilesCount = 0;
+                iFileCountForDispaly = 0;
+                iCurThreadCount = 0;
+                if (iLibFlag == 1)
+                {
+                    try
+                    {
+                        if (Tab1NextThread_LoginForLib1(ref imap) == 1)
+                        {
+                            Connection1AlertResponse = 0;
+                            BeginInvokeOnMainThread(() =>
+                            {
+                                Connection1Alert1();
+                            });
+                            bMainThreadComplete = true;
+                            BeginInvokeOnMainThread(() =>
+                            {
+                                ShowXButton();
+                            });
+                            BeginInvokeOnMainThread(() =>
+                            {
+                                EnableStartBackupButton();
+                            });
+                            return;
+                        }
+                    }
+                    catch (Exception exTH03)
+                    {
+                        string strNemsg = string.Format("{0} exception caught", exTH03);
+                        Log.WriteErrorLog(" " + strNemsg + " in VC.TH03");
+                        imap = null;
+                    }
+                    if (imap == null)
+                    {
+                        iLibFlag = 2;
+                    }
+                }
+                if (iLibFlag == 2)
+                {
+                    try
+                    {
+                        if (Tab1NextThread_Login(ref imapClientSrc) == 1)
+                        {
+                            imapClientSrc = null;
+                        }
+                    }
+                    catch (Exception exTH04)
+                    {
+                        string strNemsg = string.Format("{0} exception caught", exTH04);
+                        Log.WriteErrorLog(" " + strNemsg + " in VC.TH04");
+                        imapClientSrc = null;
+                    }
+                    if (imapClientSrc == null)
+                    {
+                        bMainThreadComplete = true;
+                        BeginInvokeOnMainThread(() =>
+                        {
+                            ShowXButton();
+                        });
+                        BeginInvokeOnMainThread(() =>
+                        {
+                            EnableStartBackupButton();
+                        });
+                        return;
+                    }
+                }
+                BeginInvokeOnMainThread(() =>
+                {
+                    DisableStartBackupButton();
+                });
+
+                string strDelim = Convert.ToString(MailBeeDelimeter);
+                foreach (string folder in inputListFin)
+                {
+                    Constants.iFileIndexForProgress = 0;
+                    FailedList.Clear();
+                    NewFailedList.Clear();
+                    List<int> lFailedMsgs = new List<int>();
+                    List<string> lFailedUids = new List<string>();
+
+                    string sScanInfoStr = selectedSource + "," + Tab1SourceEmail + "," + folder;
+                    bool btmp1 = false;
+                    int lStartPoint = 1;
+                    try
+                    {
+                        if (bResume)
+                        {
+                            Log.FindEntryInInfoFile(sScanInfoStr, ref lStartPoint, ref btmp1);
+                            if (lStartPoint < 1)
+                            {
+                                lStartPoint = 1;
+                            }
+                        }
+                    }
+                    catch (Exception exTH05)
+                    {
+                        string strNemsg = string.Format("{0} exception caught", exTH05);
+                        Log.WriteErrorLog(" " + strNemsg + " in VC.TH05");
+                        lStartPoint = 1;
+                    }
+
+                    if (StopFlag || (strProductType == "1" && iTotConvertedEmailsCount >= 25))
+                    {
+                        break;
+                    }
+                    curFolder = folder;
+                    string strFolderPath = folder;
+                    if (iLibFlag == 1 && strDelim.Length > 0 && strDelim != "/")
+                    {
+                        strFolderPath = folder.Replace(strDelim, "/");
+                    }
+                    strFolderPath = strFolderPath.Trim('/');
+                    curFolderList.Insert(iForIndex, strFolderPath);
+                    AddFolderOutputPlaceholders();
+                    if (TotEMailsPerFolderCountList[iForIndex] == 0)
+                    {
+                        ConvertedEMailsPerFolderCountList.Insert(iForIndex, 0);
+                        FailedEMailsPerFolderCountList.Insert(iForIndex, 0);
+                        ExportedStatusList.Insert(iForIndex, "Skipped");
+                        Log.WriteLog("Folder: " + inputListFin[iForIndex]);
+                        Log.WriteLog("Converted Messages Count: " + 0);
+                        Log.WriteLog("Failed Messages Count: " + 0);
+                        Log.WriteLog("Status: " + "Skipped");
+                        Log.WriteLog("\n");
+                        iTotFoldersSkippedCount++;
+                        iFileCountForDispaly++;
+                        iForIndex++;
+                        continue;
+                    }
+
+                    bool bFolderReady = true;
+                    try
+                    {
+                        CreateFolderOutput(folder, strFolderPath, strRunName, pst);
+                    }
+                    catch (Exception exTH06)
+                    {
+                        string strNemsg = string.Format("{0} exception caught", exTH06);
+                        Log.WriteErrorLog(" " + strNemsg + " in VC.TH06");
+                        bFolderReady = false;
+                    }
+                    string strUploadDir = Constants.strDestRoot + "/" + strRunName + "/" + strFolderPath;
+
+                    iFileCountForDispaly++;
+                    iCurConvertedEMailsPerFolder = 0;
+                    ConvertedEMailsPerFolderCountList.Insert(iForIndex, 0);
+                    FailedEMailsPerFolderCountList.Insert(iForIndex, 0);
+                    ExportedStatusList.Insert(iForIndex, "in progress");
+                    try
+                    {
+                        BeginInvokeOnMainThread(() =>
+                        {
+                            UpdateExportStatus();
+                        });
+                    }
+                    catch (Exception exTH07)
+                    {
+                        string strNemsg = string.Format("{0} exception caught", exTH07);
+                        Log.WriteErrorLog(" " + strNemsg + " in VC.TH07");
+                    }
+
+                    iTotalMessages = 0;
+                    iFlag1 = 0;
+                    int iQueued = 0;
+                    int iDummy = iForIndex;
+                    int ii = lStartPoint;
+                    int iTmpCount1 = 0;
+                    if (!bFolderReady)
+                    {
+                        iFlag1 = 2;
+                    }
+                    else if (iLibFlag == 1)
+                    {
+                        try
+                        {
+                            imap.SelectFolder(folder);
+                            iTmpCount1 = imap.MessageCount;
+                        }
+                        catch (Exception exTH08)
+                        {
+                            string strNemsg1 = string.Format("{0} exception caught", exTH08);
+                            Log.WriteErrorLog(" " + strNemsg1 + " in VC.TH08");
+                            iFlag1 = 2;
+                            Connection1AlertResponse = 0;
+                            BeginInvokeOnMainThread(() =>
+                            {
+                                Connection1Alert1();
+                            });
+                        }
+                        for (ii = lStartPoint; ii <= iTmpCount1; ii++)
+                        {
+                            if (StopFlag || (strProductType == "1" && iTotConvertedEmailsCount + iQueued >= 25))
+                            {
+                                break;
+                            }
+                            if (ii % 10 == 0)
+                            {
+                                int iNext = ii;
+                                BeginInvokeOnMainThread(() =>
+                                {
+                                    Log.AddEntryToInfoFile(sScanInfoStr, iNext);
+                                });
+                            }
+                            iTotalMessages++;
+                            int iRet = 1;
+                            if (iExportType == 20 || iExportType == 21)
+                            {
+                                Aspose.Email.MailMessage mm1 = null;
+                                try
+                                {
+                                    MailBee.Mime.MailMessage msg = imap.DownloadEntireMessage(ii, false);
+                                    if (msg != null)
+                                    {
+                                        MemoryStream stream1 = new MemoryStream();
+                                        msg.SaveMessage(stream1);
+                                        stream1.Position = 0;
+                                        mm1 = Aspose.Email.MailMessage.Load(stream1);
+                                    }
+                                }
+                                catch (Exception exTH09)
+                                {
+                                    string strNemsg1 = string.Format("{0} exception caught", exTH09);
+                                    Log.WriteErrorLog(" " + strNemsg1 + " in VC.TH09");
+                                    Log.WriteErrorLog("Message no : " + ii + ", Folder : " + folder);
+                                }
+                                if (mm1 == null)
+                                {
+                                    FailedEMailsPerFolderCountList[iDummy]++;
+                                    iTotFailedEmailsCount++;
+                                    iRet = 1;
+                                }
+                                else
+                                {
+                                    iRet = ExportFetchedMessage(mm1, iDummy, strUploadDir, false);
+                                }
+                                if (iRet == 0)
+                                {
+                                    iQueued++;
+                                }
+                            }
+                            else
+                            {
+                                iRet = ExportMessageThroughRetry(ref imap, folder, ii, iDummy, false);
+                            }
+                            if (iRet == 1)
+                            {
+                                lFailedMsgs.Add(ii);
+                            }
+                            try
+                            {
+                                if (iExportType != 20 && iExportType != 21)
+                                {
+                                    IntermediateProgress = iDummy * ProgressValue + (ii - lStartPoint + 1) * (ProgressValue / (iTmpCount1 - lStartPoint + 1));
+                                    BeginInvokeOnMainThread(() =>
+                                    {
+                                        UpdateIntermediateProgressBar();
+                                    });
+                                }
+                            }
+                            catch (Exception exTH10)
+                            {
+                                string strMsg777 = string.Format("{0} exception caught", exTH10);
+                                Log.WriteErrorLog(" " + strMsg777 + " in VC.TH10");
+                            }
+                        }
+                        // retry for the failed ones
+                        if (iExportType != 20 && iExportType != 21)
+                        {
+                            foreach (int f in lFailedMsgs.ToArray())
+                            {
+                                if (StopFlag || (strProductType == "1" && iTotConvertedEmailsCount >= 25))
+                                {
+                                    break;
+                                }
+                                if (ExportMessageThroughRetry(ref imap, folder, f, iDummy, true) != 1)
+                                {
+                                    lFailedMsgs.Remove(f);
+                                }
+                            }
+                        }
+                    }
+                    else if (iLibFlag == 2)
+                    {
+                        int iCount = 30;
+                        Aspose.Email.Clients.Imap.PageSettings pageSettings1 = null;
+                        Aspose.Email.Clients.Imap.ImapPageInfo imapPageInfo1 = null;
+                        try
+                        {
+                            imapClientSrc.SelectFolder(folder);
+                            pageSettings1 = new Aspose.Email.Clients.Imap.PageSettings();
+                            pageSettings1.AscendingSorting = true;
+                            imapPageInfo1 = imapClientSrc.ListMessagesByPage(iCount, pageSettings1);
+                        }
+                        catch (Exception exTH11)
+                        {
+                            string strNemsg1 = string.Format("{0} exception caught", exTH11);
+                            Log.WriteErrorLog(" " + strNemsg1 + " in VC.TH11");
+                            iFlag1 = 2;
+                            imapPageInfo1 = null;
+                        }
+                        int iSeq = 0;
+                        ii = 1;
+                        while (imapPageInfo1 != null)
+                        {
+                            foreach (Aspose.Email.Clients.Imap.ImapMessageInfo fInfo in imapPageInfo1.Items)
+                            {
+                                iSeq++;
+                                ii = iSeq;
+                                if (iSeq < lStartPoint)
+                                {
+                                    continue;
+                                }
+                                if (StopFlag || (strProductType == "1" && iTotConvertedEmailsCount + iQueued >= 25))
+                                {
+                                    break;
+                                }
+                                if (iSeq % 10 == 0)
+                                {
+                                    int iNext = iSeq;
+                                    BeginInvokeOnMainThread(() =>
+                                    {
+                                        Log.AddEntryToInfoFile(sScanInfoStr, iNext);
+                                    });
+                                }
+                                iTotalMessages++;
+                                Aspose.Email.MailMessage mm1 = null;
+                                try
+                                {
+                                    mm1 = imapClientSrc.FetchMessage(fInfo.UniqueId);
+                                }
+                                catch (Exception exTH12)
+                                {
+                                    string strNemsg1 = string.Format("{0} exception caught", exTH12);
+                                    Log.WriteErrorLog(" " + strNemsg1 + " in VC.TH12");
+                                }
+                                int iRet;
+                                if (mm1 == null)
+                                {
+                                    FailedEMailsPerFolderCountList[iDummy]++;
+                                    iTotFailedEmailsCount++;
+                                    iRet = 1;
+                                }
+                                else
+                                {
+                                    iRet = ExportFetchedMessage(mm1, iDummy, strUploadDir, false);
+                                }
+                                if (iRet == 1)
+                                {
+                                    lFailedMsgs.Add(iSeq);
+                                    lFailedUids.Add(fInfo.UniqueId);
+                                }
+                                if (iRet == 0 && (iExportType == 20 || iExportType == 21))
+                                {
+                                    iQueued++;
+                                }
+                                ii = iSeq + 1;
+                            }
+                            if (StopFlag || (strProductType == "1" && iTotConvertedEmailsCount + iQueued >= 25))
+                            {
+                                break;
+                            }
+                            try
+                            {
+                                if (imapPageInfo1.LastPage)
+                                {
+                                    break;
+                                }
+                                imapPageInfo1 = imapClientSrc.ListMessagesByPage(imapPageInfo1.NextPage, pageSettings1);
+                            }
+                            catch (Exception exTH13)
+                            {
+                                string strMsg = string.Format("{0} exception caught", exTH13);
+                                Log.WriteErrorLog(" " + strMsg + " in VC.TH13");
+                                iFlag1 = 2;
+                                break;
+                            }
+                        }
+                        iTmpCount1 = iSeq;
+                        // retry for the failed ones
+                        if (iExportType != 20 && iExportType != 21)
+                        {
+                            for (int k = lFailedUids.Count - 1; k >= 0; k--)
+                            {
+                                if (StopFlag || (strProductType == "1" && iTotConvertedEmailsCount >= 25))
+                                {
+                                    break;
+                                }
+                                Aspose.Email.MailMessage mm1 = null;
+                                try
+                                {
+                                    mm1 = imapClientSrc.FetchMessage(lFailedUids[k]);
+                                }
+                                catch (Exception exTH14)
+                                {
+                                    string strNemsg1 = string.Format("{0} exception caught", exTH14);
+                                    Log.WriteErrorLog(" " + strNemsg1 + " in VC.TH14");
+                                }
+                                if (mm1 != null && ExportFetchedMessage(mm1, iDummy, strUploadDir, true) != 1)
+                                {
+                                    lFailedMsgs.RemoveAt(k);
+                                    lFailedUids.RemoveAt(k);
+                                }
+                            }
+                        }
+                    }
+
+                    UploadFolderFiles();
+                    CloseFolderOutput(iForIndex);
+
+                    if (bFolderReady)
+                    {
+                        if (ii <= iTmpCount1)
+                        {
+                            int iNext = ii;
+                            BeginInvokeOnMainThread(() =>
+                            {
+                                Log.AddEntryToInfoFile(sScanInfoStr, iNext);
+                            });
+                        }
+                        else if (iFlag1 != 2)
+                        {
+                            BeginInvokeOnMainThread(() =>
+                            {
+                                Log.RemoveEntryFromInfoFile(sScanInfoStr);
+                            });
+                        }
+                    }
+                    NewFailedList.Clear();
+                    NewFailedList.AddRange(lFailedMsgs);
+
+                    if (StopFlag)
+                    {
+                        ExportedStatusList[iForIndex] = "Aborted";
+                    }
+                    else if (iFlag1 == 2)
+                    {
+                        ExportedStatusList[iForIndex] = "Failed";
+                    }
+                    else
+                    {
+                        ExportedStatusList[iForIndex] = "Completed";
+                    }
+                    Progress = ProgressValue * (iForIndex + 1);
+                    BeginInvokeOnMainThread(() =>
+                    {
+                        UpdateProgressBar();
+                    });
+                    BeginInvokeOnMainThread(() =>
+                    {
+                        UpdateExportStatus();
+                    });
+                    Log.WriteLog("Folder: " + inputListFin[iForIndex]);
+                    Log.WriteLog("Messages Starting Point: " + lStartPoint);
+                    Log.WriteLog("Converted Messages Count: " + ConvertedEMailsPerFolderCountList[iForIndex]);
+                    Log.WriteLog("Failed Messages Count: " + FailedEMailsPerFolderCountList[iForIndex]);
+                    if (NewFailedList.Count > 0)
+                    {
+                        string strFailedDetails = "";
+                        foreach (int v in NewFailedList)
+                        {
+                            if (strFailedDetails.Length < 1)
+                                strFailedDetails = v.ToString();
+                            else
+                                strFailedDetails = strFailedDetails + ", " + v.ToString();
+                        }
+                        Log.WriteLog("Failed Messages details: " + strFailedDetails);
+                    }
+                    Log.WriteLog("Total Messages: " + TotEMailsPerFolderCountList[iForIndex]);
+                    Log.WriteLog("Status: " + ExportedStatusList[iForIndex]);
+                    Log.WriteLog("----------------------------------------------");
+                    Log.WriteLog("\n");
+                    iCurMsgFilesCount++;
+                    iForIndex++;
+                }
+                try
+                {
+                    if (imap != null)
+                    {
+                        imap.Disconnect();
+                    }
+                    if (imapClientSrc != null)
+                    {
+                        imapClientSrc.Dispose();
+                    }
+                    if (pst != null)
+                    {
+                        pst.Dispose();
+                    }
+                }
+                catch (Exception exTH15)
+                {
+                    string strMsg1 = string.Format("{0} exception caught", exTH15);
+                    Log.WriteErrorLog(" " + strMsg1 + " in VC.TH15");
+                }
+                bMainThreadComplete = true;
+                BeginInvokeOnMainThread(() =>
+                {
+                    MainThreadCompleteProc();
+                });
+                BeginInvokeOnMainThread(() =>
+                {
+                    EnableStartBackupButton();
+                });
+            }
+            catch (Exception exTH16)
+            {
+                string strNemsg = string.Format("{0} exception caught", exTH16);
+                Log.WriteErrorLog(" " + strNemsg + " in VC.TH16");
+                try
+                {
+                    if (imap != null)
+                    {
+                        imap.Disconnect();
+                    }
+                    if (imapClientSrc != null)
+                    {
+                        imapClientSrc.Dispose();
+                    }
+                    if (pst != null)
+                    {
+                        pst.Dispose();
+                    }
+                }
+                catch (Exception exTH17)
+                {
+                    string strMsg1 = string.Format("{0} exception caught", exTH17);
+                    Log.WriteErrorLog(" " + strMsg1 + " in VC.TH17");
+                }
+                bMainThreadComplete = true;
+                BeginInvokeOnMainThread(() =>
+                {
+                    MainThreadCompleteProc();
+                });
+                BeginInvokeOnMainThread(() =>
+                {
+                    EnableStartBackupButton();
+                });
+            }
+        }
+
+        public int FillDataForTab2TreeEWS()
+        {
+            nodeTree.NodeList.Clear();
+            nodeTree.State = 2;
+            EWSFolderUriList.Clear();
+            try
+            {
+                long iNodeCount = 102;
+                long iRootId = 101;
+                foreach (Aspose.Email.Clients.Exchange.ExchangeFolderInfo folderInfo in ClientSource.ListSubFolders(mailboxInfoSource.RootUri))
+                {
+                    if (Tab2StopFlag == 1)
+                    {
+                        break;
+                    }
+                    GetSourceSubDirEWS(folderInfo, "", nodeTree, ref iNodeCount, iRootId);
+                }
+            }
+            catch (Exception exFEWS01)
+            {
+                string strErrMsg = string.Format("{0} exception caught", exFEWS01);
+                Log.WriteErrorLog(" " + strErrMsg + " in VC.FEWS01");
+                return 1;
+            }
+            return 0;
+        }
+
+        private void GetSourceSubDirEWS(Aspose.Email.Clients.Exchange.ExchangeFolderInfo folderInfo, string strParentPath, Node parentNode, ref long Pid, long RootId)
+        {
+            try
+            {
+                string strPath = folderInfo.DisplayName;
+                if (strParentPath.Length > 0)
+                {
+                    strPath = strParentPath + "/" + folderInfo.DisplayName;
+                }
+                int iMsgCount = folderInfo.TotalCount;
+                Node NN1 = new Node(folderInfo.DisplayName + " (" + iMsgCount + ")", folderInfo.DisplayName, strPath, Pid, RootId, 1, 0, iMsgCount);
+                NN1.State = 2;
+                NN1.Parent = parentNode;
+                EWSFolderUriList[strPath] = folderInfo.Uri;
+                iTotMsgFilesCount = iTotMsgFilesCount + iMsgCount;
+                long iId = Pid;
+                Pid++;
+
+                Tab2StatusText = strPath;
+                BeginInvokeOnMainThread(() =>
+                {
+                    UpdateTab2Status();
+                });
+
+                foreach (Aspose.Email.Clients.Exchange.ExchangeFolderInfo childInfo in ClientSource.ListSubFolders(folderInfo.Uri))
+                {
+                    if (Tab2StopFlag == 1)
+                    {
+                        break;
+                    }
+                    GetSourceSubDirEWS(childInfo, strPath, NN1, ref Pid, iId);
+                }
+                parentNode.NodeList.Add(NN1);
+                BeginInvokeOnMainThread(() =>
+                {
+                    RefreshTab2();
+                });
+            }
+            catch (Exception exGSEWS01)
+            {
+                string strErrMsg = string.Format("{0} exception caught", exGSEWS01);
+                Log.WriteErrorLog(" " + strErrMsg + " in VC.GSEWS01");
+            }
+        }
+
+        private void bkThreadTab4Next_DoWorkSourceOffice365(object sender, DoWorkEventArgs eArgs)
+        {
+            try
+            {
+                Log.WriteLog("\n\n");
+                Log.WriteLog("----------------------------------------------");
+                Log.WriteLog("Start Date & Time : " + DateTime.Now.ToString());
+                Log.WriteLog("----------------------------------------------");
+                Log.WriteLog("\n");
+            }
+            catch (Exception exTS01)
+            {
+                string strMsg1 = string.Format("{0} exception caught", exTS01);
+                Log.WriteErrorLog(" " + strMsg1 + " in VC.TS01");
+            }
+
+            try
+            {
+                string strExpType1 = GetExportTypeString(iExportType);
+                Log.WriteLog("Saving Type : " + strExpType1);
+                Log.WriteLog("\n");
+                ThreadInitializaion();
+
+                DateTime v1 = DateTime.Now;
+                String[] sss = v1.GetDateTimeFormats();
+                Constants.strDestRoot = strDestFilePathTab3;
+                string strdate = sss[15].Replace('/', '-').Replace(':', '-');
+                strDestFilePath = "TalsaTix_" + strdate;
+                Aspose.Email.Clients.Exchange.WebService.IEWSClient ewsClient = Client;
+                Aspose.Email.Clients.Exchange.WebService.IEWSClient ewsClientSource = ClientSource;
+                string strUriRoot = string.Empty;
+                if (bPMailBox)
+                {
+                    strUriRoot = mailboxInfo.RootUri;
+                }
+                else
+                {
+                    strUriRoot = "archivemsgfolderroot";
+                }
+                try
+                {
+                    if (!bDefaultFolder)
+                    {
+                        if (!ewsClient.FolderExists(strUriRoot, strDestFilePath))
+                        {
+                            RootFolder = ewsClient.CreateFolder(strUriRoot, strDestFilePath);
+                        }
+                        else
+                            RootFolder = ewsClient.GetFolderInfo(strDestFilePath);
+                    }
+                }
+                catch (Exception exTS02)
+                {
+                    string strNemsg = string.Format("{0} exception caught", exTS02);
+                    Log.WriteErrorLog(" " + strNemsg + " in VC.TS02");
+                    if (strNemsg.IndexOf("Create folder failed") != -1)
+                    {
+                        BeginInvokeOnMainThread(() =>
+                        {
+                            CreatFolderFailedAlert();
+                        });
+                    }
+                    bMainThreadComplete = true;
+                    BeginInvokeOnMainThread(() =>
+                    {
+                        ShowXButton();
+                    });
+                    BeginInvokeOnMainThread(() =>
+                    {
+                        EnableStartBackupButton();
+                    });
+                    return;
+                }
+                iForIndex = 0;
+                IntermediateProgress = 0;
+                iCurMsgFilesCount = 0;
+                iFileCountForDispaly = 0;
+                iCurThreadCount = 0;
+                BeginInvokeOnMainThread(() =>
+                {
+                    DisableStartBackupButton();
+                });
+
+                foreach (string folder in inputListFin)
+                {
+                    FailedList.Clear();
+                    NewFailedList.Clear();
+                    string sScanInfoStr = selectedSource + "," + Tab1SourceEmail + "," + folder;
+                    bool btmp1 = false;
+                    int lStartPoint = 1;
+                    try
+                    {
+                        if (bResume)
+                        {
+                            Log.FindEntryInInfoFile(sScanInfoStr, ref lStartPoint, ref btmp1);
+                            if (lStartPoint < 1)
+                            {
+                                lStartPoint = 1;
+                            }
+                        }
+                    }
+                    catch (Exception exTS03)
+                    {
+                        string strNemsg = string.Format("{0} exception caught", exTS03);
+                        Log.WriteErrorLog(" " + strNemsg + " in VC.TS03");
+                        lStartPoint = 1;
+                    }
+
+                    if (StopFlag || (strProductType == "1" && iTotConvertedEmailsCount >= 25))
+                    {
+                        break;
+                    }
+                    curFolder = folder;
+                    curFolderList.Insert(iForIndex, folder);
+                    if (TotEMailsPerFolderCountList[iForIndex] == 0)
+                    {
+                        ConvertedEMailsPerFolderCountList.Insert(iForIndex, 0);
+                        FailedEMailsPerFolderCountList.Insert(iForIndex, 0);
+                        ExportedStatusList.Insert(iForIndex, "Skipped");
+                        Log.WriteLog("Folder: " + inputListFin[iForIndex]);
+                        Log.WriteLog("Converted Messages Count: " + 0);
+                        Log.WriteLog("Failed Messages Count: " + 0);
+                        Log.WriteLog("Status: " + "Skipped");
+                        Log.WriteLog("\n");
+                        iTotFoldersSkippedCount++;
+                        iFileCountForDispaly++;
+                        iForIndex++;
+                        continue;
+                    }
+
+                    iFileCountForDispaly++;
+                    iCurConvertedEMailsPerFolder = 0;
+                    ConvertedEMailsPerFolderCountList.Insert(iForIndex, 0);
+                    FailedEMailsPerFolderCountList.Insert(iForIndex, 0);
+                    ExportedStatusList.Insert(iForIndex, "in progress");
+                    BeginInvokeOnMainThread(() =>
+                    {
+                        UpdateExportStatus();
+                    });
+                    int iDummy = iForIndex;
+                    iFlag1 = 0;
+
+                    string strDestFolderPath = folder;
+                    Aspose.Email.Clients.Exchange.ExchangeFolderInfo exchangeFolderInfo = null;
+                    Aspose.Email.Clients.Exchange.ExchangeMessageInfoCollection messageInfoCollection = null;
+                    try
+                    {
+                        if (!bDefaultFolder)
+                        {
+                            strDestFolderPath = strDestFilePath + "/" + folder;
+                        }
+                        if (!ewsClient.FolderExists(strUriRoot, strDestFolderPath))
+                        {
+                            exchangeFolderInfo = ewsClient.CreateFolder(strUriRoot, strDestFolderPath);
+                        }
+                        else
+                            exchangeFolderInfo = ewsClient.GetFolderInfo(strDestFolderPath);
+                        IMAPDestPath = strDestFolderPath;
+                        string strSourceUri = EWSFolderUriList[folder];
+                        messageInfoCollection = ewsClientSource.ListMessages(strSourceUri);
+                    }
+                    catch (Exception exTS04)
+                    {
+                        string strNemsg = string.Format("{0} exception caught", exTS04);
+                        Log.WriteErrorLog(" " + strNemsg + " in VC.TS04");
+                        if (strNemsg.IndexOf("401") != -1)
+                        {
+                            RefreshOffice365SourceToken(ref ewsClientSource, Tab1SourceEmail);
+                            ClientSource = ewsClientSource;
+                        }
+                        iFlag1 = 2;
+                    }
+
+                    int ii = lStartPoint;
+                    int iTmpCount1 = 0;
+                    if (messageInfoCollection != null)
+                    {
+                        iTmpCount1 = messageInfoCollection.Count;
+                        for (ii = lStartPoint; ii <= iTmpCount1; ii++)
+                        {
+                            if (StopFlag || (strProductType == "1" && iTotConvertedEmailsCount >= 25))
+                            {
+                                break;
+                            }
+                            if (ii % 10 == 0)
+                            {
+                                int iNext = ii;
+                                BeginInvokeOnMainThread(() =>
+                                {
+                                    Log.AddEntryToInfoFile(sScanInfoStr, iNext);
+                                });
+                            }
+                            Aspose.Email.Clients.Exchange.ExchangeMessageInfo messageInfo = messageInfoCollection[ii - 1];
+                            Aspose.Email.MailMessage mm1 = null;
+                            int itry1 = 0;
+                            while (mm1 == null && itry1 < 2)
+                            {
+                                try
+                                {
+                                    mm1 = ewsClientSource.FetchMessage(messageInfo.UniqueUri);
+                                }
+                                catch (Exception exTS05)
+                                {
+                                    string strNemsg = string.Format("{0} exception caught", exTS05);
+                                    Log.WriteErrorLog(" " + strNemsg + " in VC.TS05");
+                                    Log.WriteErrorLog("Message no : " + ii + ", Folder : " + folder);
+                                    if (strNemsg.IndexOf("401") != -1)
+                                    {
+                                        RefreshOffice365SourceToken(ref ewsClientSource, Tab1SourceEmail);
+                                        ClientSource = ewsClientSource;
+                                    }
+                                }
+                                itry1++;
+                            }
+                            if (mm1 == null)
+                            {
+                                FailedEMailsPerFolderCountList[iDummy]++;
+                                iTotFailedEmailsCount++;
+                                NewFailedList.Add(ii);
+                                BeginInvokeOnMainThread(() =>
+                                {
+                                    UpdateExportStatus();
+                                });
+                                continue;
+                            }
+                            bool bDummy = true;
+                            try
+                            {
+                                if (T3C1)
+                                {
+                                    bDummy = CheckMessageSave(mm1.From.ToString(), mm1.To.ToString(), mm1.Subject.ToString(), mm1.Date);
+                                }
+                            }
+                            catch (Exception exTS06)
+                            {
+                                string strNemsg = string.Format("{0} exception caught", exTS06);
+                                Log.WriteErrorLog(" " + strNemsg + " in VC.TS06");
+                            }
+                            if (!bDummy)
+                            {
+                                continue;
+                            }
+                            if (T3C2 && T3C22)
+                            {
+                                try
+                                {
+                                    mm1.Body = "";
+                                    mm1.HtmlBody = "";
+                                    if (mm1.Attachments != null && mm1.Attachments.Count > 0)
+                                    {
+                                        mm1.Attachments.Clear();
+                                    }
+                                    if (mm1.LinkedResources != null && mm1.LinkedResources.Count > 0)
+                                    {
+                                        mm1.LinkedResources.Clear();
+                                    }
+                                }
+                                catch (Exception exTS07)
+                                {
+                                    string strNemsg = string.Format("{0} exception caught", exTS07);
+                                    Log.WriteErrorLog(" " + strNemsg + " in VC.TS07");
+                                }
+                            }
+                            int itry2 = 0;
+                            while (true)
+                            {
+                                try
+                                {
+                                    ewsClient.AppendMessage(exchangeFolderInfo.Uri, mm1);
+                                    ConvertedEMailsPerFolderCountList[iDummy]++;
+                                    iTotConvertedEmailsCount++;
+                                    break;
+                                }
+                                catch (Exception exTS08)
+                                {
+                                    string strMsg1 = string.Format("{0} exception caught", exTS08);
+                                    Log.WriteErrorLog(" " + strMsg1 + " in VC.TS08");
+                                    if (itry2 >= 2)
+                                    {
+                                        FailedEMailsPerFolderCountList[iDummy]++;
+                                        iTotFailedEmailsCount++;
+                                        NewFailedList.Add(ii);
+                                        break;
+                                    }
+                                    itry2++;
+                                    if (strMsg1.IndexOf(@"401") != -1 && iExportType == 16)
+                                    {
+                                        RefreshOfficeToken(16, strOffice365URINameTarget, ref exchangeFolderInfo, strDestFolderPath, "", "", false, false);
+                                        ewsClient = Client;
+                                    }
+                                }
+                            }
+                            BeginInvokeOnMainThread(() =>
+                            {
+                                UpdateExportStatus();
+                            });
+                            try
+                            {
+                                IntermediateProgress = iDummy * ProgressValue + (ii - lStartPoint + 1) * (ProgressValue / (iTmpCount1 - lStartPoint + 1));
+                                BeginInvokeOnMainThread(() =>
+                                {
+                                    UpdateIntermediateProgressBar();
+                                });
+                            }
+                            catch (Exception exTS09)
+                            {
+                                string strMsg777 = string.Format("{0} exception caught", exTS09);
+                                Log.WriteErrorLog(" " + strMsg777 + " in VC.TS09");
+                            }
+                        }
+                        if (ii <= iTmpCount1)
+                        {
+                            int iNext = ii;
+                            BeginInvokeOnMainThread(() =>
+                            {
+                                Log.AddEntryToInfoFile(sScanInfoStr, iNext);
+                            });
+                        }
+                        else
+                        {
+                            BeginInvokeOnMainThread(() =>
+                            {
+                                Log.RemoveEntryFromInfoFile(sScanInfoStr);
+                            });
+                        }
+                    }
+
+                    if (StopFlag)
+                    {
+                        ExportedStatusList[iForIndex] = "Aborted";
+                    }
+                    else if (iFlag1 == 2)
+                    {
+                        ExportedStatusList[iForIndex] = "Failed";
+                    }
+                    else
+                    {
+                        ExportedStatusList[iForIndex] = "Completed";
+                    }
+                    Progress = ProgressValue * (iForIndex + 1);
+                    BeginInvokeOnMainThread(() =>
+                    {
+                        UpdateProgressBar();
+                    });
+                    BeginInvokeOnMainThread(() =>
+                    {
+                        UpdateExportStatus();
+                    });
+                    Log.WriteLog("Folder: " + inputListFin[iForIndex]);
+                    Log.WriteLog("Messages Starting Point: " + lStartPoint);
+                    Log.WriteLog("Converted Messages Count: " + ConvertedEMailsPerFolderCountList[iForIndex]);
+                    Log.WriteLog("Failed Messages Count: " + FailedEMailsPerFolderCountList[iForIndex]);
+                    if (NewFailedList.Count > 0)
+                    {
+                        string strFailedDetails = "";
+                        foreach (int v in NewFailedList)
+                        {
+                            if (strFailedDetails.Length < 1)
+                                strFailedDetails = v.ToString();
+                            else
+                                strFailedDetails = strFailedDetails + ", " + v.ToString();
+                        }
+                        Log.WriteLog("Failed Messages details: " + strFailedDetails);
+                    }
+                    Log.WriteLog("Total Messages: " + TotEMailsPerFolderCountList[iForIndex]);
+                    Log.WriteLog("----------------------------------------------");
+                    Log.WriteLog("\n");
+                    iCurMsgFilesCount++;
+                    iForIndex++;
+                }
+                bMainThreadComplete = true;
+                BeginInvokeOnMainThread(() =>
+                {
+                    MainThreadCompleteProc();
+                });
+                BeginInvokeOnMainThread(() =>
+                {
+                    EnableStartBackupButton();
+                });
+            }
+            catch (Exception exTS10)
+            {
+                string strNemsg = string.Format("{0} exception caught", exTS10);
+                Log.WriteErrorLog(" " + strNemsg + " in VC.TS10");
+                bMainThreadComplete = true;
+                BeginInvokeOnMainThread(() =>
+                {
+                    MainThreadCompleteProc();
+                });
+                BeginInvokeOnMainThread(() =>
+                {
+                    EnableStartBackupButton();
+                });
+            }
+        }
+
+        [Action("Tab1LoginButtonClick:")]
+        void Tab1LoginButtonClick(NSObject sender)
+        {
+            try
+            {
+                DisableTab1LoginButton();
+                Tab1ProgressBar.StartAnimation(this);
+                CheckForInternetConnection();
+            }
+            catch (Exception exT1LB01)
+            {
+                string strMsg1 = string.Format("{0} exception caught", exT1LB01);
+                Log.WriteErrorLog(" " + strMsg1 + " in VC.T1LB01");
+                EnableTab1LoginButton();
+            }
+        }
+
+        [Action("Tab2StartBackupClick:")]
+        void Tab2StartBackupClick(NSObject sender)
+        {
+            try
+            {
+                GetSelectedExportType();
+                inputListFin.Clear();
+                inputListFinRoot.Clear();
+                TotEMailsPerFolderCountList.Clear();
+                GetSelectedItems(nodeTree);
+                if (inputListFin.Count == 0)
+                {
+                    NSAlert objAlert = new NSAlert
+                    {
+                        AlertStyle = NSAlertStyle.Warning,
+                        InformativeText = "Please select at least one folder to back up.",
+                        MessageText = "No folder selected",
+                        Icon = NSImage.ImageNamed(NSImageName.Caution)
+                    };
+                    objAlert.RunModal();
+                    return;
+                }
+                if ((iExportType == 20 && !bDropBoxAuth) || (iExportType == 21 && !bGoogleDriveAuth))
+                {
+                    NSAlert objAlert = new NSAlert
+                    {
+                        AlertStyle = NSAlertStyle.Warning,
+                        InformativeText = "Please authorize your " + GetExportTypeString(iExportType) + " account first.",
+                        MessageText = "Authorization required",
+                        Icon = NSImage.ImageNamed(NSImageName.Caution)
+                    };
+                    objAlert.RunModal();
+                    return;
+                }
+
+                if (!string.IsNullOrEmpty(DestPathField.StringValue))
+                {
+                    strDestFilePathTab3 = DestPathField.StringValue.Trim();
+                }
+                if (string.IsNullOrEmpty(strDestFilePathTab3))
+                {
+                    strDestFilePathTab3 = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                }
+
+                T3C1 = Tab3Check1.State == NSCellStateValue.On;
+                T3C11 = Tab3Check1DateRangeCheck.State == NSCellStateValue.On;
+                T3C12 = Tab3Check1FromCheck.State == NSCellStateValue.On;
+                T3C13 = Tab3Check1ToCheck.State == NSCellStateValue.On;
+                T3C14 = Tab3Check1SubCheck.State == NSCellStateValue.On;
+                strFromCtrl = Tab3Check1FromText.StringValue.Trim();
+                strToCtrl = Tab3Check1ToText.StringValue.Trim();
+                strSubCtrl = Tab3Check1SubText.StringValue.Trim();
+                if (T3C1 && T3C11)
+                {
+                    try
+                    {
+                        nsDate1 = new DateTime(Int32.Parse(SYear.SelectedItem.Title), DateTime.ParseExact(SMonth.SelectedItem.Title, "MMM", System.Globalization.CultureInfo.InvariantCulture).Month, Int32.Parse(SDate.SelectedItem.Title));
+                        nsDate2 = new DateTime(Int32.Parse(EYear.SelectedItem.Title), DateTime.ParseExact(EMonth.SelectedItem.Title, "MMM", System.Globalization.CultureInfo.InvariantCulture).Month, Int32.Parse(EDate.SelectedItem.Title));
+                    }
+                    catch (Exception exT2SB01)
+                    {
+                        string strMsg1 = string.Format("{0} exception caught", exT2SB01);
+                        Log.WriteErrorLog(" " + strMsg1 + " in VC.T2SB01");
+                        T3C11 = false;
+                    }
+                }
+                T3C2 = Tab3Check2.State == NSCellStateValue.On;
+                T3C22 = Tab3Check22.State == NSCellStateValue.On;
+                SelectedNamingCon = (int)PopupNameCon.IndexOfSelectedItem;
+                ProgressValue = 100.0 / inputListFin.Count;
+                bDefaultFolder = Tab2DefaultFolder.State == NSCellStateValue.On;
+
+                if (iExportType == 13 || iExportType == 14 || iExportType == 15 || iExportType == 18 || iExportType == 19 || iExportType == 23)
+                {
+                    IMAPEmailDest = Tab2Box3EmailEdit.StringValue.Trim();
+                    IMAPPassDest = Tab2Box3PassEdit.StringValue.Trim();
+                    IMAPPortDest = Constants.IMAP_PORT;
+                    switch (iExportType)
+                    {
+                        case 13:
+                            IMAPHostDest = Tab2Box3HostEdit.StringValue.Trim();
+                            IMAPPortDest = Tab2Box3PortEdit.StringValue.Trim();
+                            break;
+                        case 14:
+                        case 15:
+                            IMAPHostDest = Constants.GMAIL_HOST;
+                            break;
+                        case 18:
+                            IMAPHostDest = Constants.REDIFF_HOST;
+                            break;
+                        case 19:
+                            IMAPHostDest = Constants.YAHOO_HOST;
+                            break;
+                        case 23:
+                            IMAPHostDest = Constants.OUTLOOK_HOST;
+                            break;
+                    }
+                }
+                else if (iExportType == 16 || iExportType == 17 || iExportType == 22)
+                {
+                    EWSEmail = Tab2Box4EmailEdit.StringValue.Trim();
+                    EWSPass = Tab2Box4PassEdit.StringValue.Trim();
+                    EWSServer = Tab2Box4ServerEdit.StringValue.Trim();
+                    bPMailBox = Tab2Box4PCheck.State == NSCellStateValue.On;
+                }
+
+                bResume = false;
+                bool bPrevScan = false;
+                Log.CheckForPrevScan(selectedSource + "," + Tab1SourceEmail, inputListFin, ref bPrevScan);
+                if (bPrevScan)
+                {
+                    NSAlert objAlert = new NSAlert
+                    {
+                        AlertStyle = NSAlertStyle.Informational,
+                        InformativeText = "A previous backup of the selected folders stopped before it was complete. Do you want to resume it from where it stopped?",
+                        MessageText = "Resume backup",
+                        Icon = NSImage.ImageNamed(NSImageName.Caution)
+                    };
+                    objAlert.AddButton("Yes");
+                    objAlert.AddButton("No");
+                    bResume = objAlert.RunModal() == 1000;
+                }
+
+                StopFlag = false;
+                SkipFile = false;
+                bMainThreadComplete = false;
+                Tab4ProgressBar.DoubleValue = 0;
+                HideXButton();
+                ShowStopButton();
+
+                BackgroundWorker bkThread = new BackgroundWorker();
+                if (iExportType == 13 || iExportType == 14 || iExportType == 15 || iExportType == 18 || iExportType == 19 || iExportType == 23)
+                {
+                    Tab2ShowBusyCursor();
+                    Tab2WaitMessage2.StringValue = "Connecting. Please wait...";
+                    bkThread.DoWork += new DoWorkEventHandler(Tab2_IMAPLoginThread);
+                }
+                else if (iExportType == 16 || iExportType == 17 || iExportType == 22)
+                {
+                    Tab2ShowBusyCursor();
+                    Tab2WaitMessage2.StringValue = "Connecting. Please wait...";
+                    bkThread.DoWork += new DoWorkEventHandler(Tab2_EWSLoginThread);
+                }
+                else
+                {
+                    CallTab4();
+                    bkThread.DoWork += new DoWorkEventHandler(bkThreadTab4Next_DoWork);
+                }
+                bkThread.RunWorkerAsync();
+            }
+            catch (Exception exT2SB02)
+            {
+                string strMsg1 = string.Format("{0} exception caught", exT2SB02);
+                Log.WriteErrorLog(" " + strMsg1 + " in VC.T2SB02");
+            }
+        }
+
+        [Action("StopButtonClick:")]
+        void StopButtonClick(NSObject sender)
+        {
+            if (StopButton.Title == "Show Report")
+            {
+                string fileMigrationLog = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                fileMigrationLog += "/TalsaTix" + "/" + Constants.PRODUCTNAMEDIR + "/" + "SavingLog.txt";
+                try
+                {
+                    System.Diagnostics.Process.Start(fileMigrationLog);
+                }
+                catch (Exception exSBC01)
+                {
+                    string strMsg1 = string.Format("{0} exception caught", exSBC01);
+                    Log.WriteErrorLog(" " + strMsg1 + " in VC.SBC01");
+                }
+                return;
+            }
+            StopFlag = true;
+        }
+
+        [Action("Tab2StopButtonClick:")]
+        void Tab2StopButtonClick(NSObject sender)
+        {
+            Tab2StopFlag = 1;
+            Tab2StopButton.Enabled = false;
+        }
+
+        [Action("PopupNameConClick:")]
+        void PopupNameConClick(NSObject sender)
+        {
+            SelectedNamingCon = (int)PopupNameCon.IndexOfSelectedItem;
         }
     }
 }

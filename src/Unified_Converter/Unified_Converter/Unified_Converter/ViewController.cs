@@ -16,11 +16,8 @@ using Aspose.Email;
 using Aspose.Email.Clients;
 using Aspose.Email.Clients.Exchange.WebService;
 using Aspose.Email.Clients.Imap;
-using Aspose.Email.Clients.Google;
 using Aspose.Email.Mapi;
 using Aspose.Words;
-using Aspose.Words.Drawing;
-using Aspose.Words.Saving;
 using Dropbox.Api;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Drive.v3;
@@ -31,7 +28,6 @@ using iText.Kernel.Pdf;
 using iText.Layout;
 using MailBee;
 using Microsoft.Identity.Client;
-using MimeTypes;
 
 namespace MacMBoxExport
 {

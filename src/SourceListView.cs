@@ -1,0 +1,13 @@
+using System;
+using AppKit;
+using Foundation;
+
+namespace MacMBoxExport
+{
+	public class SourceListView : NSOutlineView
+	{
+		public SourceListView()
+		{
+		}
+	}
+}
