@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Mac's NSApplication (macOS Cocoa; there is no Cocoa on Linux): loads the plain
 // Main.storyboard beside the program, makes the window and the view controller, sets its outlets and wires
 // the actions by selector as Xamarin.Mac does, then runs a main loop that runs the queued main-thread work
-// and reads user actions one a line from Input (commands in /work/shared/DESIGN.md), printing to Output.
+// and reads user actions one a line from Input (commands in README.md), printing to Output.
 using System;
 using System.Collections.Generic;
 using System.IO;
