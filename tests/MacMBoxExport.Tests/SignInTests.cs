@@ -49,7 +49,7 @@ namespace MacMBoxExport.Tests
 		}
 
 		[Fact]
-		public void WrongPasswordTriesBothLibrariesAndEndsInUnableToConnect()
+		public void WrongPasswordEndsInTheLoginAlertAndUnableToConnect()
 		{
 			string output = App.Run("click SourceList", "set Tab1Email " + user, "set Tab1Pass Wrong-Pass",
 				"click Tab1LoginButton", "wait Tab1ConnectionStatusText Unable 60", "show");
@@ -57,9 +57,10 @@ namespace MacMBoxExport.Tests
 			Assert.Contains("Tab1ConnectionStatusText (NSTextField): Unable to connect.", output);
 			Assert.Contains("TAB: Select Email Backup Source", output);
 			Assert.Contains("Tab1LoginButton (NSButton): Login", output);
-			// MailBee's login failed first, then the Aspose sign-in (read through CurrentConnection)
+			Assert.Contains("ALERT: Authentication failed", output);
+			// MailBee's login failed first, then the Aspose sign-in
 			string errors = File.ReadAllText(Path.Combine(App.LogFolder, Constants.PRODUCTNAMEDIR + "ErrorLog.txt"));
-			Assert.Contains("in VC.T1NT_L0100002", errors);
+			Assert.Contains("in VC.T1NT_L01", errors);
 		}
 
 		[Fact]

@@ -14,13 +14,15 @@ namespace Aspose.Email.Clients.Imap
 		int port;
 		IMailFolder selected;
 
-		// Connects and logs in when first used (or when CurrentConnection is read).
+		// Connects and logs in at once, so a refused sign-in throws here, where the app's callers catch it
+		// and pick their alert; CurrentConnection reconnects when the connection was lost.
 		public ImapClient(string host, int port, string username, string password)
 		{
 			this.host = host;
 			this.port = port;
 			this.username = username;
 			this.password = password;
+			CurrentConnection.ToString();
 		}
 
 		public SecurityOptions SecurityOptions { get; set; } = SecurityOptions.Auto;
