@@ -103,6 +103,7 @@ namespace MacMBoxExport
                 if (Constants.DAccessCode != "none")
                 {
                     bDropBoxAuth = true;
+                    SaveDropboxToken();
                     DestPopupAuth.Enabled = false;
                 }
 

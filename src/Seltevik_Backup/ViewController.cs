@@ -183,6 +183,7 @@ namespace MacMBoxExport
             {
                 string FolderPath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
                 string TokenFile = FolderPath + "/" + Constants.PRODUCTNAMEDIR + "/" + Constants.DTokFile;
+                Directory.CreateDirectory(FolderPath + "/" + Constants.PRODUCTNAMEDIR);
                 if(!File.Exists(TokenFile))
                 {
                     File.WriteAllText(TokenFile, Constants.DAccessCode);
@@ -204,6 +205,7 @@ namespace MacMBoxExport
                 if (File.Exists(TokenFile))
                 {
                     Constants.DAccessCode = File.ReadAllText(TokenFile);
+                    bDropBoxAuth = true;
                 }
             }
             catch (Exception ex)
@@ -220,7 +222,7 @@ namespace MacMBoxExport
             {
                 string FolderPath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
                 string TokenFile = FolderPath + "/" + Constants.PRODUCTNAMEDIR + "/" + Constants.TokFile;
-                if (Directory.Exists(TokenFile))
+                if (Directory.Exists(TokenFile) && Directory.EnumerateFiles(TokenFile).Any(f => Path.GetFileName(f).IndexOf("___") == -1))
                 {
                     if (GoogleDriveAPIV3.GetAuth() == false)
                     {

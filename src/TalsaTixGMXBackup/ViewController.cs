@@ -779,7 +779,7 @@ namespace MacMBoxExport
         {
             try
             {
-                BeginInvokeOnMainThread(() =>
+                InvokeOnMainThread(() =>
                 {
                     ClearTab2Tree();
                 });

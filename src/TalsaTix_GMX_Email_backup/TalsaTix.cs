@@ -2291,7 +2291,6 @@ namespace MacMBoxExport
 
         public int FillDataForTab2TreeEWS()
         {
-            nodeTree.NodeList.Clear();
             nodeTree.State = 2;
             EWSFolderUriList.Clear();
             try
@@ -2830,8 +2829,11 @@ namespace MacMBoxExport
                 {
                     try
                     {
-                        nsDate1 = new DateTime(Int32.Parse(SYear.SelectedItem.Title), DateTime.ParseExact(SMonth.SelectedItem.Title, "MMM", System.Globalization.CultureInfo.InvariantCulture).Month, Int32.Parse(SDate.SelectedItem.Title));
-                        nsDate2 = new DateTime(Int32.Parse(EYear.SelectedItem.Title), DateTime.ParseExact(EMonth.SelectedItem.Title, "MMM", System.Globalization.CultureInfo.InvariantCulture).Month, Int32.Parse(EDate.SelectedItem.Title));
+                        // the popups only trim February's days: a 31 left on a 30-day month means its last day
+                        int iSY = Int32.Parse(SYear.SelectedItem.Title), iSM = DateTime.ParseExact(SMonth.SelectedItem.Title, "MMM", System.Globalization.CultureInfo.InvariantCulture).Month;
+                        int iEY = Int32.Parse(EYear.SelectedItem.Title), iEM = DateTime.ParseExact(EMonth.SelectedItem.Title, "MMM", System.Globalization.CultureInfo.InvariantCulture).Month;
+                        nsDate1 = new DateTime(iSY, iSM, Math.Min(Int32.Parse(SDate.SelectedItem.Title), DateTime.DaysInMonth(iSY, iSM)));
+                        nsDate2 = new DateTime(iEY, iEM, Math.Min(Int32.Parse(EDate.SelectedItem.Title), DateTime.DaysInMonth(iEY, iEM)));
                     }
                     catch (Exception exT2SB01)
                     {
@@ -2874,8 +2876,8 @@ namespace MacMBoxExport
                 }
                 else if (iExportType == 16 || iExportType == 17 || iExportType == 22)
                 {
-                    EWSEmail = Tab2Box4EmailEdit.StringValue.Trim();
-                    EWSPass = Tab2Box4PassEdit.StringValue.Trim();
+                    EWSEmail = (iExportType == 17 ? Tab2Box3EmailEdit : Tab2Box4EmailEdit).StringValue.Trim();
+                    EWSPass = (iExportType == 17 ? Tab2Box3PassEdit : Tab2Box4PassEdit).StringValue.Trim();
                     EWSServer = Tab2Box4ServerEdit.StringValue.Trim();
                     bPMailBox = Tab2Box4PCheck.State == NSCellStateValue.On;
                 }

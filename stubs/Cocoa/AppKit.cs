@@ -363,6 +363,7 @@ namespace AppKit
 	{
 		readonly Dictionary<NSWindowButton, NSButton> buttons = new Dictionary<NSWindowButton, NSButton>();
 		public string Title { get; set; } = "";
+		public NSViewController ContentViewController { get; set; }
 
 		public NSButton StandardWindowButton(NSWindowButton b)
 		{

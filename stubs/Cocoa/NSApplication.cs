@@ -41,9 +41,14 @@ namespace AppKit
 			public readonly Queue<nint> Answers = new Queue<nint>();
 		}
 
-		public static void Init() { }
+		// Xamarin.Mac's launcher changes the current directory to the bundle's Resources before Main: here the
+		// program's folder, where its resources (Main.storyboard, messsage.dat) are copied.
+		public static void Init() { Directory.SetCurrentDirectory(AppContext.BaseDirectory); }
 
 		public void ActivateIgnoringOtherApps(bool flag) { }
+
+		// The window of the running Main (null when none runs).
+		public NSWindow MainWindow { get { return current?.Window; } }
 
 		public static void Main(string[] args)
 		{
@@ -61,6 +66,7 @@ namespace AppKit
 				loop.Window = new NSWindow { Title = (string)win.Attribute("title") ?? "" };
 				var vcx = win.Element("viewController");
 				loop.Controller = (NSViewController)Create((string)vcx.Attribute("class"));
+				loop.Window.ContentViewController = loop.Controller;
 				var view = new NSView { window = loop.Window };
 				loop.Controller.View = view;
 				foreach (var e in vcx.Elements()) Build(loop, e, view);

@@ -968,6 +968,7 @@ namespace MacMBoxExport
 						strFETname = EWSEmail;
 					}
 					Client = EWSClient.GetEWSClient (strServerName, strFETname, EWSPass, strFETdomain);
+					Client.UseSlashAsFolderSeparator = true;
 					this.mailboxInfo = Client.GetMailboxInfo ();
 					if (Client == null) {
 						iAsyncThreadRet = 1;
