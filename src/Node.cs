@@ -9,10 +9,6 @@ namespace MacMBoxExport
 		public string Name;
 		public string FullName;
 		public string root;
-		public long Id;
-		public long ParentId;
-		public int NodeType;
-		public int NodeLevel;
 		public int fileCount;
 		public int State;
 		public Node Parent;
@@ -37,10 +33,6 @@ namespace MacMBoxExport
 			Name = text;
 			FullName = name;
 			root = string.IsNullOrEmpty(path) ? name : path;
-			Id = id;
-			ParentId = parentId;
-			NodeType = nodeType;
-			NodeLevel = nodeLevel;
 			fileCount = count;
 		}
 	}

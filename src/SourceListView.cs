@@ -1,13 +1,8 @@
-using System;
 using AppKit;
-using Foundation;
 
 namespace MacMBoxExport
 {
 	public class SourceListView : NSOutlineView
 	{
-		public SourceListView()
-		{
-		}
 	}
 }

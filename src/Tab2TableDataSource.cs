@@ -8,10 +8,6 @@ namespace MacMBoxExport
 	{
 		public Node RootNode;
 
-		public Tab2TableDataSource()
-		{
-		}
-
 		public Tab2TableDataSource(Node rootNode)
 		{
 			RootNode = rootNode;

@@ -1350,7 +1350,7 @@ namespace MacMBoxExport
             inputListFinOLMFolderInfo.Add("");
         }
 
-        private void CreateFolderOutput(string folder, string strFolderPath, string strRunName, Aspose.Email.Storage.Pst.PersonalStorage pst)
+        private void CreateFolderOutput(string strFolderPath, string strRunName, Aspose.Email.Storage.Pst.PersonalStorage pst)
         {
             if (iExportType == 0)
             {
@@ -1574,10 +1574,12 @@ namespace MacMBoxExport
                 if (iExportType == 20 || iExportType == 21)
                 {
                     string strName = string.Empty;
+                    // number of the message in its folder: the files saved since the last folder's upload
+                    int iFileNo = Constants.lUploadFiles.Count - Constants.iLastUpload;
                     try
                     {
                         Aspose.Email.Mapi.MapiMessage msg1 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mm1, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
-                        strName = GetSavingName(msg1, mm1, ConvertedEMailsPerFolderCountList[iDummy] + Constants.lUploadFiles.Count);
+                        strName = GetSavingName(msg1, mm1, iFileNo);
                     }
                     catch (Exception exEFM03)
                     {
@@ -1587,7 +1589,7 @@ namespace MacMBoxExport
                     strName = ToEmlFileName(strName);
                     if (string.IsNullOrEmpty(strName))
                     {
-                        strName = Constants.lUploadFiles.Count.ToString();
+                        strName = iFileNo.ToString();
                     }
                     string strEmlPath = strUploadDir + "/" + strName + ".eml";
                     int itmp = 1;
@@ -1820,7 +1822,7 @@ namespace MacMBoxExport
                     DisableStartBackupButton();
                 });
 
-                string strDelim = Convert.ToString(MailBeeDelimeter);
+                string strDelim = MailBeeDelimeter;
                 foreach (string folder in inputListFin)
                 {
                     Constants.iFileIndexForProgress = 0;
@@ -1882,7 +1884,7 @@ namespace MacMBoxExport
                     bool bFolderReady = true;
                     try
                     {
-                        CreateFolderOutput(folder, strFolderPath, strRunName, pst);
+                        CreateFolderOutput(strFolderPath, strRunName, pst);
                     }
                     catch (Exception exTH06)
                     {
@@ -2050,13 +2052,11 @@ namespace MacMBoxExport
                             imapPageInfo1 = null;
                         }
                         int iSeq = 0;
-                        ii = 1;
                         while (imapPageInfo1 != null)
                         {
                             foreach (Aspose.Email.Clients.Imap.ImapMessageInfo fInfo in imapPageInfo1.Items)
                             {
                                 iSeq++;
-                                ii = iSeq;
                                 if (iSeq < lStartPoint)
                                 {
                                     continue;
@@ -2126,7 +2126,8 @@ namespace MacMBoxExport
                                 break;
                             }
                         }
-                        iTmpCount1 = iSeq;
+                        // ii is the first message not done; pages not listed yet still hold messages
+                        iTmpCount1 = (imapPageInfo1 != null && !imapPageInfo1.LastPage) ? ii : iSeq;
                         // retry for the failed ones
                         if (iExportType != 20 && iExportType != 21)
                         {
