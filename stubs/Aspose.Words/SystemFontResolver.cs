@@ -1,5 +1,6 @@
-// Font source for the PDFsharp pages the Aspose.Words and iText stand-ins write: PDFsharp 6 finds no fonts by
-// itself on Linux, so every family is served from DejaVu Sans under /usr/share/fonts (package fonts-dejavu-core).
+// Not a stand-in: the font source for the PDFsharp pages the Aspose.Words and iText stand-ins write. PDFsharp 6
+// finds no fonts by itself on Linux, so every family is served from DejaVu Sans under /usr/share/fonts (package
+// fonts-dejavu-core).
 using System.IO;
 using System.Linq;
 using PdfSharp.Fonts;

@@ -7,9 +7,6 @@ namespace Foundation
 {
 	public class NSObject
 	{
-		public NSObject() { }
-		public NSObject(IntPtr handle) { }
-
 		public void BeginInvokeOnMainThread(Action action) { AppKit.NSApplication.Post(action, false); }
 		public void InvokeOnMainThread(Action action) { AppKit.NSApplication.Post(action, true); }
 	}
@@ -29,8 +26,7 @@ namespace Foundation
 
 	public struct NSRange
 	{
-		public nint Location, Length;
-		public NSRange(nint location, nint length) { Location = location; Length = length; }
+		public NSRange(nint location, nint length) { }
 	}
 
 	public class NSAttributedString : NSObject
@@ -47,9 +43,7 @@ namespace Foundation
 
 	public class NSNotification : NSObject
 	{
-		internal NSNotification(string name, NSObject obj) { Name = name; Object = obj; }
-		public string Name { get; }
-		public NSObject Object { get; }
+		internal NSNotification() { }
 	}
 
 	// Observers are called at once on the posting thread, as Cocoa's notification center does.
@@ -71,7 +65,7 @@ namespace Foundation
 			lock (observers)
 				foreach (var o in observers)
 					if (o.name == aName) handlers.Add(o.handler);
-			var n = new NSNotification(aName, anObject);
+			var n = new NSNotification();
 			foreach (var h in handlers) h(n);
 		}
 	}
@@ -79,30 +73,18 @@ namespace Foundation
 	[AttributeUsage(AttributeTargets.Property)]
 	public sealed class OutletAttribute : Attribute
 	{
-		public OutletAttribute() { }
-		public OutletAttribute(string name) { Name = name; }
-		public string Name { get; }
-	}
-
-	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Property)]
-	public class ExportAttribute : Attribute
-	{
-		public ExportAttribute() { }
-		public ExportAttribute(string selector) { Selector = selector; }
-		public string Selector { get; }
 	}
 
 	[AttributeUsage(AttributeTargets.Method)]
-	public sealed class ActionAttribute : ExportAttribute
+	public sealed class ActionAttribute : Attribute
 	{
-		public ActionAttribute() { }
-		public ActionAttribute(string selector) : base(selector) { }
+		public ActionAttribute(string selector) { Selector = selector; }
+		public string Selector { get; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class RegisterAttribute : Attribute
 	{
-		public RegisterAttribute() { }
 		public RegisterAttribute(string name) { Name = name; }
 		public string Name { get; }
 	}

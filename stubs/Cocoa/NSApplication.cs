@@ -72,7 +72,7 @@ namespace AppKit
 				foreach (var e in vcx.Elements()) Build(loop, e, view);
 				foreach (var kv in loop.Outlets) SetOutlet(loop.Controller, kv.Key, kv.Value);
 
-				appDelegate.DidFinishLaunching(new NSNotification("NSApplicationDidFinishLaunchingNotification", SharedApplication));
+				appDelegate.DidFinishLaunching(new NSNotification());
 				loop.Controller.ViewDidLoad();
 				StartReader(loop, Input);
 				string line;
@@ -84,7 +84,7 @@ namespace AppKit
 					try { Command(loop, line); }
 					catch (Exception ex) { Print("ERROR: " + line + ": " + ex.Message); }
 				}
-				appDelegate.WillTerminate(new NSNotification("NSApplicationWillTerminateNotification", SharedApplication));
+				appDelegate.WillTerminate(new NSNotification());
 			}
 			finally
 			{
@@ -354,7 +354,7 @@ namespace AppKit
 			for (var t = loop.Controller.GetType(); t != null; t = t.BaseType)
 				foreach (var m in t.GetMethods(All | BindingFlags.DeclaredOnly))
 				{
-					var ex = m.GetCustomAttribute<ExportAttribute>();
+					var ex = m.GetCustomAttribute<ActionAttribute>();
 					if (ex == null || ex.Selector != sender.ActionSelector) continue;
 					try { m.Invoke(loop.Controller, new object[] { sender }); }
 					catch (TargetInvocationException e) { Print("EXCEPTION: " + e.InnerException); }

@@ -1,5 +1,6 @@
-// Stand-in for Dropbox.Api (Dropbox's .NET SDK): there is no Dropbox service here, so this replacement keeps
-// each account's uploads under a local folder: $TALSATIX_CLOUD_ROOT (default $HOME/TalsaTixCloud) /Dropbox/<account>/.
+// Stand-in for Dropbox.Api (Dropbox's .NET SDK, not served on NuGet): there is no Dropbox service here either,
+// so this replacement keeps each account's uploads under a local folder: $TALSATIX_CLOUD_ROOT (default
+// $HOME/TalsaTixCloud) /Dropbox/<account>/.
 // The sign-in is a plain stand-in: there is no Dropbox page or browser, so GetAuthorizeUri approves at once and
 // hands back the redirect address the page would send the browser to, with a freshly computed access token;
 // the account folder is made then and an upload with a token no sign-in issued fails as the service would.
@@ -107,9 +108,8 @@ namespace Dropbox.Api.Files
                 throw new InvalidOperationException("invalid_access_token");
             if (string.IsNullOrEmpty(path) || !path.StartsWith("/") || path.EndsWith("/"))
                 throw new ArgumentException("malformed_path: " + path, nameof(path));
+            // The app always overwrites (WriteMode.Overwrite).
             string target = Path.Combine(account, path.TrimStart('/'));
-            if (!(mode is WriteMode.Overwrite) && File.Exists(target))
-                throw new InvalidOperationException("path/conflict/file: " + path);
             Directory.CreateDirectory(Path.GetDirectoryName(target));
             using (FileStream fs = new FileStream(target, FileMode.Create, FileAccess.Write))
                 await body.CopyToAsync(fs);

@@ -1,9 +1,9 @@
 // Stand-in for Google.Apis.Auth (Google's sign-in for installed apps) and Google.Apis.Util.Store.FileDataStore:
-// Google's sign-in service can't be reached here, so the sign-in is a plain stand-in: AuthorizeAsync uses the
-// token the data store holds for the user, else it authorizes at once (no browser) with a freshly computed
-// token, makes that account's folder of the Drive stand-in (see Google.Apis.Drive.v3.cs) and stores the token
-// in the data store as the real sign-in does (file "Google.Apis.Auth.OAuth2.Responses.TokenResponse-<user>").
-// Only the members GoogleDriveAPIV3 calls.
+// the package is served on NuGet, but Google's sign-in service can't be reached here, so the sign-in is a plain
+// stand-in: AuthorizeAsync uses the token the data store holds for the user, else it authorizes at once (no
+// browser) with a freshly computed token, makes that account's folder of the Drive stand-in (see
+// Google.Apis.Drive.v3.cs) and stores the token in the data store as the real sign-in does (file
+// "Google.Apis.Auth.OAuth2.Responses.TokenResponse-<user>"). Only the members GoogleDriveAPIV3 calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,13 +26,11 @@ namespace Google.Apis.Auth.OAuth2
 
     public class UserCredential
     {
-        internal UserCredential(string userId, TokenResponse token)
+        internal UserCredential(TokenResponse token)
         {
-            UserId = userId;
             Token = token;
         }
 
-        internal string UserId { get; }
         internal TokenResponse Token { get; }
 
         // One Drive folder per account: the account is known from the refresh token its sign-in issued.
@@ -43,8 +41,7 @@ namespace Google.Apis.Auth.OAuth2
                 string root = Environment.GetEnvironmentVariable("TALSATIX_CLOUD_ROOT");
                 if (string.IsNullOrEmpty(root))
                     root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "TalsaTixCloud");
-                byte[] digest = SHA256.HashData(Encoding.UTF8.GetBytes(Token.RefreshToken ?? ""));
-                return Path.Combine(root, "GoogleDrive", Convert.ToHexString(digest).Substring(0, 16).ToLowerInvariant());
+                return Path.Combine(root, "GoogleDrive", GoogleWebAuthorizationBroker.Hash(Token.RefreshToken ?? "").Substring(0, 16));
             }
         }
     }
@@ -58,25 +55,15 @@ namespace Google.Apis.Auth.OAuth2
             {
                 taskCancellationToken.ThrowIfCancellationRequested();
                 string seed = clientSecrets.ClientId + "|" + user + "|" + DateTime.UtcNow.Ticks + "|" + Guid.NewGuid();
-                DateTime issued = DateTime.UtcNow;
-                token = new TokenResponse
-                {
-                    AccessToken = "ya29." + Hash("access|" + seed),
-                    TokenType = "Bearer",
-                    ExpiresInSeconds = 3599,
-                    RefreshToken = "1//" + Hash("refresh|" + seed),
-                    Scope = string.Join(" ", scopes),
-                    Issued = issued.ToLocalTime(),
-                    IssuedUtc = issued
-                };
-                Directory.CreateDirectory(new UserCredential(user, token).AccountFolder);
+                token = new TokenResponse { RefreshToken = "1//" + Hash("refresh|" + seed) };
+                Directory.CreateDirectory(new UserCredential(token).AccountFolder);
                 if (dataStore != null)
                     await dataStore.StoreAsync(user, token);
             }
-            return new UserCredential(user, token);
+            return new UserCredential(token);
         }
 
-        private static string Hash(string text)
+        internal static string Hash(string text)
         {
             return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
         }
@@ -87,13 +74,8 @@ namespace Google.Apis.Auth.OAuth2.Responses
 {
     public class TokenResponse
     {
-        [JsonPropertyName("access_token")] public string AccessToken { get; set; }
-        [JsonPropertyName("token_type")] public string TokenType { get; set; }
-        [JsonPropertyName("expires_in")] public long? ExpiresInSeconds { get; set; }
+        // What the account is known by (see UserCredential.AccountFolder).
         [JsonPropertyName("refresh_token")] public string RefreshToken { get; set; }
-        [JsonPropertyName("scope")] public string Scope { get; set; }
-        public DateTime Issued { get; set; }
-        public DateTime IssuedUtc { get; set; }
     }
 }
 

@@ -1,5 +1,5 @@
-// Stand-in for Google.Apis.Drive.v3 (Google Drive's .NET client) with the Google.Apis.Services and
-// Google.Apis.Upload members it brings: there is no Drive service here, so this replacement keeps each signed-in
+// Stand-in for Google.Apis.Drive.v3 (Google Drive's .NET client, not served on NuGet) with the Google.Apis.Services
+// and Google.Apis.Upload members it brings: there is no Drive service here either, so this replacement keeps each signed-in
 // account's Drive under a local folder: $TALSATIX_CLOUD_ROOT (default $HOME/TalsaTixCloud) /GoogleDrive/<account>/
 // (the account folder is made by the sign-in stand-in, Google.Apis.Auth.cs). A Drive folder is a local folder and
 // an uploaded file a local file; an item's id is its path in the account ("root" the top). Drive allows two items

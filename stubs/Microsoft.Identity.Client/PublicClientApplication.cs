@@ -13,7 +13,6 @@ namespace Microsoft.Identity.Client
 {
     public enum AzureCloudInstance
     {
-        None,
         AzurePublic
     }
 
@@ -82,23 +81,22 @@ namespace Microsoft.Identity.Client
 
     public class AcquireTokenSilentParameterBuilder
     {
-        readonly Func<bool, AuthenticationResult> run;
-        bool forceRefresh;
+        readonly Func<AuthenticationResult> run;
 
-        internal AcquireTokenSilentParameterBuilder(Func<bool, AuthenticationResult> run)
+        internal AcquireTokenSilentParameterBuilder(Func<AuthenticationResult> run)
         {
             this.run = run;
         }
 
+        // The app always forces a refresh, and each call issues a new token: no token is kept for reuse.
         public AcquireTokenSilentParameterBuilder WithForceRefresh(bool forceRefresh)
         {
-            this.forceRefresh = forceRefresh;
             return this;
         }
 
         public Task<AuthenticationResult> ExecuteAsync()
         {
-            return Task.Run(() => run(forceRefresh));
+            return Task.Run(run);
         }
     }
 
@@ -111,7 +109,6 @@ namespace Microsoft.Identity.Client
     {
         readonly string clientId, tenant;
         readonly List<IAccount> accounts = new List<IAccount>();
-        readonly Dictionary<string, (string token, DateTime expires)> cache = new Dictionary<string, (string, DateTime)>();
 
         internal LocalPublicClientApplication(string clientId, string tenant)
         {
@@ -137,15 +134,10 @@ namespace Microsoft.Identity.Client
 
         public AcquireTokenSilentParameterBuilder AcquireTokenSilent(IEnumerable<string> scopes, IAccount account)
         {
-            return new AcquireTokenSilentParameterBuilder(forceRefresh =>
+            return new AcquireTokenSilentParameterBuilder(() =>
             {
                 if (account == null || !accounts.Contains(account))
                     throw new InvalidOperationException("No account or login hint was passed to the AcquireTokenSilent call.");
-                lock (cache)
-                {
-                    if (!forceRefresh && cache.TryGetValue(Key(scopes, account), out var t) && t.expires > DateTime.UtcNow)
-                        return new AuthenticationResult(t.token);
-                }
                 return Issue(scopes, account);
             });
         }
@@ -155,8 +147,6 @@ namespace Microsoft.Identity.Client
             lock (accounts)
                 return Task.FromResult<IEnumerable<IAccount>>(accounts.ToList());
         }
-
-        static string Key(IEnumerable<string> scopes, IAccount account) => account.Username + "|" + string.Join(" ", scopes);
 
         AuthenticationResult Issue(IEnumerable<string> scopes, IAccount account)
         {
@@ -173,10 +163,7 @@ namespace Microsoft.Identity.Client
                 exp = now.AddHours(1).ToUnixTimeSeconds(),
                 uti = Guid.NewGuid().ToString("N")
             }));
-            string token = header + "." + payload + ".";
-            lock (cache)
-                cache[Key(scopes, account)] = (token, now.UtcDateTime.AddHours(1));
-            return new AuthenticationResult(token);
+            return new AuthenticationResult(header + "." + payload + ".");
         }
 
         static string B64(byte[] data) => Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_');

@@ -164,9 +164,8 @@ namespace iText.Kernel.Geom
 {
 	public class PageSize
 	{
-		public static readonly PageSize A4 = new PageSize(595, 842);
-		internal readonly float Width, Height;
-		PageSize(float width, float height) { Width = width; Height = height; }
+		public static readonly PageSize A4 = new PageSize();
+		PageSize() { }
 	}
 }
 

@@ -22,7 +22,8 @@ namespace iText.Layout
 
 		public Canvas(PdfCanvas pdfCanvas, iText.Kernel.Pdf.PdfDocument pdfDocument, iText.Kernel.Geom.PageSize rootArea) { canvas = pdfCanvas; }
 
-		// x, y in PDF user space (origin bottom left); the text is aligned to that point and turned by radAngle.
+		// x, y in PDF user space (origin bottom left); the text is centred on x with its top at y (the only
+		// alignments, CENTER and TOP) and turned by radAngle about that point.
 		public Canvas ShowTextAligned(Paragraph p, float x, float y, int pageNumber, TextAlignment textAlign, VerticalAlignment vertAlign, float radAngle)
 		{
 			StubsPdf.SystemFontResolver.Install();
@@ -32,8 +33,7 @@ namespace iText.Layout
 			var size = gfx.MeasureString(p.Text, font);
 			double top = page.Height.Point - y;
 			if (radAngle != 0) gfx.RotateAtTransform(-radAngle * 180 / Math.PI, new XPoint(x, top));
-			double left = textAlign == TextAlignment.CENTER ? x - size.Width / 2 : textAlign == TextAlignment.RIGHT ? x - size.Width : x;
-			top -= vertAlign == VerticalAlignment.MIDDLE ? size.Height / 2 : vertAlign == VerticalAlignment.BOTTOM ? size.Height : 0;
+			double left = x - size.Width / 2;
 			var c = canvas.FillColor;
 			var brush = new XSolidBrush(XColor.FromArgb((int)(canvas.FillOpacity * 255), c.R, c.G, c.B));
 			gfx.DrawString(p.Text, font, brush, new XRect(left, top, size.Width, size.Height), XStringFormats.TopLeft);
@@ -57,6 +57,6 @@ namespace iText.Layout.Element
 
 namespace iText.Layout.Properties
 {
-	public enum TextAlignment { LEFT, CENTER, RIGHT }
-	public enum VerticalAlignment { TOP, MIDDLE, BOTTOM }
+	public enum TextAlignment { CENTER }
+	public enum VerticalAlignment { TOP }
 }

@@ -109,22 +109,18 @@ namespace Aspose.Email.Clients.Exchange.WebService
         ExchangeFolderInfo Info(string uri)
         {
             uri = Norm(uri);
-            string dir = Dir(uri);
-            int i = uri.LastIndexOf('/');
             return new ExchangeFolderInfo
             {
                 Uri = uri,
-                ParentUri = uri == "/" ? null : Norm(uri.Substring(0, i)),
-                DisplayName = uri.Substring(i + 1),
-                TotalCount = Directory.GetFiles(dir, "*.eml").Length,
-                ChildFolderCount = Directory.GetDirectories(dir).Length
+                DisplayName = uri.Substring(uri.LastIndexOf('/') + 1),
+                TotalCount = Directory.GetFiles(Dir(uri), "*.eml").Length
             };
         }
 
         public ExchangeMailboxInfo GetMailboxInfo()
         {
             PathOf("/");
-            return new ExchangeMailboxInfo { RootUri = "/", InboxUri = "/Inbox" };
+            return new ExchangeMailboxInfo { RootUri = "/" };
         }
 
         public ExchangeMailboxInfo GetMailboxInfo(string mailboxAddress)
@@ -176,19 +172,7 @@ namespace Aspose.Email.Clients.Exchange.WebService
         {
             ExchangeMessageInfoCollection list = new ExchangeMessageInfoCollection();
             foreach (string file in Directory.GetFiles(Dir(folder), "*.eml").OrderBy(f => f, StringComparer.Ordinal))
-            {
-                HeaderList headers;
-                using (FileStream fs = File.OpenRead(file))
-                    headers = HeaderList.Load(fs);
-                MimeKit.Utils.DateUtils.TryParse(headers[HeaderId.Date] ?? "", out DateTimeOffset date);
-                list.Add(new ExchangeMessageInfo
-                {
-                    UniqueUri = Join(folder, Path.GetFileName(file)),
-                    Subject = headers[HeaderId.Subject],
-                    Date = date.LocalDateTime,
-                    Size = new FileInfo(file).Length
-                });
-            }
+                list.Add(new ExchangeMessageInfo { UniqueUri = Join(folder, Path.GetFileName(file)) });
             return list;
         }
 

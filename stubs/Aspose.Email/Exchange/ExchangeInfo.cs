@@ -1,6 +1,5 @@
 // Stand-in for Aspose.Email's Exchange info classes (Aspose.Email is paid and not served on NuGet, and there is
 // no Exchange server here): plain holders filled by the local-folder mailbox of EWSClient.cs.
-using System;
 using System.Collections.Generic;
 
 namespace Aspose.Email.Clients.Exchange
@@ -8,10 +7,8 @@ namespace Aspose.Email.Clients.Exchange
     public class ExchangeFolderInfo
     {
         public string Uri { get; set; }
-        public string ParentUri { get; set; }
         public string DisplayName { get; set; }
         public int TotalCount { get; set; }
-        public int ChildFolderCount { get; set; }
     }
 
     public class ExchangeFolderInfoCollection : List<ExchangeFolderInfo>
@@ -21,15 +18,11 @@ namespace Aspose.Email.Clients.Exchange
     public class ExchangeMailboxInfo
     {
         public string RootUri { get; set; }
-        public string InboxUri { get; set; }
     }
 
     public class ExchangeMessageInfo
     {
         public string UniqueUri { get; set; }
-        public string Subject { get; set; }
-        public DateTime Date { get; set; }
-        public long Size { get; set; }
     }
 
     public class ExchangeMessageInfoCollection : List<ExchangeMessageInfo>

@@ -69,11 +69,12 @@ namespace Aspose.Email.Clients.Imap
 			return Infos(CurrentConnection.GetFolder(parentFolder));
 		}
 
+		// Each with its message count (LIST-STATUS, or a STATUS per folder where the server lacks it).
 		ImapFolderInfoCollection Infos(IMailFolder parent)
 		{
 			ImapFolderInfoCollection infos = new ImapFolderInfoCollection();
-			foreach (IMailFolder f in parent.GetSubfolders(false))
-				infos.Add(new ImapFolderInfo(f.FullName, 0));
+			foreach (IMailFolder f in parent.GetSubfolders(StatusItems.Count, false))
+				infos.Add(new ImapFolderInfo(f.FullName, f.Count));
 			return infos;
 		}
 

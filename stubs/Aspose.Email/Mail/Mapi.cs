@@ -14,7 +14,7 @@ namespace Aspose.Email.Mapi
 		public static MapiConversionOptions UnicodeFormat { get { return new MapiConversionOptions(); } }
 	}
 
-	public enum BodyContentType { PlainText, Html, Rtf }
+	public enum BodyContentType { PlainText, Html }
 
 	public class MapiMessage
 	{
@@ -32,12 +32,8 @@ namespace Aspose.Email.Mapi
 			DisplayCc = Display(mime.Cc);
 			Attachments = new MapiAttachmentCollection();
 			foreach (var part in mime.BodyParts)
-			{
-				var text = part as TextPart;
-				if (text != null && !part.IsAttachment && part.ContentDisposition?.FileName == null && (text.IsPlain || text.IsHtml))
-					continue;
-				Attachments.Add(new MapiAttachment(part));
-			}
+				if (!MailMessage.IsBodyText(part))
+					Attachments.Add(new MapiAttachment(part));
 		}
 
 		// The message as the app last left it (edits of Body, Attachments ... included).

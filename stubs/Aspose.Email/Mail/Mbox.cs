@@ -13,19 +13,13 @@ namespace Aspose.Email.Storage.Mbox
 	public class MboxrdStorageWriter : IDisposable
 	{
 		readonly Stream stream;
-		readonly bool leaveOpen;
 		static readonly Regex FromLine = new Regex("^(>*From )", RegexOptions.Multiline);
 
-		// The file is appended to, so a resumed backup keeps the messages written before.
-		public MboxrdStorageWriter(string fileName, bool leaveOpen) : this(new FileStream(fileName, FileMode.Append, FileAccess.Write), false) { }
-
-		public MboxrdStorageWriter(Stream stream, bool leaveOpen)
+		// The file is appended to, so a resumed backup keeps the messages written before; the writer owns it.
+		public MboxrdStorageWriter(string fileName, bool leaveOpen)
 		{
-			this.stream = stream;
-			this.leaveOpen = leaveOpen;
+			stream = new FileStream(fileName, FileMode.Append, FileAccess.Write);
 		}
-
-		public Stream BaseStream { get { return stream; } }
 
 		public void WriteMessage(MailMessage message)
 		{
@@ -47,7 +41,7 @@ namespace Aspose.Email.Storage.Mbox
 
 		public void Dispose()
 		{
-			if (!leaveOpen) stream.Dispose();
+			stream.Dispose();
 		}
 	}
 }

@@ -8,13 +8,11 @@ using Aspose.Email.Mapi;
 
 namespace Aspose.Email.Storage.Pst
 {
-	public enum FileFormatVersion { Ansi, Unicode }
-
-	public enum StandardIpmFolder { Inbox, DeletedItems, Outbox, SentItems, Drafts, Appointments, Contacts, Tasks, Notes, Journal }
+	public enum FileFormatVersion { Unicode }
 
 	public class PersonalStorage : IDisposable
 	{
-		PersonalStorage(string path) { RootFolder = new FolderInfo(path, ""); }
+		PersonalStorage(string path) { RootFolder = new FolderInfo(path); }
 
 		public static PersonalStorage Create(string fileName, FileFormatVersion version)
 		{
@@ -22,11 +20,6 @@ namespace Aspose.Email.Storage.Pst
 		}
 
 		public FolderInfo RootFolder { get; }
-
-		public FolderInfo CreatePredefinedFolder(string name, StandardIpmFolder defaultFolder)
-		{
-			return RootFolder.AddSubFolder(name);
-		}
 
 		public void Dispose() { }
 	}
@@ -36,25 +29,27 @@ namespace Aspose.Email.Storage.Pst
 		readonly string path;
 		int count = -1;
 
-		internal FolderInfo(string path, string displayName)
+		internal FolderInfo(string path)
 		{
 			this.path = path;
-			DisplayName = displayName;
 			Directory.CreateDirectory(path);
 		}
 
-		public string DisplayName { get; }
-
-		// A folder name may not hold the path separator: '/' and '\' become '_'.
 		public FolderInfo AddSubFolder(string name)
 		{
-			return new FolderInfo(Path.Combine(path, name.Replace('/', '_').Replace('\\', '_')), name);
+			return new FolderInfo(SubPath(name));
 		}
 
 		public FolderInfo GetSubFolder(string name)
 		{
-			var sub = Path.Combine(path, name.Replace('/', '_').Replace('\\', '_'));
-			return Directory.Exists(sub) ? new FolderInfo(sub, name) : null;
+			var sub = SubPath(name);
+			return Directory.Exists(sub) ? new FolderInfo(sub) : null;
+		}
+
+		// A folder name may not hold the path separator: '/' and '\' become '_'.
+		string SubPath(string name)
+		{
+			return Path.Combine(path, name.Replace('/', '_').Replace('\\', '_'));
 		}
 
 		// Writes the message as the folder's next N.msg and returns that file's name as its entry id.
