@@ -1522,6 +1522,32 @@ namespace MacMBoxExport
 
         // A message fetched by the thread itself (Dropbox/GoogleDrive, IMAP destinations with the Aspose source).
         // Returns 0 saved, 1 failed, 2 not saved (filtered out).
+        // "Save message headers only" (tab 3): the message keeps its headers, without bodies and attachments
+        private void KeepHeadersOnly(Aspose.Email.MailMessage mm1)
+        {
+            if (T3C2 && T3C22)
+            {
+                try
+                {
+                    mm1.Body = "";
+                    mm1.HtmlBody = "";
+                    if (mm1.Attachments != null && mm1.Attachments.Count > 0)
+                    {
+                        mm1.Attachments.Clear();
+                    }
+                    if (mm1.LinkedResources != null && mm1.LinkedResources.Count > 0)
+                    {
+                        mm1.LinkedResources.Clear();
+                    }
+                }
+                catch (Exception exKHO01)
+                {
+                    string strMsg1 = string.Format("{0} exception caught", exKHO01);
+                    Log.WriteErrorLog(" " + strMsg1 + " in VC.KHO01");
+                }
+            }
+        }
+
         private int ExportFetchedMessage(Aspose.Email.MailMessage mm1, int iDummy, string strUploadDir, bool bCounted)
         {
             int iRet = 1;
@@ -1550,27 +1576,7 @@ namespace MacMBoxExport
                     string strMsg1 = string.Format("{0} exception caught", exEFM01);
                     Log.WriteErrorLog(" " + strMsg1 + " in VC.EFM01");
                 }
-                if (T3C2 && T3C22)
-                {
-                    try
-                    {
-                        mm1.Body = "";
-                        mm1.HtmlBody = "";
-                        if (mm1.Attachments != null && mm1.Attachments.Count > 0)
-                        {
-                            mm1.Attachments.Clear();
-                        }
-                        if (mm1.LinkedResources != null && mm1.LinkedResources.Count > 0)
-                        {
-                            mm1.LinkedResources.Clear();
-                        }
-                    }
-                    catch (Exception exEFM02)
-                    {
-                        string strMsg1 = string.Format("{0} exception caught", exEFM02);
-                        Log.WriteErrorLog(" " + strMsg1 + " in VC.EFM02");
-                    }
-                }
+                KeepHeadersOnly(mm1);
                 if (iExportType == 20 || iExportType == 21)
                 {
                     string strName = string.Empty;
@@ -2603,27 +2609,7 @@ namespace MacMBoxExport
                             {
                                 continue;
                             }
-                            if (T3C2 && T3C22)
-                            {
-                                try
-                                {
-                                    mm1.Body = "";
-                                    mm1.HtmlBody = "";
-                                    if (mm1.Attachments != null && mm1.Attachments.Count > 0)
-                                    {
-                                        mm1.Attachments.Clear();
-                                    }
-                                    if (mm1.LinkedResources != null && mm1.LinkedResources.Count > 0)
-                                    {
-                                        mm1.LinkedResources.Clear();
-                                    }
-                                }
-                                catch (Exception exTS07)
-                                {
-                                    string strNemsg = string.Format("{0} exception caught", exTS07);
-                                    Log.WriteErrorLog(" " + strNemsg + " in VC.TS07");
-                                }
-                            }
+                            KeepHeadersOnly(mm1);
                             int itry2 = 0;
                             while (true)
                             {
