@@ -150,6 +150,7 @@ namespace MacMBoxExport
 					destwriter.WriteLine(readText);
 					if (bFound)
 					{
+						destwriter.Write(srcreader.ReadToEnd());
 						break;
 					}
 					i++;

@@ -98,6 +98,20 @@ namespace MacMBoxExport.Tests
 		}
 
 		[Fact]
+		public void UpdatingOneFoldersResumePointKeepsTheEntriesAfterIt()
+		{
+			Log.CreateInfoFile();
+			Log.AddEntryToInfoFile("GMX,me@gmx.com,INBOX", 10);
+			Log.AddEntryToInfoFile("GMX,me@gmx.com,Work", 20);
+			Log.AddEntryToInfoFile("GMX,me@gmx.com,INBOX", 30);
+			int last = 0;
+			bool found = false;
+			Log.FindEntryInInfoFile("GMX,me@gmx.com,Work", ref last, ref found);
+			Assert.True(found);
+			Assert.Equal(20, last);
+		}
+
+		[Fact]
 		public void TrialConvertsTwentyFiveItemsAndShowsTheTrialAlert()
 		{
 			string user = Mailbox.NewUser("trial"), dest = Path.Combine(App.Home, "out");
