@@ -652,11 +652,8 @@ namespace MacMBoxExport
             {
                 string strEvent5 = String.Format("{0} exception caught", ex5);
                 Log.WriteErrorLog(" " + strEvent5 + " in VC.T1EWSL02");
-                if (ClientSource == null)
-                {
-                    iAsyncThreadRet = 1;
-                    return 1;
-                }
+                iAsyncThreadRet = 1;
+                return 1;
             }
 
             iAsyncThreadRet = 1;

@@ -78,6 +78,24 @@ namespace MacMBoxExport.Tests
 			}
 		}
 
+		// the client is made, then opening the mailbox fails (no mailbox named): a failed sign-in, on either side
+		[Fact]
+		public void Office365WithoutAMailboxFailsToConnectAsDestination()
+		{
+			string output = App.Run(App.SignIn(SeedGmx()).Then("pick Tab2Combo Office365", "click Tab2StartBackup",
+				"wait Tab2WaitMessage2 Unable 20", "show"));
+			Assert.Contains("Tab2WaitMessage2 (NSTextField): Unable to connect.", output);
+			Assert.DoesNotContain("ALERT: Conversion", output);
+		}
+
+		[Fact]
+		public void Office365WithoutAMailboxFailsToConnectAsSource()
+		{
+			string output = RunWithSource("Office 365", new[] { "click SourceList" }, new[] { "set Tab1Pass " + App.Password,
+				"click Tab1LoginButton", "wait Tab1ConnectionStatusText Unable 20", "show" });
+			Assert.Contains("Tab1ConnectionStatusText (NSTextField): Unable to connect.", output);
+		}
+
 		// a GMX mailbox with INBOX (3) and Work/2024 (2)
 		static string SeedGmx()
 		{

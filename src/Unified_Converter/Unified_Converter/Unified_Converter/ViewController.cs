@@ -978,10 +978,8 @@ namespace MacMBoxExport
 			} catch (Exception e) {
 				string err = string.Format ("{0} exception caught", e);
 				Log.WriteErrorLog (" " + err + " in VC.T1NT_L03");
-				if (Client == null) {
-					iAsyncThreadRet = 1;
-					return 1;
-				}
+				iAsyncThreadRet = 1;
+				return 1;
 			}
 			iAsyncThreadRet = 1;
 			return 0;
