@@ -8,6 +8,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 using System.Collections.Generic;
 using System.Security.Authentication;
+using System.Security;
 
 namespace MacMBoxExport
 {
@@ -120,11 +121,11 @@ namespace MacMBoxExport
                                         }
                                     }
 
-                                    strAttachmentInfo += "OPFAttachmentContentExtension" + "=" + "\"" + strAttachmentExtension + "\"";
+                                    strAttachmentInfo += "OPFAttachmentContentExtension" + "=" + "\"" + SecurityElement.Escape(strAttachmentExtension) + "\"";
 
                                     strAttachmentInfo += " ";
 
-                                    string strFileSize = @"E4";
+                                    string strFileSize = @"X";
 
                                     string strLength = (lAttachmentFileSize).ToString(strFileSize);
 
@@ -134,7 +135,7 @@ namespace MacMBoxExport
 
                                     if (strAttachmentContentID.Length > 0)
                                     {
-                                        strAttachmentInfo += "OPFAttachmentContentID" + "=" + "\"" + strAttachmentContentID + "\"";
+                                        strAttachmentInfo += "OPFAttachmentContentID" + "=" + "\"" + SecurityElement.Escape(strAttachmentContentID) + "\"";
 
                                         strAttachmentInfo += " ";
                                     }
@@ -144,7 +145,7 @@ namespace MacMBoxExport
 
                                     strAttachmentInfo += " ";
 
-                                    strAttachmentInfo += "OPFAttachmentName" + "=" + "\"" + strAttachmentFileName + "\"";
+                                    strAttachmentInfo += "OPFAttachmentName" + "=" + "\"" + SecurityElement.Escape(strAttachmentFileName) + "\"";
                                     strAttachmentInfo += " ";
 
 
@@ -154,7 +155,7 @@ namespace MacMBoxExport
                                     strAttachmentLocalURL = strAttachmentPath.Remove(0, strDestFilePath.Length + 1);
                                     strAttachmentLocalURL = strAttachmentLocalURL.Replace("\\", "/");
 
-                                    strAttachmentInfo += "OPFAttachmentURL" + "=" + "\"" + strAttachmentLocalURL + "\"" + @"></messageAttachment>";
+                                    strAttachmentInfo += "OPFAttachmentURL" + "=" + "\"" + SecurityElement.Escape(strAttachmentLocalURL) + "\"" + @"></messageAttachment>";
 
 
                                     strAttacmentTage += strAttachmentInfo;
@@ -190,12 +191,12 @@ namespace MacMBoxExport
                                     strAttachmentExtension = mailAttachment.Name.Substring(iPostotion + 1);
                                 }
 
-                                strAttachmentInfo += "OPFAttachmentContentExtension" + "=" + "\"" + strAttachmentExtension + "\"";
+                                strAttachmentInfo += "OPFAttachmentContentExtension" + "=" + "\"" + SecurityElement.Escape(strAttachmentExtension) + "\"";
 
                                 strAttachmentInfo += " ";
 
 
-                                string strFileSize = @"E4";
+                                string strFileSize = @"X";
 
                                 string strLength = (lAttachmentFileSize).ToString(strFileSize);
 
@@ -208,7 +209,7 @@ namespace MacMBoxExport
 
                                 strAttachmentInfo += " ";
 
-                                strAttachmentInfo += "OPFAttachmentName" + "=" + "\"" + mailAttachment.Name + "\"";
+                                strAttachmentInfo += "OPFAttachmentName" + "=" + "\"" + SecurityElement.Escape(mailAttachment.Name) + "\"";
                                 strAttachmentInfo += " ";
 
                                 string strAttachmentLocalURL = string.Empty;
@@ -217,7 +218,7 @@ namespace MacMBoxExport
 
                                 strAttachmentLocalURL = strAttachmentLocalURL.Replace("\\", "/");
 
-                                strAttachmentInfo += "OPFAttachmentURL" + "=" + "\"" + strAttachmentLocalURL + "\"" + @"></messageAttachment>";
+                                strAttachmentInfo += "OPFAttachmentURL" + "=" + "\"" + SecurityElement.Escape(strAttachmentLocalURL) + "\"" + @"></messageAttachment>";
 
                                 strAttacmentTage += strAttachmentInfo;
                             }
@@ -294,6 +295,7 @@ namespace MacMBoxExport
                         strMessageBody = mapiMessage.Body;
                     }
 
+                    strMessageBody = strMessageBody.Replace("&", "&amp;");
                     strMessageBody = strMessageBody.Replace("<", "&lt;");
                     strMessageBody = strMessageBody.Replace(">", "&gt;");
 
@@ -328,9 +330,9 @@ namespace MacMBoxExport
 
                         strCCAddressTage += "<" + "emailAddress" + " " + "xml:space=" + "\"" + "preserve" + "\"" + " ";
 
-                        strCCAddressTage += "OPFContactEmailAddressAddress" + "=" + "\"" + strCCEmailAddress + "\"" + " ";
+                        strCCAddressTage += "OPFContactEmailAddressAddress" + "=" + "\"" + SecurityElement.Escape(strCCEmailAddress) + "\"" + " ";
 
-                        strCCAddressTage += "OPFContactEmailAddressName" + "=" + "\"" + strCCEmailNickName + "\"" + " ";
+                        strCCAddressTage += "OPFContactEmailAddressName" + "=" + "\"" + SecurityElement.Escape(strCCEmailNickName) + "\"" + " ";
 
                         strCCAddressTage += "OPFContactEmailAddressType" + "=" + "\"" + "0\"" + ">" + "</emailAddress>";
                     }
@@ -393,9 +395,9 @@ namespace MacMBoxExport
 
                         strCopyFromAddressBody += "<" + "emailAddress" + " " + "xml:space=" + "\"" + "preserve" + "\"" + " ";
 
-                        strCopyFromAddressBody += "OPFContactEmailAddressAddress" + "=" + "\"" + strFromEmailAddress + "\"" + " ";
+                        strCopyFromAddressBody += "OPFContactEmailAddressAddress" + "=" + "\"" + SecurityElement.Escape(strFromEmailAddress) + "\"" + " ";
 
-                        strCopyFromAddressBody += "OPFContactEmailAddressName" + "=" + "\"" + strFromEmailNickName + "\"" + " ";
+                        strCopyFromAddressBody += "OPFContactEmailAddressName" + "=" + "\"" + SecurityElement.Escape(strFromEmailNickName) + "\"" + " ";
 
                         strCopyFromAddressBody += "OPFContactEmailAddressType" + "=" + "\"" + "0\"" + ">" + "</emailAddress>";
 
@@ -445,9 +447,9 @@ namespace MacMBoxExport
 
                         strCopyToAddressBody += "<" + "emailAddress" + " " + "xml:space=" + "\"" + "preserve" + "\"" + " ";
 
-                        strCopyToAddressBody += "OPFContactEmailAddressAddress" + "=" + "\"" + strToEmailAddress + "\"" + " ";
+                        strCopyToAddressBody += "OPFContactEmailAddressAddress" + "=" + "\"" + SecurityElement.Escape(strToEmailAddress) + "\"" + " ";
 
-                        strCopyToAddressBody += "OPFContactEmailAddressName" + "=" + "\"" + strToEmailNickName + "\"" + " ";
+                        strCopyToAddressBody += "OPFContactEmailAddressName" + "=" + "\"" + SecurityElement.Escape(strToEmailNickName) + "\"" + " ";
 
                         strCopyToAddressBody += "OPFContactEmailAddressType" + "=" + "\"" + "0\"" + ">" + "</emailAddress>";
                     }
@@ -484,7 +486,7 @@ namespace MacMBoxExport
 
                     string strSubjectBody = string.Empty;
 
-                    strSubjectBody = strSubjectCopyTage + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + mapiMessage.Subject + strEndSubjectCopyTage;
+                    strSubjectBody = strSubjectCopyTage + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + SecurityElement.Escape(mapiMessage.Subject) + strEndSubjectCopyTage;
 
 
                     str = str.Insert(iSubjectCopyTageIndex, strSubjectBody);
@@ -519,8 +521,7 @@ namespace MacMBoxExport
 
                     string strDateBody = string.Empty;
 
-                    string dateValue = mapiMessage.DeliveryTime.Year + "-" + mapiMessage.DeliveryTime.Month + "-" +
-                        mapiMessage.DeliveryTime.Day + "T" + mapiMessage.DeliveryTime.Hour + ":" + mapiMessage.DeliveryTime.Minute + ":" + mapiMessage.DeliveryTime.Second;
+                    string dateValue = mapiMessage.DeliveryTime.ToString("s");
 
                     strDateBody = strStartDateCopyTage + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + dateValue + strEndDatetCopyTage;
 
@@ -552,8 +553,7 @@ namespace MacMBoxExport
 
                     string strReceiveTimeBody = string.Empty;
 
-                    string receiveValue = mapiMessage.DeliveryTime.Year + "-" + mapiMessage.DeliveryTime.Month + "-" +
-                        mapiMessage.DeliveryTime.Day + "T" + mapiMessage.DeliveryTime.Hour + ":" + mapiMessage.DeliveryTime.Minute + ":" + mapiMessage.DeliveryTime.Second;
+                    string receiveValue = mapiMessage.DeliveryTime.ToString("s");
 
                     strReceiveTimeBody = strStartReceiveTimeTage + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + receiveValue + strEndReceiveTimetCopyTage;
 
@@ -585,8 +585,7 @@ namespace MacMBoxExport
 
                     string strSentTimeBody = string.Empty;
 
-                    string sentValue = mapiMessage.DeliveryTime.Year + "-" + mapiMessage.DeliveryTime.Month + "-" +
-                        mapiMessage.DeliveryTime.Day + "T" + mapiMessage.DeliveryTime.Hour + ":" + mapiMessage.DeliveryTime.Minute + ":" + mapiMessage.DeliveryTime.Second;
+                    string sentValue = mapiMessage.DeliveryTime.ToString("s");
 
                     strSentTimeBody = strStartSentTimeTage + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + sentValue + strEndSentTimetCopyTage;
 
@@ -744,7 +743,7 @@ namespace MacMBoxExport
 
                         string fileNameWriteObject = strFileName;
 
-                        short sLength = (short)fileNameWriteObject.Length;
+                        short sLength = (short)System.Text.Encoding.UTF8.GetByteCount(fileNameWriteObject);
                         byte loByte = (byte)sLength;
                         olmFile.WriteByte(loByte);
                         byte hiByte = (byte)(sLength >> 8);
@@ -871,7 +870,7 @@ namespace MacMBoxExport
 
                         string fileNameWriteObject = strFileName;
 
-                        short sLength = (short)fileNameWriteObject.Length;
+                        short sLength = (short)System.Text.Encoding.UTF8.GetByteCount(fileNameWriteObject);
                         byte loByte = (byte)sLength;
                         olmFile.WriteByte(loByte);
                         byte hiByte = (byte)(sLength >> 8);
@@ -1047,6 +1046,7 @@ namespace MacMBoxExport
             {
                 string Message = string.Format("{0} exception caught", ex);
                 Log.WriteErrorLog(" " + Message + " COF011");
+                throw;
             }
         }
 

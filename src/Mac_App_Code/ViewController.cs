@@ -32,6 +32,11 @@ namespace MacMBoxExport
                 {
                     string ExceptionInfo = string.Format("{0} exception caught", ex);
                     Log.WriteErrorLog(" " + ExceptionInfo + " in VC.MTCP01");
+                    BeginInvokeOnMainThread(() =>
+                    {
+                        OnExportCompleteInCaseOfError();
+                    });
+                    return;
                 }
 
                 try

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Xml.Linq;
+using MimeKit;
 using Xunit;
 
 namespace MacMBoxExport.Tests
@@ -13,13 +15,14 @@ namespace MacMBoxExport.Tests
 	{
 		public DocumentBackupTests() { App.NewHome(); }
 
-		// signs in to a fresh mailbox holding Work (two messages), backs it up as TYPE, returns the run's folder
-		static string Backup(string type)
+		static readonly DateTime Date = new DateTime(2021, 3, 4, 10, 0, 0);
+
+		// signs in to a fresh mailbox holding the folder (Work, two messages), backs it up as TYPE, returns the run's folder
+		static string Backup(string type, string folder = "Work", params MimeMessage[] messages)
 		{
 			string user = Mailbox.NewUser("docs");
-			DateTime date = new DateTime(2021, 3, 4, 10, 0, 0);
-			Mailbox.Append(user, "Work", Mailbox.Message("First note", "Hello body one", date),
-				Mailbox.Message("Second note", "Hello body two", date, attachment: "report.txt"));
+			Mailbox.Append(user, folder, messages.Length > 0 ? messages : new[] { Mailbox.Message("First note", "Hello body one", Date),
+				Mailbox.Message("Second note", "Hello body two", Date, attachment: "report.txt") });
 			string dest = Path.Combine(App.Home, "out");
 			Directory.CreateDirectory(dest);
 			Directory.SetCurrentDirectory(App.Home); // started from elsewhere than the program's folder
@@ -48,17 +51,29 @@ namespace MacMBoxExport.Tests
 			Assert.Contains(read, r => r.StartsWith("Second note|") && r.Contains("Hello body two"));
 		}
 
+		// a folder name outside ASCII, and message fields that XML has to escape
 		[Fact]
 		public void OlmIsAZipOfTheMessagesXml()
 		{
-			string run = Backup("OLM");
+			string attachment = "Q&A \"v2\".txt";
+			string run = Backup("OLM", "Entw\u00fcrfe", Mailbox.Message("First note", "Hello body one", Date),
+				Mailbox.Message("Q&A <draft>", "Fish&nbsp;&amp;&nbsp;chips", new DateTime(2021, 3, 4, 9, 5, 7, DateTimeKind.Utc), "r&d@example.com", attachment));
 			using (var zip = ZipFile.OpenRead(Directory.GetFiles(run, "*.olm").Single()))
 			{
-				string[] xml = zip.Entries.Where(e => e.FullName.StartsWith("Local/com.microsoft.__Messages/Work/message_"))
-					.Select(e => new StreamReader(e.Open()).ReadToEnd()).ToArray();
+				XElement[] xml = zip.Entries.Where(e => e.FullName.StartsWith("Local/com.microsoft.__Messages/Entw\u00fcrfe/message_"))
+					.Select(e => XDocument.Load(e.Open()).Root.Element("email")).ToArray();
 				Assert.Equal(2, xml.Length);
-				Assert.Contains(xml, x => x.Contains(">First note</OPFMessageCopySubject>") && x.Contains("sender@example.com") && x.Contains("Hello body one"));
-				Assert.Contains(zip.Entries, e => e.FullName.EndsWith("com.microsoft.__Attachments/report.txt"));
+				Assert.Contains(xml, x => x.Element("OPFMessageCopySubject").Value == "First note" && x.ToString().Contains("sender@example.com")
+					&& x.Element("OPFMessageCopyHTMLBody").Value.Contains("Hello body one"));
+				XElement odd = xml.Single(x => x.Element("OPFMessageCopySubject").Value == "Q&A <draft>");
+				Assert.Equal("r&d@example.com", odd.Element("OPFMessageCopyFromAddresses").Element("emailAddress").Attribute("OPFContactEmailAddressAddress").Value);
+				Assert.Contains("<p>Fish&nbsp;&amp;&nbsp;chips</p>", odd.Element("OPFMessageCopyHTMLBody").Value);
+				foreach (string time in new[] { "OPFMessageCopyModDate", "OPFMessageCopyReceivedTime", "OPFMessageCopySentTime" })
+					Assert.Equal("2021-03-04T09:05:07", odd.Element(time).Value);
+				XElement attached = odd.Element("OPFMessageCopyAttachmentList").Element("messageAttachment");
+				Assert.Equal(attachment, attached.Attribute("OPFAttachmentName").Value);
+				Assert.Equal(System.Text.Encoding.UTF8.GetByteCount("attached " + attachment).ToString("X"), attached.Attribute("OPFAttachmentContentFileSize").Value);
+				Assert.Contains(zip.Entries, e => e.FullName == attached.Attribute("OPFAttachmentURL").Value);
 			}
 			Assert.False(Directory.Exists(Path.Combine(run, "Local")));
 		}
