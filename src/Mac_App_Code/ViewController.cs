@@ -289,7 +289,7 @@ namespace MacMBoxExport
 
                 try
                 {
-                    strMessageCSVRecord += cDQT + mapiMessageObj.Subject + cDQT + cDelimiter;
+                    strMessageCSVRecord += cDQT + mapiMessageObj.Subject.Replace("\"", "\"\"") + cDQT + cDelimiter;
                 }
                 catch { strMessageCSVRecord += cDQT.ToString() + cDQT + cDelimiter; }
 
@@ -381,7 +381,7 @@ namespace MacMBoxExport
                             }
                         }
                     }
-                    strMessageCSVRecord += cDQT + strAttachments + cDQT + cDelimiter;
+                    strMessageCSVRecord += cDQT + strAttachments.Replace("\"", "\"\"") + cDQT + cDelimiter;
                 }
                 catch (Exception ex)
                 {

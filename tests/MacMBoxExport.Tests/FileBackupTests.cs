@@ -19,7 +19,7 @@ namespace MacMBoxExport.Tests
 				Mailbox.Message("Inbox msg " + i, "inbox body " + i, new DateTime(2024, 3, i + 1, 10, 0, 0, DateTimeKind.Utc))).ToArray());
 			Mailbox.Append(user, "Work/2024",
 				Mailbox.Message("Work one", "work body 1", new DateTime(2024, 5, 1, 9, 0, 0, DateTimeKind.Utc), attachment: "report.txt"),
-				Mailbox.Message("Work two", "work body 2", new DateTime(2024, 5, 2, 9, 0, 0, DateTimeKind.Utc), "boss@example.com"));
+				Mailbox.Message("Work \"two\"", "work body 2", new DateTime(2024, 5, 2, 9, 0, 0, DateTimeKind.Utc), "boss@example.com"));
 			return user;
 		}
 
@@ -93,7 +93,7 @@ namespace MacMBoxExport.Tests
 		public void EachFileTypeWritesTheFoldersMessagesReadableByTheirReaders()
 		{
 			string user = Seed();
-			string[] inbox = { "Inbox msg 0", "Inbox msg 1", "Inbox msg 2" }, work = { "Work one", "Work two" };
+			string[] inbox = { "Inbox msg 0", "Inbox msg 1", "Inbox msg 2" }, work = { "Work \"two\"", "Work one" };
 			Func<string, string> eml = f => MimeMessage.Load(f).Subject;
 			foreach (string type in new[] { "EML", "EMLX", "MSG", "MBOX", "HTML", "MHT", "CSV" })
 			{
@@ -135,11 +135,25 @@ namespace MacMBoxExport.Tests
 						string csv = File.ReadAllText(Path.Combine(workDir, "2024.csv"));
 						Assert.Equal(1 + 2, CsvRecords(Path.Combine(workDir, "2024.csv")));
 						Assert.Contains("\"Work one\",\"work body 1", csv);
+						Assert.Contains("\"Work \"\"two\"\"\",\"work body 2", csv);
 						Assert.Contains("\"boss@example.com\"", csv);
 						Assert.Equal("attached report.txt", File.ReadAllText(Path.Combine(workDir, "Attachments", "report.txt")));
 						break;
 				}
 			}
+		}
+
+		// a message whose file can't be written (its name is over 255 bytes) is failed, not converted
+		[Fact]
+		public void AMessageThatCannotBeSavedIsCountedFailed()
+		{
+			string user = Mailbox.NewUser("unsaved"), dest = Path.Combine(App.Home, "out");
+			Directory.CreateDirectory(dest);
+			Mailbox.Append(user, "INBOX", Mailbox.Message(new string('\u00e9', 130), "long subject", new DateTime(2024, 3, 1)),
+				Mailbox.Message("Short", "short subject", new DateTime(2024, 3, 2)));
+			string output = Backup(user, "EMLX", dest);
+			int saved = Directory.GetFiles(Path.Combine(RunDir(dest), "INBOX"), "*.emlx").Length;
+			Assert.Contains(user + "/INBOX | 2 | " + saved + " | " + (2 - saved) + " |", output);
 		}
 
 		[Fact]
@@ -153,7 +167,7 @@ namespace MacMBoxExport.Tests
 			string sbd = Directory.GetDirectories(localFolders, "TalsaTix_*.sbd").Single();
 			Assert.True(File.Exists(sbd.Substring(0, sbd.Length - 4)));
 			Assert.Equal(new[] { "Inbox msg 0", "Inbox msg 1", "Inbox msg 2" }, MboxSubjects(Path.Combine(sbd, "INBOX")));
-			Assert.Equal(new[] { "Work one", "Work two" }, MboxSubjects(Path.Combine(sbd, "Work.sbd", "2024")));
+			Assert.Equal(new[] { "Work \"two\"", "Work one" }, MboxSubjects(Path.Combine(sbd, "Work.sbd", "2024")));
 		}
 
 		[Fact]

@@ -392,6 +392,8 @@ namespace MacMBoxExport
                                         }
 
                                     }
+                                    NewFailedList.Add(f);
+                                    continue;
                                 }
 
                                 try
@@ -512,6 +514,8 @@ namespace MacMBoxExport
                                         string resultString2 = String.Format("{0} exception caught", ex2);
                                         Log.WriteErrorLog(" " + resultString2 + " in VC.TPR16");
                                     }
+                                    NewFailedList.Add(f);
+                                    continue;
                                 }
 
                                 try
@@ -615,6 +619,8 @@ namespace MacMBoxExport
                                         Log.WriteErrorLog(" " + resultString2 + " in VC.TPR22"); 
                                     }
 
+                                    NewFailedList.Add(f);
+                                    continue;
                                 }
 
                                 try
@@ -658,6 +664,8 @@ namespace MacMBoxExport
                                         string resultString2 = String.Format("{0} exception caught", ex2);
                                         Log.WriteErrorLog(" " + resultString2 + " in VC.TPR25"); 
                                     }
+                                    NewFailedList.Add(f);
+                                    continue;
                                 }
 
                                 try
@@ -764,6 +772,8 @@ namespace MacMBoxExport
                                             string resultString2 = String.Format("{0} exception caught", ex2);
                                             Log.WriteErrorLog(" " + resultString2 + " in VC.TPR32"); 
                                         }
+                                        NewFailedList.Add(f);
+                                        continue;
                                     }
 
                                     try
@@ -902,6 +912,8 @@ namespace MacMBoxExport
                                                 Log.WriteErrorLog(" " + resultString2 + " in VC.TPR40"); 
                                             }
 
+                                            NewFailedList.Add(f);
+                                            continue;
                                         }
 
                                         try
@@ -1178,6 +1190,8 @@ namespace MacMBoxExport
                                         string resultString2 = String.Format("{0} exception caught", ex2);
                                         Log.WriteErrorLog(" " + resultString2 + " in VC.TPR58"); 
                                     }
+                                    NewFailedList.Add(f);
+                                    continue;
                                 }
 
 
@@ -2677,7 +2691,8 @@ namespace MacMBoxExport
                         }
                         catch (Exception ex1) { 
                             string resultString = String.Format("{0} exception caught", ex1);
-                            Log.WriteErrorLog(" " + resultString + " in VC.TPR95"); }
+                            Log.WriteErrorLog(" " + resultString + " in VC.TPR95");
+                            NewFailedList.Add(f); }
 
                         tempIndex++;
                     }
@@ -2693,7 +2708,7 @@ namespace MacMBoxExport
                         {
                             fileName1 = "Previous Mail converted number(Mail Subject_From_Date): " + curSubject.ToString() + "(" + curSubjectEncode + ")";
                         }
-
+                        Log.WriteErrorLog(" " + fileName1 + " in VC.ThreadPR20");
                     }
                     catch (Exception ex1)
                     {
@@ -2701,6 +2716,7 @@ namespace MacMBoxExport
                         string resultString = String.Format("{0} exception caught", ex1);
                         Log.WriteErrorLog(" " + resultString + " in VC.ThreadPR21");
                     }
+                    NewFailedList.Add(f);
                 }
 
 
