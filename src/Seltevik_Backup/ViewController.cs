@@ -184,10 +184,7 @@ namespace MacMBoxExport
                 string FolderPath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
                 string TokenFile = FolderPath + "/" + Constants.PRODUCTNAMEDIR + "/" + Constants.DTokFile;
                 Directory.CreateDirectory(FolderPath + "/" + Constants.PRODUCTNAMEDIR);
-                if(!File.Exists(TokenFile))
-                {
-                    File.WriteAllText(TokenFile, Constants.DAccessCode);
-                }
+                File.WriteAllText(TokenFile, Constants.DAccessCode);
             }
             catch (Exception ex)
             {

@@ -1180,7 +1180,7 @@ namespace MacMBoxExport
                                     num1++;
                                 }
                             }
-                        } while (iFlag != 1);
+                        } while (iFlag != 1 && iFlag1 != 2);
                     }
 
                     if (StopFlag)

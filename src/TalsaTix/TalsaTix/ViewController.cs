@@ -90,7 +90,7 @@ namespace MacMBoxExport
 
                             for (int i = iNextDir; i < iLen; i++)
                             {
-                                strTemp = strTemp + MailBeeDelimeter + strSubStr[i];
+                                strTemp = (i == 0) ? strSubStr[i] : strTemp + MailBeeDelimeter + strSubStr[i];
 
                                 //This code is added to avoid exception in case of non-selectable folders
                                 try
@@ -107,7 +107,7 @@ namespace MacMBoxExport
                                     iMsgCount = 0;
                                 }
 
-                                Node _objNode = new Node(strSubStr[i] + " (" + iMsgCount + ")", strSubStr[i], strFolder.Name, iNodeCount, iCount, 1, 0, iMsgCount);
+                                Node _objNode = new Node(strSubStr[i] + " (" + iMsgCount + ")", strSubStr[i], strTemp, iNodeCount, iCount, 1, 0, iMsgCount);
                                 if (_objNode == null)
                                 {
                                     NSAlert alert = new NSAlert()
@@ -275,11 +275,11 @@ namespace MacMBoxExport
                         }
                         object1Lib2.Parent = nodeTree;
                         object1Lib2.State = 2;
-                        iNodeCountAspose = iNodeCountAspose + 1;
                         iTotMsgFilesCount = iTotMsgFilesCount + iMsgCountAspose;
 
                         getSubDir GetSourceSubDirInst = GetSourceSubDir;
                         GetSourceSubDirInst(item.Name, "", "", ref iNodeCountAspose, object1Lib2);
+                        iNodeCountAspose = iNodeCountAspose + 1;
                         nodeTree.NodeList.Add(object1Lib2);
                         BeginInvokeOnMainThread(() =>
                         {
