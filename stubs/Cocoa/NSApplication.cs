@@ -379,13 +379,20 @@ namespace AppKit
 			while (true)
 			{
 				RunWork(loop);
-				if (Value(o).Contains(rest)) return;
+				if (Shown(o).Contains(rest)) return;
 				var left = end - DateTime.UtcNow;
 				if (left <= TimeSpan.Zero) break;
 				lock (loop.Lock)
 					if (loop.Work.Count == 0) Monitor.Wait(loop.Lock, left < TimeSpan.FromMilliseconds(100) ? left : TimeSpan.FromMilliseconds(100));
 			}
 			Print("TIMEOUT: wait " + name + " " + rest + " (value: " + Value(o) + ")");
+		}
+
+		// An outlet as show prints it: its class, whether it is disabled, and its value.
+		static string Shown(NSObject o)
+		{
+			var c = o as NSControl;
+			return "(" + o.GetType().Name + (c != null && !c.Enabled ? ", disabled" : "") + "): " + Value(o);
 		}
 
 		// What an outlet shows, one line (tables and outline views: their rows, one a line).
@@ -459,8 +466,7 @@ namespace AppKit
 				var v = g.Key as NSView;
 				if (v == null || !Visible(loop, v) || v is NSTabView || v is NSScrollView || v is NSSplitView) continue;
 				if (v.GetType() == typeof(NSView)) continue;
-				var c = v as NSControl;
-				sb.Append("\n" + string.Join("/", g.Select(kv => kv.Key)) + " (" + v.GetType().Name + (c != null && !c.Enabled ? ", disabled" : "") + "): " + Value(v));
+				sb.Append("\n" + string.Join("/", g.Select(kv => kv.Key)) + " " + Shown(v));
 			}
 			Print(sb.ToString());
 		}

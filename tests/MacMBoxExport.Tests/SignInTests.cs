@@ -52,7 +52,7 @@ namespace MacMBoxExport.Tests
 		public void WrongPasswordEndsInTheLoginAlertAndUnableToConnect()
 		{
 			string output = App.Run("click SourceList", "set Tab1Email " + user, "set Tab1Pass Wrong-Pass",
-				"click Tab1LoginButton", "wait Tab1ConnectionStatusText Unable 60", "show");
+				"click Tab1LoginButton", "wait Tab1ConnectionStatusText Unable 60", "wait Tab1LoginButton (NSButton): Login 10", "show");
 			Assert.DoesNotContain("TIMEOUT", output);
 			Assert.Contains("Tab1ConnectionStatusText (NSTextField): Unable to connect.", output);
 			Assert.Contains("TAB: Select Email Backup Source", output);
