@@ -42,7 +42,7 @@ namespace AppKit
 		}
 
 		// Xamarin.Mac's launcher changes the current directory to the bundle's Resources before Main: here the
-		// program's folder, where its resources (Main.storyboard, messsage.dat) are copied.
+		// program's folder, where its resources (Main.storyboard, message.dat) are copied.
 		public static void Init() { Directory.SetCurrentDirectory(AppContext.BaseDirectory); }
 
 		public void ActivateIgnoringOtherApps(bool flag) { }

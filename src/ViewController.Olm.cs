@@ -18,7 +18,7 @@ namespace MacMBoxExport
         {
             try
             {
-                File.Copy("messsage.dat", strXMLPath, true);
+                File.Copy("message.dat", strXMLPath, true);
                 Byte[] bytes = File.ReadAllBytes(strXMLPath);
                 string str = System.Text.Encoding.UTF8.GetString(bytes);
 
