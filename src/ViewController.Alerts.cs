@@ -68,11 +68,11 @@ namespace MacMBoxExport
             xButton.Hidden = false;
         }
 
-        public void ThreadInitializaion()
+        public void ThreadInitialization()
 		{
 			try
 			{
-				iFileCountForDispaly = 0;
+				iFileCountForDisplay = 0;
 				MainThreadCompleteFlag = 0;
 
 
@@ -102,10 +102,10 @@ namespace MacMBoxExport
 			}
 		}
 
-		public void Connection1Alert()
+		public void ConnectionLostAlert()
 		{
 			try {
-				if (Connection1AlertResponse == 1) {
+				if (ConnectionAlertResponse == 1) {
 					return;
 				}
 				NSAlert OverwriteAlert = new NSAlert()
@@ -121,27 +121,27 @@ namespace MacMBoxExport
 
 				nint returnnint = OverwriteAlert.RunModal();
 
-				Connection1AlertResponse = 1;
+				ConnectionAlertResponse = 1;
 				if(returnnint == 1000)
 				{
-					Connection1AlertFlag = true;
+					ConnectionAlertFlag = true;
 				}
 
 				if(returnnint == 1001)
 				{
-					Connection1AlertFlag = false;
+					ConnectionAlertFlag = false;
 				}
 			}
 			catch(Exception exc)
 			{	string err = string.Format("{0} exception caught", exc);
 				Log.WriteErrorLog (" "+err+" in VC.C1A01");
-				Connection1AlertFlag = true;
+				ConnectionAlertFlag = true;
 			}
 		}
-		public void Connection1Alert1()
+		public void ServerConnectionFailureAlert()
 		{
 			try {
-				if (Connection1AlertResponse == 1) {
+				if (ConnectionAlertResponse == 1) {
 					return;
 				}
 				NSAlert OverwriteAlert = new NSAlert()
@@ -154,7 +154,7 @@ namespace MacMBoxExport
 
 				OverwriteAlert.RunModal ();
 
-				Connection1AlertResponse = 1;
+				ConnectionAlertResponse = 1;
 			}
 			catch(Exception exc)
 			{	string err = string.Format("{0} exception caught", exc);

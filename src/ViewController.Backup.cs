@@ -59,7 +59,7 @@ namespace MacMBoxExport
                 string strExpType1 = GetExportTypeString(iExportType);
                 Log.WriteLog("Saving Type : " + strExpType1);
                 Log.WriteLog("\n");
-                ThreadInitializaion();
+                ThreadInitialization();
 
                 Constants.iFileIndexForProgress = 0;
                 Constants.iLastUpload = 0;
@@ -103,7 +103,7 @@ namespace MacMBoxExport
                     {
                         BeginInvokeOnMainThread(() =>
                         {
-                            CreatFolderFailedAlert();
+                            CreateFolderFailedAlert();
                         });
                     }
                     bMainThreadComplete = true;
@@ -121,18 +121,18 @@ namespace MacMBoxExport
 
                 IntermediateProgress = 0;
                 iCurMsgFilesCount = 0;
-                iFileCountForDispaly = 0;
+                iFileCountForDisplay = 0;
                 iCurThreadCount = 0;
                 if (iLibFlag == 1)
                 {
                     try
                     {
-                        if (Tab1NextThread_LoginForLib1(ref imap) == 1)
+                        if (Tab1NextThread_LoginForMailBee(ref imap) == 1)
                         {
-                            Connection1AlertResponse = 0;
+                            ConnectionAlertResponse = 0;
                             BeginInvokeOnMainThread(() =>
                             {
-                                Connection1Alert1();
+                                ServerConnectionFailureAlert();
                             });
                             return;
                         }
@@ -228,7 +228,7 @@ namespace MacMBoxExport
                         Log.WriteLog("Status: " + "Skipped");
                         Log.WriteLog("\n");
                         iTotFoldersSkippedCount++;
-                        iFileCountForDispaly++;
+                        iFileCountForDisplay++;
                         iForIndex++;
                         continue;
                     }
@@ -260,7 +260,7 @@ namespace MacMBoxExport
                             exchangeFolderInfo = ewsClient.GetFolderInfo(strDestFolderPath);
                         IMAPDestPath = strDestFilePath + "/"+strDestFolderPath;
                     }
-                    iFileCountForDispaly++;
+                    iFileCountForDisplay++;
                     iCurConvertedEMailsPerFolder = 0;
                     ConvertedEMailsPerFolderCountList.Insert(iForIndex, 0);
                     FailedEMailsPerFolderCountList.Insert(iForIndex, 0);
@@ -308,10 +308,10 @@ namespace MacMBoxExport
                     {
                         string strNemsg1 = string.Format("{0} exception caught", e1);
                         Log.WriteErrorLog(" " + strNemsg1 + " in VC.Thread1901");
-                        Connection1AlertResponse = 0;
+                        ConnectionAlertResponse = 0;
                         BeginInvokeOnMainThread(() =>
                         {
-                            Connection1Alert1();
+                            ServerConnectionFailureAlert();
                         });
                     }
                     iTotalMessages = 0;
@@ -379,18 +379,18 @@ namespace MacMBoxExport
                                 {
                                     try
                                     {
-                                        while (!CheckForInternetConnection1())
+                                        while (!IsInternetConnected())
                                         {
-                                            Connection1AlertResponse = 0;
+                                            ConnectionAlertResponse = 0;
                                             BeginInvokeOnMainThread(() =>
                                             {
-                                                Connection1Alert();
+                                                ConnectionLostAlert();
                                             });
-                                            while (Connection1AlertResponse != 1)
+                                            while (ConnectionAlertResponse != 1)
                                             {
                                                 Thread.Sleep(100);
                                             }
-                                            if (!Connection1AlertFlag)
+                                            if (!ConnectionAlertFlag)
                                             {
                                                 StopFlag = true;
                                                 break;
@@ -402,7 +402,7 @@ namespace MacMBoxExport
                                         string strMsg777 = string.Format("{0} exception caught", ex777);
                                         Log.WriteErrorLog(" " + strMsg777 + " in VC.TP201.01");
                                     }
-                                    if(!Connection1AlertFlag)
+                                    if(!ConnectionAlertFlag)
                                     {
                                         break;
                                     }
@@ -435,7 +435,7 @@ namespace MacMBoxExport
                                     imap = null;
                                     try
                                     {
-                                        Tab1NextThread_LoginForLib1(ref imap);
+                                        Tab1NextThread_LoginForMailBee(ref imap);
                                     }
                                     catch (Exception ex35)
                                     {
@@ -492,7 +492,7 @@ namespace MacMBoxExport
                                     Log.WriteErrorLog(" " + strNemsg + " in VC.Thread20");
                                 }
                                 bool bDummy = true;
-                                if (T3C1)
+                                if (bApplyFilters)
                                 {
                                     bDummy = CheckMessageSave(mm1.From.ToString(), mm1.To.ToString(), mm1.Subject.ToString(), mm1.Date);
                                 }
@@ -508,7 +508,7 @@ namespace MacMBoxExport
                                             string strMsg1 = string.Format("{0} exception caught", exTP03);
                                             Log.WriteErrorLog(" " + strMsg1 + " in VC.TP03");
                                         }
-                                        if (T3C2 && T3C22)
+                                        if (bAdvancedOptions && bHeadersOnly)
                                         {
                                             try
                                             {
@@ -850,7 +850,7 @@ namespace MacMBoxExport
                                         Log.WriteErrorLog(" " + strNemsg + " in VC.ThreadN20");
                                     }
                                     bool bDummy = true;
-                                    if (T3C1)
+                                    if (bApplyFilters)
                                     {
                                         bDummy = CheckMessageSave(fInfo.From.ToString(), fInfo.To.ToString(), fInfo.Subject.ToString(), fInfo.Date);
                                     }
@@ -916,7 +916,7 @@ namespace MacMBoxExport
                                                 string strMsg1 = string.Format("{0} exception caught", exTPN03);
                                                 Log.WriteErrorLog(" " + strMsg1 + " in VC.TPN03");
                                             }
-                                            if (T3C2 && T3C22)
+                                            if (bAdvancedOptions && bHeadersOnly)
                                             {
                                                 try
                                                 {
@@ -1272,7 +1272,7 @@ namespace MacMBoxExport
 
                     BeginInvokeOnMainThread(() =>
                     {
-                        CreatFolderFailedAlert();
+                        CreateFolderFailedAlert();
                     });
                 }
                 try
@@ -1501,7 +1501,7 @@ namespace MacMBoxExport
                 try
                 {
                     Imap imapNew = null;
-                    if (Tab1NextThread_LoginForLib1(ref imapNew) == 0 && imapNew != null)
+                    if (Tab1NextThread_LoginForMailBee(ref imapNew) == 0 && imapNew != null)
                     {
                         imap = imapNew;
                         imap.SelectFolder(folder);
@@ -1525,7 +1525,7 @@ namespace MacMBoxExport
         // "Save message headers only" (tab 3): the message keeps its headers, without bodies and attachments
         private void KeepHeadersOnly(Aspose.Email.MailMessage mm1)
         {
-            if (T3C2 && T3C22)
+            if (bAdvancedOptions && bHeadersOnly)
             {
                 try
                 {
@@ -1554,7 +1554,7 @@ namespace MacMBoxExport
             try
             {
                 bool bDummy = true;
-                if (T3C1)
+                if (bApplyFilters)
                 {
                     bDummy = CheckMessageSave(mm1.From.ToString(), mm1.To.ToString(), mm1.Subject.ToString(), mm1.Date);
                 }
@@ -1700,7 +1700,7 @@ namespace MacMBoxExport
                 string strExpType1 = GetExportTypeString(iExportType);
                 Log.WriteLog("Saving Type : " + strExpType1);
                 Log.WriteLog("\n");
-                ThreadInitializaion();
+                ThreadInitialization();
 
                 Constants.iFileIndexForProgress = 0;
                 Constants.iLastUpload = 0;
@@ -1758,18 +1758,18 @@ namespace MacMBoxExport
                 iForIndex = 0;
                 IntermediateProgress = 0;
                 iCurMsgFilesCount = 0;
-                iFileCountForDispaly = 0;
+                iFileCountForDisplay = 0;
                 iCurThreadCount = 0;
                 if (iLibFlag == 1)
                 {
                     try
                     {
-                        if (Tab1NextThread_LoginForLib1(ref imap) == 1)
+                        if (Tab1NextThread_LoginForMailBee(ref imap) == 1)
                         {
-                            Connection1AlertResponse = 0;
+                            ConnectionAlertResponse = 0;
                             BeginInvokeOnMainThread(() =>
                             {
-                                Connection1Alert1();
+                                ServerConnectionFailureAlert();
                             });
                             bMainThreadComplete = true;
                             BeginInvokeOnMainThread(() =>
@@ -1828,7 +1828,7 @@ namespace MacMBoxExport
                     DisableStartBackupButton();
                 });
 
-                string strDelim = MailBeeDelimeter;
+                string strDelim = MailBeeDelimiter;
                 foreach (string folder in inputListFin)
                 {
                     Constants.iFileIndexForProgress = 0;
@@ -1882,7 +1882,7 @@ namespace MacMBoxExport
                         Log.WriteLog("Status: " + "Skipped");
                         Log.WriteLog("\n");
                         iTotFoldersSkippedCount++;
-                        iFileCountForDispaly++;
+                        iFileCountForDisplay++;
                         iForIndex++;
                         continue;
                     }
@@ -1900,7 +1900,7 @@ namespace MacMBoxExport
                     }
                     string strUploadDir = Constants.strDestRoot + "/" + strRunName + "/" + strFolderPath;
 
-                    iFileCountForDispaly++;
+                    iFileCountForDisplay++;
                     iCurConvertedEMailsPerFolder = 0;
                     ConvertedEMailsPerFolderCountList.Insert(iForIndex, 0);
                     FailedEMailsPerFolderCountList.Insert(iForIndex, 0);
@@ -1940,10 +1940,10 @@ namespace MacMBoxExport
                             string strNemsg1 = string.Format("{0} exception caught", exTH08);
                             Log.WriteErrorLog(" " + strNemsg1 + " in VC.TH08");
                             iFlag1 = 2;
-                            Connection1AlertResponse = 0;
+                            ConnectionAlertResponse = 0;
                             BeginInvokeOnMainThread(() =>
                             {
-                                Connection1Alert1();
+                                ServerConnectionFailureAlert();
                             });
                         }
                         for (ii = lStartPoint; ii <= iTmpCount1; ii++)
@@ -2388,7 +2388,7 @@ namespace MacMBoxExport
                 string strExpType1 = GetExportTypeString(iExportType);
                 Log.WriteLog("Saving Type : " + strExpType1);
                 Log.WriteLog("\n");
-                ThreadInitializaion();
+                ThreadInitialization();
 
                 DateTime v1 = DateTime.Now;
                 String[] sss = v1.GetDateTimeFormats();
@@ -2426,7 +2426,7 @@ namespace MacMBoxExport
                     {
                         BeginInvokeOnMainThread(() =>
                         {
-                            CreatFolderFailedAlert();
+                            CreateFolderFailedAlert();
                         });
                     }
                     bMainThreadComplete = true;
@@ -2443,7 +2443,7 @@ namespace MacMBoxExport
                 iForIndex = 0;
                 IntermediateProgress = 0;
                 iCurMsgFilesCount = 0;
-                iFileCountForDispaly = 0;
+                iFileCountForDisplay = 0;
                 iCurThreadCount = 0;
                 BeginInvokeOnMainThread(() =>
                 {
@@ -2492,12 +2492,12 @@ namespace MacMBoxExport
                         Log.WriteLog("Status: " + "Skipped");
                         Log.WriteLog("\n");
                         iTotFoldersSkippedCount++;
-                        iFileCountForDispaly++;
+                        iFileCountForDisplay++;
                         iForIndex++;
                         continue;
                     }
 
-                    iFileCountForDispaly++;
+                    iFileCountForDisplay++;
                     iCurConvertedEMailsPerFolder = 0;
                     ConvertedEMailsPerFolderCountList.Insert(iForIndex, 0);
                     FailedEMailsPerFolderCountList.Insert(iForIndex, 0);
@@ -2595,7 +2595,7 @@ namespace MacMBoxExport
                             bool bDummy = true;
                             try
                             {
-                                if (T3C1)
+                                if (bApplyFilters)
                                 {
                                     bDummy = CheckMessageSave(mm1.From.ToString(), mm1.To.ToString(), mm1.Subject.ToString(), mm1.Date);
                                 }
@@ -2804,15 +2804,15 @@ namespace MacMBoxExport
                     strDestFilePathTab3 = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                 }
 
-                T3C1 = Tab3Check1.State == NSCellStateValue.On;
-                T3C11 = Tab3Check1DateRangeCheck.State == NSCellStateValue.On;
-                T3C12 = Tab3Check1FromCheck.State == NSCellStateValue.On;
-                T3C13 = Tab3Check1ToCheck.State == NSCellStateValue.On;
-                T3C14 = Tab3Check1SubCheck.State == NSCellStateValue.On;
+                bApplyFilters = Tab3Check1.State == NSCellStateValue.On;
+                bDateRangeFilter = Tab3Check1DateRangeCheck.State == NSCellStateValue.On;
+                bFromFilter = Tab3Check1FromCheck.State == NSCellStateValue.On;
+                bToFilter = Tab3Check1ToCheck.State == NSCellStateValue.On;
+                bSubjectFilter = Tab3Check1SubCheck.State == NSCellStateValue.On;
                 strFromCtrl = Tab3Check1FromText.StringValue.Trim();
                 strToCtrl = Tab3Check1ToText.StringValue.Trim();
                 strSubCtrl = Tab3Check1SubText.StringValue.Trim();
-                if (T3C1 && T3C11)
+                if (bApplyFilters && bDateRangeFilter)
                 {
                     try
                     {
@@ -2826,11 +2826,11 @@ namespace MacMBoxExport
                     {
                         string strMsg1 = string.Format("{0} exception caught", exT2SB01);
                         Log.WriteErrorLog(" " + strMsg1 + " in VC.T2SB01");
-                        T3C11 = false;
+                        bDateRangeFilter = false;
                     }
                 }
-                T3C2 = Tab3Check2.State == NSCellStateValue.On;
-                T3C22 = Tab3Check22.State == NSCellStateValue.On;
+                bAdvancedOptions = Tab3Check2.State == NSCellStateValue.On;
+                bHeadersOnly = Tab3Check22.State == NSCellStateValue.On;
                 SelectedNamingCon = (int)PopupNameCon.IndexOfSelectedItem;
                 ProgressValue = 100.0 / inputListFin.Count;
                 bDefaultFolder = Tab2DefaultFolder.State == NSCellStateValue.On;

@@ -213,7 +213,7 @@ namespace MacMBoxExport
             }
         }
 
-        public void LoaGDToken()
+        public void LoadGDToken()
         {
             try
             {
@@ -331,7 +331,7 @@ namespace MacMBoxExport
             return;
         }
 
-        public void CreatFolderFailedAlert()
+        public void CreateFolderFailedAlert()
         {
             NSAlert objAlert = new NSAlert
             {

@@ -66,20 +66,20 @@ namespace MacMBoxExport
 
                         try
                         {
-                            while (!CheckForInternetConnection1())
+                            while (!IsInternetConnected())
                             {
-                                Connection1AlertResponse = 0;
+                                ConnectionAlertResponse = 0;
 
                                 BeginInvokeOnMainThread(() =>
                                 {
-                                    Connection1Alert();
+                                    ConnectionLostAlert();
                                 });
 
-                                while (Connection1AlertResponse != 1)
+                                while (ConnectionAlertResponse != 1)
                                 {
                                     Thread.Sleep(100);
                                 }
-                                if (!Connection1AlertFlag)
+                                if (!ConnectionAlertFlag)
                                 { break; }
                             }
                         }
@@ -88,7 +88,7 @@ namespace MacMBoxExport
                             Log.WriteErrorLog(" " + resultString + " in VC.TPR201.01"); }
                         
 
-                        if (!Connection1AlertFlag)
+                        if (!ConnectionAlertFlag)
                         {
                             return;
                         }
@@ -127,7 +127,7 @@ namespace MacMBoxExport
 
                         try
                         {
-                            Tab1NextThread_LoginForLib1(ref imapClientObjMailBee);
+                            Tab1NextThread_LoginForMailBee(ref imapClientObjMailBee);
                         }
                         catch (Exception ex1) { 
                                                         
@@ -194,7 +194,7 @@ namespace MacMBoxExport
 
                     bool saveFlag = true;
 
-                    if (T3C1)
+                    if (bApplyFilters)
                     {
                         saveFlag = CheckMessageSave(messageVal.From.ToString(), messageVal.To.ToString(), messageVal.Subject.ToString(), messageVal.Date);
 
@@ -215,7 +215,7 @@ namespace MacMBoxExport
                             }
 
 
-                            if (T3C2 && T3C22)
+                            if (bAdvancedOptions && bHeadersOnly)
                             {
 
                                 try

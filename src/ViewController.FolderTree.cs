@@ -28,7 +28,7 @@ namespace MacMBoxExport
 
                     foreach (MailBee.ImapMail.Folder strFolder in objFolders)
                     {
-                        MailBeeDelimeter = strFolder.Delimiter;
+                        MailBeeDelimiter = strFolder.Delimiter;
 
                         Log.WriteErrorLog("Folder name :" + strFolder.Name);
                         if (Tab2StopFlag == 1)
@@ -84,13 +84,13 @@ namespace MacMBoxExport
                                 }
                                 else
                                 {
-                                    strTemp = strTemp + MailBeeDelimeter + strSubStr[i];
+                                    strTemp = strTemp + MailBeeDelimiter + strSubStr[i];
                                 }
                             }
 
                             for (int i = iNextDir; i < iLen; i++)
                             {
-                                strTemp = (i == 0) ? strSubStr[i] : strTemp + MailBeeDelimeter + strSubStr[i];
+                                strTemp = (i == 0) ? strSubStr[i] : strTemp + MailBeeDelimiter + strSubStr[i];
 
                                 //This code is added to avoid exception in case of non-selectable folders
                                 try
@@ -143,7 +143,7 @@ namespace MacMBoxExport
                                 }
                                 else
                                 {
-                                    strTemp = strTemp + MailBeeDelimeter + strSub;
+                                    strTemp = strTemp + MailBeeDelimiter + strSub;
                                 }
 
                                 try
@@ -388,7 +388,7 @@ namespace MacMBoxExport
             }
         }
 
-        public int Tab1NextThread_LoginForLib1()
+        public int Tab1NextThread_LoginForMailBee()
         {
             try
             {

@@ -9,7 +9,7 @@ namespace MacMBoxExport
     public partial class ViewController : NSViewController
     {
         #region [MailBee. Login]
-        public int Tab1NextThread_LoginForLib1(ref Imap objMailBeeL)
+        public int Tab1NextThread_LoginForMailBee(ref Imap objMailBeeL)
         {
             try
             {

@@ -148,7 +148,7 @@ namespace MacMBoxExport
             int MatchedItemCount = 0;
             try
             {
-                if (T3C14 == true)
+                if (bSubjectFilter == true)
                 {
                     SelectedItemCount++;
 
@@ -179,7 +179,7 @@ namespace MacMBoxExport
 
             try
             {
-                if (T3C12 == true)
+                if (bFromFilter == true)
                 {
                     SelectedItemCount++;
 
@@ -210,7 +210,7 @@ namespace MacMBoxExport
 
             try
             {
-                if (T3C13 == true)
+                if (bToFilter == true)
                 {
                     SelectedItemCount++;
 
@@ -241,7 +241,7 @@ namespace MacMBoxExport
 
             try
             {
-                if (T3C11 == true)
+                if (bDateRangeFilter == true)
                 {
                     SelectedItemCount++;
 
@@ -746,7 +746,7 @@ namespace MacMBoxExport
             }
         }
 
-        public void test1() 
+        public void ExportPagesToPstInThreadPool() 
         {
             int i = 0;
             while (i < pagesListArr.Count)

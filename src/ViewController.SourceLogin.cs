@@ -679,7 +679,7 @@ namespace MacMBoxExport
             }
             else
             {
-                if (Tab1NextThread_LoginForLib1() == 1)
+                if (Tab1NextThread_LoginForMailBee() == 1)
                 {
                     if (Tab1NextThread_Login() == 1)
                     {
@@ -869,7 +869,7 @@ namespace MacMBoxExport
         }
 
 
-        public bool CheckForInternetConnection1()
+        public bool IsInternetConnected()
         {
             try
             {

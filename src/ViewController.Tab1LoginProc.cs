@@ -842,7 +842,7 @@ namespace MacMBoxExport
                 }
                 else
                 {
-                    for (int i = 0; i < iFileCountForDispaly; i++)
+                    for (int i = 0; i < iFileCountForDisplay; i++)
                     {
                         if (inputListFin.Count >= (i + 1) && TotEMailsPerFolderCountList.Count >= (i + 1) && ConvertedEMailsPerFolderCountList.Count >= (i + 1) && FailedEMailsPerFolderCountList.Count >= (i + 1) && ExportedStatusList.Count >= (i + 1))
                         {
@@ -854,7 +854,7 @@ namespace MacMBoxExport
                 Tab4Table.DataSource = Tab4DataSourceObj;
                 Tab4Table.Delegate = new Tab4TableDelegate(Tab4DataSourceObj);
                 Tab4Table.ReloadData();
-                Tab4Table.ScrollRowToVisible(iFileCountForDispaly - 1);
+                Tab4Table.ScrollRowToVisible(iFileCountForDisplay - 1);
                 Tab4FileCount.DoubleValue = iCurMsgFilesCount;
 
             }

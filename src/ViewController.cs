@@ -35,7 +35,7 @@ namespace MacMBoxExport
         int iLibFlag = 0;
         MailBee.ImapMail.Imap objMailBee;
         Aspose.Email.Clients.Imap.ImapClient imapClient;
-        string MailBeeDelimeter = "/";
+        string MailBeeDelimiter = "/";
         volatile int iAsyncThreadRet = 0;
         Aspose.Email.Clients.Exchange.WebService.IEWSClient ClientSource;
         Aspose.Email.Clients.Exchange.ExchangeMailboxInfo mailboxInfoSource;
@@ -74,13 +74,13 @@ namespace MacMBoxExport
         string strOffice365URINameTarget = "";
 
         // Filters and naming (tab 3)
-        bool T3C1 = false;
-        bool T3C11 = false;
-        bool T3C12 = false;
-        bool T3C13 = false;
-        bool T3C14 = false;
-        bool T3C2 = false;
-        bool T3C22 = false;
+        bool bApplyFilters = false;
+        bool bDateRangeFilter = false;
+        bool bFromFilter = false;
+        bool bToFilter = false;
+        bool bSubjectFilter = false;
+        bool bAdvancedOptions = false;
+        bool bHeadersOnly = false;
         System.DateTime nsDate1;
         System.DateTime nsDate2;
         string strFromCtrl = "";
@@ -95,8 +95,8 @@ namespace MacMBoxExport
         bool bIsThreadRunning = false;
         bool bMainThreadComplete = false;
         int MainThreadCompleteFlag = 0;
-        volatile int Connection1AlertResponse = 0;
-        bool Connection1AlertFlag = true;
+        volatile int ConnectionAlertResponse = 0;
+        bool ConnectionAlertFlag = true;
         volatile int IMAPAppendAlertReturnFlag = 0;
         string strExpString = "";
         string curFolder = "";
@@ -108,7 +108,7 @@ namespace MacMBoxExport
         int iCurMsgFilesCount = 0;
         int iCurThreadCount = 0;
         int iCurConvertedEMailsPerFolder = 0;
-        int iFileCountForDispaly = 0;
+        int iFileCountForDisplay = 0;
         int iUploadCount = 0;
         int iTotConvertedEmailsCount = 0;
         int iTotFailedEmailsCount = 0;
@@ -177,7 +177,7 @@ namespace MacMBoxExport
 
             Log.CreateInfoFile();
             LoadDropboxToken();
-            LoaGDToken();
+            LoadGDToken();
             PostActivation();
         }
 
@@ -332,16 +332,16 @@ namespace MacMBoxExport
             try
             {
                 string strPath = strFolder;
-                if (!string.IsNullOrEmpty(strRoot) && strPath.StartsWith(strRoot + MailBeeDelimeter))
+                if (!string.IsNullOrEmpty(strRoot) && strPath.StartsWith(strRoot + MailBeeDelimiter))
                 {
-                    strPath = strPath.Remove(0, strRoot.Length + MailBeeDelimeter.Length);
+                    strPath = strPath.Remove(0, strRoot.Length + MailBeeDelimiter.Length);
                 }
 
-                if (string.IsNullOrEmpty(MailBeeDelimeter))
+                if (string.IsNullOrEmpty(MailBeeDelimiter))
                 {
                     return new string[] { strPath };
                 }
-                return strPath.Split(new string[] { MailBeeDelimeter }, System.StringSplitOptions.None);
+                return strPath.Split(new string[] { MailBeeDelimiter }, System.StringSplitOptions.None);
             }
             catch (System.Exception ex)
             {
