@@ -7,7 +7,7 @@ using Xunit;
 
 namespace MacMBoxExport.Tests
 {
-	// job 12 of JOBS.md: back up to Dropbox and Google Drive (the stand-ins keep each account under the cloud root)
+	// Back up to Dropbox and Google Drive (the stand-ins keep each account under the cloud root)
 	public class CloudBackupTests
 	{
 		readonly string user = Mailbox.NewUser("cloud");

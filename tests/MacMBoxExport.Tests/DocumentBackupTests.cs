@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MacMBoxExport.Tests
 {
-	// job 9 (PST, OLM, DOC, TXT, PDF) and job 15's watermark: a folder of two messages, one with an attachment,
+	// Back up to PST, OLM, DOC, TXT and PDF, and the trial watermark: a folder of two messages, one with an attachment,
 	// backed up from the start command; each test reads the files the export leaves.
 	public class DocumentBackupTests
 	{

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace MacMBoxExport.Tests
 {
-	// jobs 11 and 17 of JOBS.md: Office365 / Exchange Server as destination, an Office 365 mailbox as source,
+	// Office365 / Exchange Server as destination, an Office 365 mailbox as source,
 	// on the Exchange stand-in (a mailbox a folder under TALSATIX_EWS_ROOT) and the sign-in stand-in
 	public class ExchangeBackupTests
 	{

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace MacMBoxExport.Tests
 {
-	// jobs 9 (back up to files: EML, EMLX, MSG, MBOX, HTML, MHT, CSV, Thunderbird), 8 (naming rule), 13 (report)
+	// Back up to files (EML, EMLX, MSG, MBOX, HTML, MHT, CSV, Thunderbird), the naming rule, the report
 	public class FileBackupTests
 	{
 		public FileBackupTests() { App.NewHome(); }

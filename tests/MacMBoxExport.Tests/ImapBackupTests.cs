@@ -6,7 +6,7 @@ using Xunit;
 
 namespace MacMBoxExport.Tests
 {
-	// job 10 of JOBS.md: back up to another mail account (IMAP, Gmail, ...; Outlook through EWS) on the local Dovecot
+	// Back up to another mail account (IMAP, Gmail, ...; Outlook through EWS) on the local Dovecot
 	public class ImapBackupTests
 	{
 		readonly string source;

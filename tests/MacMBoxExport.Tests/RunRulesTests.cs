@@ -7,7 +7,7 @@ using Xunit;
 
 namespace MacMBoxExport.Tests
 {
-	// jobs 7 (filters at run time: CheckMessageSave, headers only), 13 (Stop), 14 (resume), 15 (trial), 16 (error log)
+	// Filters at run time (CheckMessageSave, headers only), Stop, resume, the trial limit, the error log
 	public class RunRulesTests
 	{
 		public RunRulesTests() { App.NewHome(); }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace MacMBoxExport.Tests
 {
-	// jobs 3 and 4 of JOBS.md: signing in to the GMX mailbox, its folder tree, the tree's check boxes
+	// Signing in to the GMX mailbox, its folder tree, the tree's check boxes
 	public class SignInTests
 	{
 		readonly string user = Mailbox.NewUser("signin");

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace MacMBoxExport.Tests
 {
-	// jobs 1, 2, 5, 6, 7 of JOBS.md: the window as the program starts it
+	// The window as the program starts it
 	public class StartTests
 	{
 		public StartTests() { App.NewHome(); }
