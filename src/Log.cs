@@ -169,9 +169,8 @@ namespace MacMBoxExport
 				srcreader.Close();
 				srcfs.Close();
 
-				string srndstName = folder + "/" + Constants.Info_File;
-				File.Delete(srndstName);
-				File.Move(tmpdestFile, srndstName);
+				File.Delete(srcName);
+				File.Move(tmpdestFile, srcName);
 
 			}
 			catch (Exception)
@@ -198,8 +197,7 @@ namespace MacMBoxExport
 				{
 					if (i > 0)
 					{
-						string CheckForRead = Security.Decrypt(readText, Constants.ENC_DEC_KEY);
-						data.Add(CheckForRead);
+						data.Add(Security.Decrypt(readText, Constants.ENC_DEC_KEY));
 					}
 					i++;
 				}

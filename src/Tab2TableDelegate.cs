@@ -69,13 +69,12 @@ namespace MacMBoxExport
 		{
 			try
 			{
-				int nodeState = state;
 				int flag = 0;
 				if (node.HasChildren)
 				{
 					foreach (Node child in node.leaf)
 					{
-						if (nodeState != child.State)
+						if (state != child.State)
 						{
 							flag = 1;
 							break;
@@ -140,7 +139,6 @@ namespace MacMBoxExport
 				{
 					checkbox.Activated += (sender, e) =>
 					{
-						NSButton curButton = (NSButton)sender;
 						int checkBoxState = 0;
 						if (NodeObj.Parent == null)
 						{
@@ -189,7 +187,7 @@ namespace MacMBoxExport
 
 						ShowAllNodes(NodeObj, checkBoxState);
 
-						((NSTableView)outlineView).ReloadData();
+						outlineView.ReloadData();
 					};
 				}
 				catch (Exception exp)

@@ -12,16 +12,16 @@ namespace MacMBoxExport
 		public string FirstColumn { get; set; } = "";
 		public string SecondColumn { get; set; } = "";
 		public string ThirdColumn { get; set; } = "";
-		public string ForthColumn { get; set; } = "";
+		public string FourthColumn { get; set; } = "";
 		public string FifthColumn { get; set; } = "";
 
 		public Tab4Table() { }
-		public Tab4Table(string FirstColumn,string SecondColumn,string ThirdColumn,string ForthColumn,string FifthColumn)
+		public Tab4Table(string FirstColumn,string SecondColumn,string ThirdColumn,string FourthColumn,string FifthColumn)
 		{
 			this.FirstColumn = FirstColumn;
 			this.SecondColumn = SecondColumn;
 			this.ThirdColumn = ThirdColumn;
-			this.ForthColumn = ForthColumn;
+			this.FourthColumn = FourthColumn;
 			this.FifthColumn = FifthColumn;
 		}
 	}
@@ -32,7 +32,7 @@ namespace MacMBoxExport
 		public Tab4TableDataSource() { }
 		public override nint GetRowCount(NSTableView tableView)
 		{
-			return (nint)Tab4TableList.Count;
+			return Tab4TableList.Count;
 		}
 	}
 	public class Tab4TableDelegate : NSTableViewDelegate
@@ -78,7 +78,7 @@ namespace MacMBoxExport
 					cellControl.StringValue = DataSource.Tab4TableList[(int)row].ThirdColumn;
 					break;
 				case "Failed Counts":
-					cellControl.StringValue = DataSource.Tab4TableList[(int)row].ForthColumn;
+					cellControl.StringValue = DataSource.Tab4TableList[(int)row].FourthColumn;
 					break;
 				case "Status":
 					cellControl.StringValue = DataSource.Tab4TableList[(int)row].FifthColumn;

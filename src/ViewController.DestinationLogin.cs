@@ -243,11 +243,11 @@ namespace MacMBoxExport
         }
 
 
-        private void RefreshOffice365SourceToken(ref IEWSClient objImapClient, String strUserEmailAdd)
+        private void RefreshOffice365SourceToken(ref IEWSClient objEWSClient, String strUserEmailAdd)
         {
             try
             {
-                objImapClient.Dispose();
+                objEWSClient.Dispose();
             }
             catch (Exception ex)
             {
@@ -259,19 +259,19 @@ namespace MacMBoxExport
             {
                 if (this.selectedSource == "Office 365")
                 {
-                    string[] scopess = { "https://outlook.office.com/EWS.AccessAsUser.All" };
-                    var accountss = publicClientAppBkpSource.GetAccountsAsync().Result;
-                    string strToken = publicClientAppBkpSource.AcquireTokenSilent(scopess, accountss.FirstOrDefault()).WithForceRefresh(true).ExecuteAsync().Result.AccessToken;
+                    string[] scopes = { "https://outlook.office.com/EWS.AccessAsUser.All" };
+                    var accounts = publicClientAppBkpSource.GetAccountsAsync().Result;
+                    string strToken = publicClientAppBkpSource.AcquireTokenSilent(scopes, accounts.FirstOrDefault()).WithForceRefresh(true).ExecuteAsync().Result.AccessToken;
                     this.credentialsSource = new Aspose.Email.Clients.OAuthNetworkCredential(strToken);
                 }
 
                 if (credentialsSource != null)
                 {
-                    objImapClient = EWSClient.GetEWSClient(this.strOffice365URINameSource, this.credentialsSource);
+                    objEWSClient = EWSClient.GetEWSClient(this.strOffice365URINameSource, this.credentialsSource);
                 }
                 else
                 {
-                    objImapClient = EWSClient.GetEWSClient(this.strOffice365URINameSource, this.Tab1SourceEmail, this.Tab1SourcePass);
+                    objEWSClient = EWSClient.GetEWSClient(this.strOffice365URINameSource, this.Tab1SourceEmail, this.Tab1SourcePass);
                 }
             }
             catch (Exception ex)
