@@ -195,13 +195,13 @@ namespace MacMBoxExport
                     FailedList.Clear();
                     
                     string sScanInfoStr = selectedSource + "," + Tab1SourceEmail + "," + folder;
-                    bool btmp1 = false;
+                    bool bEntryFound = false;
                     int lStartPoint = 1;
                     try
                     {
                         if (bResume)
                         {
-                            Log.FindEntryInInfoFile(sScanInfoStr, ref lStartPoint, ref btmp1);
+                            Log.FindEntryInInfoFile(sScanInfoStr, ref lStartPoint, ref bEntryFound);
                         }
                     }
                     catch (Exception ex75)
@@ -282,26 +282,25 @@ namespace MacMBoxExport
                     int iCount = 30;
 
 
-                    int iTmpCount1 = 0;
+                    int iMessageCount = 0;
                     Aspose.Email.Clients.Imap.PageSettings pageSettings1 = null;
-                    Aspose.Email.Clients.Imap.ImapPageInfo imapPageInfo1 = null;
+                    Aspose.Email.Clients.Imap.ImapPageInfo imapPageInfo = null;
                     Aspose.Email.Clients.Imap.ImapMessageInfoCollection imapMessageInfoCollection = null;
                     try
                     {
                         if (iLibFlag == 1)
                         {
                             imap.SelectFolder(folder);
-                            int v13 = imap.MessageCount;
-                            iTmpCount1 = v13;
+                            iMessageCount = imap.MessageCount;
                         }
                         else if (iLibFlag == 2)
                         {
                             imapClient.SelectFolder(folder);
                             pageSettings1 = new Aspose.Email.Clients.Imap.PageSettings();
                             pageSettings1.AscendingSorting = true;
-                            imapPageInfo1 = imapClient.ListMessagesByPage(iCount, pageSettings1);
-                            imapPageInfo1 = imapClient.ListMessagesByPage(iCount, pageSettings1);
-                            imapMessageInfoCollection = imapPageInfo1.Items;
+                            imapPageInfo = imapClient.ListMessagesByPage(iCount, pageSettings1);
+                            imapPageInfo = imapClient.ListMessagesByPage(iCount, pageSettings1);
+                            imapMessageInfoCollection = imapPageInfo.Items;
                         }
                     }
                     catch (Exception e1)
@@ -316,7 +315,7 @@ namespace MacMBoxExport
                     }
                     iTotalMessages = 0;
                     num = 0;
-                    int kkij = 0;
+                    int iProcessedCount = 0;
                     iFlag1 = 0;
 
 
@@ -324,7 +323,7 @@ namespace MacMBoxExport
                     if (iLibFlag == 1)
                     {
                         int ii;
-                        for (ii = lStartPoint; ii <= iTmpCount1; ii++)
+                        for (ii = lStartPoint; ii <= iMessageCount; ii++)
                         {
                             if (ii % 10 == 0)
                             {
@@ -334,7 +333,7 @@ namespace MacMBoxExport
                                 });
                             }
                             string strUserInfo = string.Empty;
-                            string strMsgNum1 = string.Empty;
+                            string strMsgNum = string.Empty;
                             try
                             {
                                 if (StopFlag)
@@ -348,8 +347,8 @@ namespace MacMBoxExport
                                         break;
                                     }
                                 }
-                                int iDummy = iForIndex;
-                                Aspose.Email.MailMessage mm1 = null;
+                                int iFolderIndex = iForIndex;
+                                Aspose.Email.MailMessage mailMessage = null;
                                 MailBee.Mime.MailMessage msg = null;
                                 try
                                 {
@@ -359,8 +358,8 @@ namespace MacMBoxExport
                                         iTotFailedEmailsCount++;
                                         try
                                         {
-                                            int iDummy1 = FailedEMailsPerFolderCountList[iDummy];
-                                            FailedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                            int iFailedCount = FailedEMailsPerFolderCountList[iFolderIndex];
+                                            FailedEMailsPerFolderCountList[iFolderIndex] = ++iFailedCount;
                                             FailedList.Add(ii);
                                             BeginInvokeOnMainThread(() =>
                                             {
@@ -412,8 +411,8 @@ namespace MacMBoxExport
                                     iTotFailedEmailsCount++;
                                     try
                                     {
-                                        int iDummy1 = FailedEMailsPerFolderCountList[iDummy];
-                                        FailedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                        int iFailedCount = FailedEMailsPerFolderCountList[iFolderIndex];
+                                        FailedEMailsPerFolderCountList[iFolderIndex] = ++iFailedCount;
                                         FailedList.Add(ii);
                                         BeginInvokeOnMainThread(() =>
                                         {
@@ -448,22 +447,21 @@ namespace MacMBoxExport
                                     {
                                         Log.WriteErrorLog("Server Connected again");
                                         imap.SelectFolder(folder);
-                                        int v13 = imap.MessageCount;
-                                        iTmpCount1 = v13;
+                                        iMessageCount = imap.MessageCount;
                                     }
                                     continue;
                                 }
 
                                 Stream stream1 = new MemoryStream();
                                 msg.SaveMessage(stream1);
-                                mm1 = Aspose.Email.MailMessage.Load(stream1);
-                                if(mm1==null)
+                                mailMessage = Aspose.Email.MailMessage.Load(stream1);
+                                if(mailMessage==null)
                                 {
                                     iTotFailedEmailsCount++;
                                     try
                                     {
-                                        int iDummy1 = FailedEMailsPerFolderCountList[iDummy];
-                                        FailedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                        int iFailedCount = FailedEMailsPerFolderCountList[iFolderIndex];
+                                        FailedEMailsPerFolderCountList[iFolderIndex] = ++iFailedCount;
                                         FailedList.Add(ii);
                                         BeginInvokeOnMainThread(() =>
                                         {
@@ -483,26 +481,26 @@ namespace MacMBoxExport
                                 });
                                 try
                                 {
-                                    strMsgNum1 = ii.ToString();
-                                    strUserInfo = mm1.Subject + "_" + mm1.From + "_" + mm1.Date;
+                                    strMsgNum = ii.ToString();
+                                    strUserInfo = mailMessage.Subject + "_" + mailMessage.From + "_" + mailMessage.Date;
                                 }
                                 catch (Exception ex20)
                                 {
                                     string strNemsg = string.Format("{0} exception caught", ex20);
                                     Log.WriteErrorLog(" " + strNemsg + " in VC.Thread20");
                                 }
-                                bool bDummy = true;
+                                bool bSaveMessage = true;
                                 if (bApplyFilters)
                                 {
-                                    bDummy = CheckMessageSave(mm1.From.ToString(), mm1.To.ToString(), mm1.Subject.ToString(), mm1.Date);
+                                    bSaveMessage = CheckMessageSave(mailMessage.From.ToString(), mailMessage.To.ToString(), mailMessage.Subject.ToString(), mailMessage.Date);
                                 }
-                                if (bDummy)
+                                if (bSaveMessage)
                                 {
                                     try
                                     {
                                         try
                                         {
-                                            mm1.BodyEncoding = Encoding.UTF8;
+                                            mailMessage.BodyEncoding = Encoding.UTF8;
                                         }catch(Exception exTP03)
                                         {
                                             string strMsg1 = string.Format("{0} exception caught", exTP03);
@@ -512,8 +510,8 @@ namespace MacMBoxExport
                                         {
                                             try
                                             {
-                                                mm1.Body = "";
-                                                mm1.HtmlBody = "";
+                                                mailMessage.Body = "";
+                                                mailMessage.HtmlBody = "";
                                             }
                                             catch (Exception exTP04)
                                             {
@@ -522,9 +520,9 @@ namespace MacMBoxExport
                                             }
                                             try
                                             {
-                                                if (mm1.Attachments != null && mm1.Attachments.Count > 0)
+                                                if (mailMessage.Attachments != null && mailMessage.Attachments.Count > 0)
                                                 {
-                                                    mm1.Attachments.Clear();
+                                                    mailMessage.Attachments.Clear();
                                                 }
                                             }
                                             catch (Exception exTP05)
@@ -534,9 +532,9 @@ namespace MacMBoxExport
                                             }
                                             try
                                             {
-                                                if (mm1.LinkedResources != null && mm1.LinkedResources.Count > 0)
+                                                if (mailMessage.LinkedResources != null && mailMessage.LinkedResources.Count > 0)
                                                 {
-                                                    mm1.LinkedResources.Clear();
+                                                    mailMessage.LinkedResources.Clear();
                                                 }
                                             }
                                             catch (Exception exTP06)
@@ -547,15 +545,15 @@ namespace MacMBoxExport
                                         }
                                         try
                                         {
-                                            Aspose.Email.Mapi.MapiMessage msg1 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mm1, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+                                            Aspose.Email.Mapi.MapiMessage msg1 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mailMessage, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
                                             if(msg1==null)
                                             {
                                                 Log.WriteErrorLog(" mapiMessage is null in VC.TP0701");
                                                 iTotFailedEmailsCount++;
                                                 try
                                                 {
-                                                    int iDummy1 = FailedEMailsPerFolderCountList[iDummy];
-                                                    FailedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                                    int iFailedCount = FailedEMailsPerFolderCountList[iFolderIndex];
+                                                    FailedEMailsPerFolderCountList[iFolderIndex] = ++iFailedCount;
                                                     BeginInvokeOnMainThread(() =>
                                                     {
                                                         UpdateExportStatus();
@@ -577,8 +575,8 @@ namespace MacMBoxExport
                                             iTotFailedEmailsCount++;
                                             try
                                             {
-                                                int iDummy1 = FailedEMailsPerFolderCountList[iDummy];
-                                                FailedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                                int iFailedCount = FailedEMailsPerFolderCountList[iFolderIndex];
+                                                FailedEMailsPerFolderCountList[iFolderIndex] = ++iFailedCount;
                                                 BeginInvokeOnMainThread(() =>
                                                 {
                                                     UpdateExportStatus();
@@ -601,7 +599,7 @@ namespace MacMBoxExport
                                                                 try
                                                                 {
                                                                     MemoryStream msStream = new MemoryStream();
-                                                                    mm1.Save(msStream, Aspose.Email.SaveOptions.DefaultEml);
+                                                                    mailMessage.Save(msStream, Aspose.Email.SaveOptions.DefaultEml);
                                                                     if (msStream.Length < 26214400)
                                                                     {
                                                                         bAttachment = true;
@@ -613,8 +611,8 @@ namespace MacMBoxExport
                                                                     Log.WriteErrorLog(" " + strMsg1 + " in VC.TP89");
                                                                     try
                                                                     {
-                                                                        int iDummy1 = FailedEMailsPerFolderCountList[iDummy];
-                                                                        FailedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                                                        int iFailedCount = FailedEMailsPerFolderCountList[iFolderIndex];
+                                                                        FailedEMailsPerFolderCountList[iFolderIndex] = ++iFailedCount;
                                                                         iTotFailedEmailsCount++;
                                                                         BeginInvokeOnMainThread(() =>
                                                                         {
@@ -627,7 +625,7 @@ namespace MacMBoxExport
                                                                         Log.WriteErrorLog(" " + strMsg2 + " in VC.TP90");
                                                                     }
                                                                 }
-                                                                int itry1 = 0;
+                                                                int iAppendTry = 0;
                                                                 while (true)
                                                                 {
                                                                     try
@@ -640,12 +638,12 @@ namespace MacMBoxExport
                                                                         {
                                                                             {
 
-                                                                                Client.AppendMessage(exchangeFolderInfo.Uri, mm1);
+                                                                                Client.AppendMessage(exchangeFolderInfo.Uri, mailMessage);
                                                                             }
                                                                             try
                                                                             {
-                                                                                int iDummy1 = ConvertedEMailsPerFolderCountList[iDummy];
-                                                                                ConvertedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                                                                int iConvertedCount = ConvertedEMailsPerFolderCountList[iFolderIndex];
+                                                                                ConvertedEMailsPerFolderCountList[iFolderIndex] = ++iConvertedCount;
                                                                                 iTotConvertedEmailsCount++;
                                                                                 BeginInvokeOnMainThread(() =>
                                                                                 {
@@ -665,7 +663,7 @@ namespace MacMBoxExport
                                                                     {
                                                                         string strMsg1 = string.Format("{0} exception caught", exTP92);
                                                                         Log.WriteErrorLog(" " + strMsg1 + " in VC.TP92");
-                                                                        if (itry1 >= 2)
+                                                                        if (iAppendTry >= 2)
                                                                         {
                                                                             string strPath22 = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                                                                             strPath22 = strPath22 + "/" + "TalsaTix/" + Constants.PRODUCTNAMEDIR + "/" + IMAPDestPath;
@@ -673,7 +671,7 @@ namespace MacMBoxExport
                                                                             {
                                                                                 System.IO.Directory.CreateDirectory(strPath22);
                                                                             }
-                                                                            string strEmlName1 = ToEmlFileName(mm1.Subject);
+                                                                            string strEmlName1 = ToEmlFileName(mailMessage.Subject);
                                                                             string strEmlPath1 = strPath22 + "/" + strEmlName1 + ".eml";
                                                                             int itmp22 = 1;
                                                                             while (File.Exists(strEmlPath1))
@@ -681,11 +679,11 @@ namespace MacMBoxExport
                                                                                 strEmlPath1 = strPath22 + "/" + strEmlName1 + "_" + itmp22 + ".eml";
                                                                                 itmp22++;
                                                                             }
-                                                                            mm1.Save(strEmlPath1, Aspose.Email.SaveOptions.DefaultEml);
+                                                                            mailMessage.Save(strEmlPath1, Aspose.Email.SaveOptions.DefaultEml);
                                                                             try
                                                                             {
-                                                                                int iDummy1 = FailedEMailsPerFolderCountList[iDummy];
-                                                                                FailedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                                                                int iFailedCount = FailedEMailsPerFolderCountList[iFolderIndex];
+                                                                                FailedEMailsPerFolderCountList[iFolderIndex] = ++iFailedCount;
                                                                                 iTotFailedEmailsCount++;
                                                                                 BeginInvokeOnMainThread(() =>
                                                                                 {
@@ -700,7 +698,7 @@ namespace MacMBoxExport
                                                                             break;
 
                                                                         }
-                                                                        itry1++;
+                                                                        iAppendTry++;
                                                                         if (strMsg1.IndexOf(@"401") != -1)
                                                                         {
                                                                             RefreshOfficeToken(16, strOffice365URINameTarget, ref exchangeFolderInfo, strDestFolderPath, "", "", false, false);
@@ -728,7 +726,7 @@ namespace MacMBoxExport
                                         {
                                             if (iExportType != 20 && iExportType != 21)
                                             {
-                                                IntermediateProgress = iDummy * ProgressValue + ii * (ProgressValue / TotEMailsPerFolderCountList[iDummy]);
+                                                IntermediateProgress = iFolderIndex * ProgressValue + ii * (ProgressValue / TotEMailsPerFolderCountList[iFolderIndex]);
                                                 BeginInvokeOnMainThread(() =>
                                                 {
                                                     UpdateIntermediateProgressBar();
@@ -751,7 +749,7 @@ namespace MacMBoxExport
                                         Log.WriteErrorLog(" " + strMsg1 + " in VC.TP95");
                                     }
 
-                                    kkij++;
+                                    iProcessedCount++;
                                 }
                             }
                             catch (Exception ex27sdf)
@@ -763,7 +761,7 @@ namespace MacMBoxExport
                                     string temp1 = "Mail not converted number : " + iTotalMessages;
                                     if (strUserInfo.Length > 0)
                                     {
-                                        string temp2 = "Previous Mail converted number(Mail Subject_From_Date): " + strMsgNum1 + "(" + strUserInfo + ")";
+                                        string temp2 = "Previous Mail converted number(Mail Subject_From_Date): " + strMsgNum + "(" + strUserInfo + ")";
                                     }
                                 }
                                 catch (Exception ex27sdfg1)
@@ -792,7 +790,7 @@ namespace MacMBoxExport
                         }
                         NewFailedList.Clear();
                         iFlag1 = 0;
-                        if (ii < iTmpCount1)
+                        if (ii < iMessageCount)
                         {
                             BeginInvokeOnMainThread(() =>
                             {
@@ -824,7 +822,7 @@ namespace MacMBoxExport
                             foreach (Aspose.Email.Clients.Imap.ImapMessageInfo fInfo in imapMessageInfoCollection)
                             {
                                 string strUserInfo = string.Empty;
-                                string strMsgNum1 = string.Empty;
+                                string strMsgNum = string.Empty;
                                 try
                                 {
                                     if(StopFlag)
@@ -840,7 +838,7 @@ namespace MacMBoxExport
                                     }
                                     try
                                     {
-                                        strMsgNum1 = iTotalMessages.ToString();
+                                        strMsgNum = iTotalMessages.ToString();
 
                                         strUserInfo = fInfo.Subject + "_" + fInfo.From + "_" + fInfo.Date;
                                     }
@@ -849,29 +847,29 @@ namespace MacMBoxExport
                                         string strNemsg = string.Format("{0} exception caught", ex20);
                                         Log.WriteErrorLog(" " + strNemsg + " in VC.ThreadN20");
                                     }
-                                    bool bDummy = true;
+                                    bool bSaveMessage = true;
                                     if (bApplyFilters)
                                     {
-                                        bDummy = CheckMessageSave(fInfo.From.ToString(), fInfo.To.ToString(), fInfo.Subject.ToString(), fInfo.Date);
+                                        bSaveMessage = CheckMessageSave(fInfo.From.ToString(), fInfo.To.ToString(), fInfo.Subject.ToString(), fInfo.Date);
                                     }
-                                    if (bDummy)
+                                    if (bSaveMessage)
                                     {
                                         try
                                         {
-                                            int iDummy = iForIndex;
-                                            Aspose.Email.MailMessage mm1 = null;
+                                            int iFolderIndex = iForIndex;
+                                            Aspose.Email.MailMessage mailMessage = null;
 
                                             {
                                                 try
                                                 {
-                                                    mm1 = imapClient.FetchMessage(fInfo.UniqueId);
-                                                    if( mm1==null)
+                                                    mailMessage = imapClient.FetchMessage(fInfo.UniqueId);
+                                                    if( mailMessage==null)
                                                     {
                                                         iTotFailedEmailsCount++;
                                                         try
                                                         {
-                                                            int iDummy1 = FailedEMailsPerFolderCountList[iDummy];
-                                                            FailedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                                            int iFailedCount = FailedEMailsPerFolderCountList[iFolderIndex];
+                                                            FailedEMailsPerFolderCountList[iFolderIndex] = ++iFailedCount;
                                                             BeginInvokeOnMainThread(() =>
                                                             {
                                                                 UpdateExportStatus();
@@ -892,8 +890,8 @@ namespace MacMBoxExport
                                                     iTotFailedEmailsCount++;
                                                     try
                                                     {
-                                                        int iDummy1 = FailedEMailsPerFolderCountList[iDummy];
-                                                        FailedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                                        int iFailedCount = FailedEMailsPerFolderCountList[iFolderIndex];
+                                                        FailedEMailsPerFolderCountList[iFolderIndex] = ++iFailedCount;
                                                         BeginInvokeOnMainThread(() =>
                                                         {
                                                             UpdateExportStatus();
@@ -909,7 +907,7 @@ namespace MacMBoxExport
                                             }
                                             try
                                             {
-                                                mm1.BodyEncoding = Encoding.UTF8;
+                                                mailMessage.BodyEncoding = Encoding.UTF8;
                                             }
                                             catch (Exception exTPN03)
                                             {
@@ -920,8 +918,8 @@ namespace MacMBoxExport
                                             {
                                                 try
                                                 {
-                                                    mm1.Body = "";
-                                                    mm1.HtmlBody = "";
+                                                    mailMessage.Body = "";
+                                                    mailMessage.HtmlBody = "";
                                                 }
                                                 catch (Exception exTPN04)
                                                 {
@@ -930,9 +928,9 @@ namespace MacMBoxExport
                                                 }
                                                 try
                                                 {
-                                                    if (mm1.Attachments != null && mm1.Attachments.Count > 0)
+                                                    if (mailMessage.Attachments != null && mailMessage.Attachments.Count > 0)
                                                     {
-                                                        mm1.Attachments.Clear();
+                                                        mailMessage.Attachments.Clear();
                                                     }
                                                 }
                                                 catch (Exception exTPN05)
@@ -942,9 +940,9 @@ namespace MacMBoxExport
                                                 }
                                                 try
                                                 {
-                                                    if (mm1.LinkedResources != null && mm1.LinkedResources.Count > 0)
+                                                    if (mailMessage.LinkedResources != null && mailMessage.LinkedResources.Count > 0)
                                                     {
-                                                        mm1.LinkedResources.Clear();
+                                                        mailMessage.LinkedResources.Clear();
                                                     }
                                                 }
                                                 catch (Exception exTPN06)
@@ -955,15 +953,15 @@ namespace MacMBoxExport
                                             }
                                             try
                                             {
-                                                Aspose.Email.Mapi.MapiMessage msg = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mm1, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+                                                Aspose.Email.Mapi.MapiMessage msg = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mailMessage, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
                                                 if(msg==null)
                                                 {
                                                     Log.WriteErrorLog(" mapiMessage is null in VC.TPN0701");
                                                     iTotFailedEmailsCount++;
                                                     try
                                                     {
-                                                        int iDummy1 = FailedEMailsPerFolderCountList[iDummy];
-                                                        FailedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                                        int iFailedCount = FailedEMailsPerFolderCountList[iFolderIndex];
+                                                        FailedEMailsPerFolderCountList[iFolderIndex] = ++iFailedCount;
                                                         BeginInvokeOnMainThread(() =>
                                                         {
                                                             UpdateExportStatus();
@@ -983,8 +981,8 @@ namespace MacMBoxExport
                                                 iTotFailedEmailsCount++;
                                                 try
                                                 {
-                                                    int iDummy1 = FailedEMailsPerFolderCountList[iDummy];
-                                                    FailedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                                    int iFailedCount = FailedEMailsPerFolderCountList[iFolderIndex];
+                                                    FailedEMailsPerFolderCountList[iFolderIndex] = ++iFailedCount;
                                                     BeginInvokeOnMainThread(() =>
                                                     {
                                                         UpdateExportStatus();
@@ -1010,7 +1008,7 @@ namespace MacMBoxExport
                                                                         try
                                                                         {
                                                                             MemoryStream msStream = new MemoryStream();
-                                                                            mm1.Save(msStream, Aspose.Email.SaveOptions.DefaultEml);
+                                                                            mailMessage.Save(msStream, Aspose.Email.SaveOptions.DefaultEml);
                                                                             if (msStream.Length < 26214400)
                                                                             {
                                                                                 bAttachment = true;
@@ -1022,8 +1020,8 @@ namespace MacMBoxExport
                                                                             Log.WriteErrorLog(" " + strMsg1 + " in VC.TPN89");
                                                                             try
                                                                             {
-                                                                                int iDummy1 = FailedEMailsPerFolderCountList[iDummy];
-                                                                                FailedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                                                                int iFailedCount = FailedEMailsPerFolderCountList[iFolderIndex];
+                                                                                FailedEMailsPerFolderCountList[iFolderIndex] = ++iFailedCount;
                                                                                 iTotFailedEmailsCount++;
                                                                                 BeginInvokeOnMainThread(() =>
                                                                                 {
@@ -1046,11 +1044,11 @@ namespace MacMBoxExport
                                                                                 }
                                                                                 if (bAttachment)
                                                                                 {
-                                                                                    imapClientDest.AppendMessages(IMAPDestPath, new List<Aspose.Email.MailMessage> { mm1 });
+                                                                                    imapClientDest.AppendMessages(IMAPDestPath, new List<Aspose.Email.MailMessage> { mailMessage });
                                                                                     try
                                                                                     {
-                                                                                        int iDummy1 = ConvertedEMailsPerFolderCountList[iDummy];
-                                                                                        ConvertedEMailsPerFolderCountList[iDummy] = ++iDummy1;
+                                                                                        int iConvertedCount = ConvertedEMailsPerFolderCountList[iFolderIndex];
+                                                                                        ConvertedEMailsPerFolderCountList[iFolderIndex] = ++iConvertedCount;
                                                                                         iTotConvertedEmailsCount++;
                                                                                         BeginInvokeOnMainThread(() =>
                                                                                         {
@@ -1081,8 +1079,8 @@ namespace MacMBoxExport
                                                                                 if (IMAPAppendAlertReturnFlag == 1)
                                                                                 {
                                                                                     iTotFailedEmailsCount++;
-                                                                                    int iDummy2 = FailedEMailsPerFolderCountList[iDummy];
-                                                                                    FailedEMailsPerFolderCountList[iDummy] = ++iDummy2;
+                                                                                    int iFailedCount = FailedEMailsPerFolderCountList[iFolderIndex];
+                                                                                    FailedEMailsPerFolderCountList[iFolderIndex] = ++iFailedCount;
                                                                                     break;
                                                                                 }
 
@@ -1107,7 +1105,7 @@ namespace MacMBoxExport
                                             }
                                             try
                                             {
-                                                IntermediateProgress = iDummy * ProgressValue + ConvertedEMailsPerFolderCountList[iDummy] * (ProgressValue / TotEMailsPerFolderCountList[iDummy]);
+                                                IntermediateProgress = iFolderIndex * ProgressValue + ConvertedEMailsPerFolderCountList[iFolderIndex] * (ProgressValue / TotEMailsPerFolderCountList[iFolderIndex]);
                                                 BeginInvokeOnMainThread(() =>
                                                 {
                                                     UpdateIntermediateProgressBar();
@@ -1128,7 +1126,7 @@ namespace MacMBoxExport
                                             string strMsg1 = string.Format("{0} exception caught", exTPN95);
                                             Log.WriteErrorLog(" " + strMsg1 + " in VC.TPN95");
                                         }
-                                        kkij++;
+                                        iProcessedCount++;
                                     }
                                 }
                                 catch (Exception)
@@ -1138,7 +1136,7 @@ namespace MacMBoxExport
                                         string temp1 = "Mail not converted number : " + iTotalMessages;
                                         if (strUserInfo.Length > 0)
                                         {
-                                            string temp2 = "Previous Mail converted number(Mail Subject_From_Date): " + strMsgNum1 + "(" + strUserInfo + ")";
+                                            string temp2 = "Previous Mail converted number(Mail Subject_From_Date): " + strMsgNum + "(" + strUserInfo + ")";
                                         }
                                     }
                                     catch (Exception ex27sdfg1)
@@ -1159,10 +1157,10 @@ namespace MacMBoxExport
                             {
                                 try
                                 {
-                                    if (!imapPageInfo1.LastPage)
+                                    if (!imapPageInfo.LastPage)
                                     {
-                                        imapPageInfo1 = imapClient.ListMessagesByPage(imapPageInfo1.NextPage, pageSettings1);
-                                        imapMessageInfoCollection = imapPageInfo1.Items;
+                                        imapPageInfo = imapClient.ListMessagesByPage(imapPageInfo.NextPage, pageSettings1);
+                                        imapMessageInfoCollection = imapPageInfo.Items;
                                         iFlag1 = 1;
                                         break;
                                     }
@@ -1443,17 +1441,17 @@ namespace MacMBoxExport
 
         // One message through the export switch of retry; counts it once.
         // Returns 0 converted, 1 failed, 2 not saved (filtered out, stopped or trial limit).
-        private int ExportMessageThroughRetry(ref Imap imap, string folder, int iMsgNo, int iDummy, bool bCounted)
+        private int ExportMessageThroughRetry(ref Imap imap, string folder, int iMsgNo, int iFolderIndex, bool bCounted)
         {
-            int iConv0 = ConvertedEMailsPerFolderCountList[iDummy];
-            int iFail0 = FailedEMailsPerFolderCountList[iDummy] - (bCounted ? 1 : 0);
-            int iTotFail0 = iTotFailedEmailsCount - (bCounted ? 1 : 0);
-            int iTotConv0 = iTotConvertedEmailsCount;
-            FailedEMailsPerFolderCountList[iDummy] = iFail0 + 1;
-            iTotFailedEmailsCount = iTotFail0 + 1;
+            int iConvertedBefore = ConvertedEMailsPerFolderCountList[iFolderIndex];
+            int iFailedBefore = FailedEMailsPerFolderCountList[iFolderIndex] - (bCounted ? 1 : 0);
+            int iTotFailedBefore = iTotFailedEmailsCount - (bCounted ? 1 : 0);
+            int iTotConvertedBefore = iTotConvertedEmailsCount;
+            FailedEMailsPerFolderCountList[iFolderIndex] = iFailedBefore + 1;
+            iTotFailedEmailsCount = iTotFailedBefore + 1;
             FailedList.Clear();
             FailedList.Add(iMsgNo);
-            iCurConvertedEMailsPerFolder = iConv0;
+            iCurConvertedEMailsPerFolder = iConvertedBefore;
             try
             {
                 retry(imap, folder, iMsgNo);
@@ -1465,27 +1463,27 @@ namespace MacMBoxExport
             }
             bool bDownloadFailed = NewFailedList.Contains(iMsgNo);
             int iRet;
-            if (ConvertedEMailsPerFolderCountList[iDummy] > iConv0)
+            if (ConvertedEMailsPerFolderCountList[iFolderIndex] > iConvertedBefore)
             {
                 iRet = 0;
-                ConvertedEMailsPerFolderCountList[iDummy] = iConv0 + 1;
-                iTotConvertedEmailsCount = iTotConv0 + 1;
-                FailedEMailsPerFolderCountList[iDummy] = iFail0;
-                iTotFailedEmailsCount = iTotFail0;
+                ConvertedEMailsPerFolderCountList[iFolderIndex] = iConvertedBefore + 1;
+                iTotConvertedEmailsCount = iTotConvertedBefore + 1;
+                FailedEMailsPerFolderCountList[iFolderIndex] = iFailedBefore;
+                iTotFailedEmailsCount = iTotFailedBefore;
             }
-            else if (bDownloadFailed || FailedEMailsPerFolderCountList[iDummy] > iFail0 + 1)
+            else if (bDownloadFailed || FailedEMailsPerFolderCountList[iFolderIndex] > iFailedBefore + 1)
             {
                 iRet = 1;
-                FailedEMailsPerFolderCountList[iDummy] = iFail0 + 1;
-                iTotFailedEmailsCount = iTotFail0 + 1;
+                FailedEMailsPerFolderCountList[iFolderIndex] = iFailedBefore + 1;
+                iTotFailedEmailsCount = iTotFailedBefore + 1;
             }
             else
             {
                 iRet = 2;
-                FailedEMailsPerFolderCountList[iDummy] = iFail0;
-                iTotFailedEmailsCount = iTotFail0;
+                FailedEMailsPerFolderCountList[iFolderIndex] = iFailedBefore;
+                iTotFailedEmailsCount = iTotFailedBefore;
             }
-            iCurConvertedEMailsPerFolder = ConvertedEMailsPerFolderCountList[iDummy];
+            iCurConvertedEMailsPerFolder = ConvertedEMailsPerFolderCountList[iFolderIndex];
             if (bDownloadFailed)
             {
                 // retry reconnects only its own copy of the connection
@@ -1520,24 +1518,22 @@ namespace MacMBoxExport
             return iRet;
         }
 
-        // A message fetched by the thread itself (Dropbox/GoogleDrive, IMAP destinations with the Aspose source).
-        // Returns 0 saved, 1 failed, 2 not saved (filtered out).
         // "Save message headers only" (tab 3): the message keeps its headers, without bodies and attachments
-        private void KeepHeadersOnly(Aspose.Email.MailMessage mm1)
+        private void KeepHeadersOnly(Aspose.Email.MailMessage mailMessage)
         {
             if (bAdvancedOptions && bHeadersOnly)
             {
                 try
                 {
-                    mm1.Body = "";
-                    mm1.HtmlBody = "";
-                    if (mm1.Attachments != null && mm1.Attachments.Count > 0)
+                    mailMessage.Body = "";
+                    mailMessage.HtmlBody = "";
+                    if (mailMessage.Attachments != null && mailMessage.Attachments.Count > 0)
                     {
-                        mm1.Attachments.Clear();
+                        mailMessage.Attachments.Clear();
                     }
-                    if (mm1.LinkedResources != null && mm1.LinkedResources.Count > 0)
+                    if (mailMessage.LinkedResources != null && mailMessage.LinkedResources.Count > 0)
                     {
-                        mm1.LinkedResources.Clear();
+                        mailMessage.LinkedResources.Clear();
                     }
                 }
                 catch (Exception exKHO01)
@@ -1548,35 +1544,37 @@ namespace MacMBoxExport
             }
         }
 
-        private int ExportFetchedMessage(Aspose.Email.MailMessage mm1, int iDummy, string strUploadDir, bool bCounted)
+        // A message fetched by the thread itself (Dropbox/GoogleDrive, IMAP destinations with the Aspose source).
+        // Returns 0 saved, 1 failed, 2 not saved (filtered out).
+        private int ExportFetchedMessage(Aspose.Email.MailMessage mailMessage, int iFolderIndex, string strUploadDir, bool bCounted)
         {
             int iRet = 1;
             try
             {
-                bool bDummy = true;
+                bool bSaveMessage = true;
                 if (bApplyFilters)
                 {
-                    bDummy = CheckMessageSave(mm1.From.ToString(), mm1.To.ToString(), mm1.Subject.ToString(), mm1.Date);
+                    bSaveMessage = CheckMessageSave(mailMessage.From.ToString(), mailMessage.To.ToString(), mailMessage.Subject.ToString(), mailMessage.Date);
                 }
-                if (!bDummy)
+                if (!bSaveMessage)
                 {
                     if (bCounted)
                     {
-                        FailedEMailsPerFolderCountList[iDummy]--;
+                        FailedEMailsPerFolderCountList[iFolderIndex]--;
                         iTotFailedEmailsCount--;
                     }
                     return 2;
                 }
                 try
                 {
-                    mm1.BodyEncoding = Encoding.UTF8;
+                    mailMessage.BodyEncoding = Encoding.UTF8;
                 }
                 catch (Exception exEFM01)
                 {
                     string strMsg1 = string.Format("{0} exception caught", exEFM01);
                     Log.WriteErrorLog(" " + strMsg1 + " in VC.EFM01");
                 }
-                KeepHeadersOnly(mm1);
+                KeepHeadersOnly(mailMessage);
                 if (iExportType == 20 || iExportType == 21)
                 {
                     string strName = string.Empty;
@@ -1584,8 +1582,8 @@ namespace MacMBoxExport
                     int iFileNo = Constants.lUploadFiles.Count - Constants.iLastUpload;
                     try
                     {
-                        Aspose.Email.Mapi.MapiMessage msg1 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mm1, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
-                        strName = GetSavingName(msg1, mm1, iFileNo);
+                        Aspose.Email.Mapi.MapiMessage msg1 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mailMessage, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+                        strName = GetSavingName(msg1, mailMessage, iFileNo);
                     }
                     catch (Exception exEFM03)
                     {
@@ -1604,15 +1602,15 @@ namespace MacMBoxExport
                         strEmlPath = strUploadDir + "/" + strName + "_" + itmp + ".eml";
                         itmp++;
                     }
-                    mm1.Save(strEmlPath, Aspose.Email.SaveOptions.DefaultEml);
+                    mailMessage.Save(strEmlPath, Aspose.Email.SaveOptions.DefaultEml);
                     Constants.lUploadFiles.Add(strEmlPath);
                     iUploadCount++;
                     iRet = 0;
                 }
                 else if (IsIMAPDestType(iExportType))
                 {
-                    imapClientDest.AppendMessages(IMAPDestPath, new List<Aspose.Email.MailMessage> { mm1 });
-                    ConvertedEMailsPerFolderCountList[iDummy]++;
+                    imapClientDest.AppendMessages(IMAPDestPath, new List<Aspose.Email.MailMessage> { mailMessage });
+                    ConvertedEMailsPerFolderCountList[iFolderIndex]++;
                     iTotConvertedEmailsCount++;
                     iRet = 0;
                 }
@@ -1629,12 +1627,12 @@ namespace MacMBoxExport
             }
             if (iRet == 0 && bCounted)
             {
-                FailedEMailsPerFolderCountList[iDummy]--;
+                FailedEMailsPerFolderCountList[iFolderIndex]--;
                 iTotFailedEmailsCount--;
             }
             if (iRet == 1 && !bCounted)
             {
-                FailedEMailsPerFolderCountList[iDummy]++;
+                FailedEMailsPerFolderCountList[iFolderIndex]++;
                 iTotFailedEmailsCount++;
             }
             BeginInvokeOnMainThread(() =>
@@ -1838,13 +1836,13 @@ namespace MacMBoxExport
                     List<string> lFailedUids = new List<string>();
 
                     string sScanInfoStr = selectedSource + "," + Tab1SourceEmail + "," + folder;
-                    bool btmp1 = false;
+                    bool bEntryFound = false;
                     int lStartPoint = 1;
                     try
                     {
                         if (bResume)
                         {
-                            Log.FindEntryInInfoFile(sScanInfoStr, ref lStartPoint, ref btmp1);
+                            Log.FindEntryInInfoFile(sScanInfoStr, ref lStartPoint, ref bEntryFound);
                             if (lStartPoint < 1)
                             {
                                 lStartPoint = 1;
@@ -1921,9 +1919,9 @@ namespace MacMBoxExport
                     iTotalMessages = 0;
                     iFlag1 = 0;
                     int iQueued = 0;
-                    int iDummy = iForIndex;
+                    int iFolderIndex = iForIndex;
                     int ii = lStartPoint;
-                    int iTmpCount1 = 0;
+                    int iMessageCount = 0;
                     if (!bFolderReady)
                     {
                         iFlag1 = 2;
@@ -1933,7 +1931,7 @@ namespace MacMBoxExport
                         try
                         {
                             imap.SelectFolder(folder);
-                            iTmpCount1 = imap.MessageCount;
+                            iMessageCount = imap.MessageCount;
                         }
                         catch (Exception exTH08)
                         {
@@ -1946,7 +1944,7 @@ namespace MacMBoxExport
                                 ServerConnectionFailureAlert();
                             });
                         }
-                        for (ii = lStartPoint; ii <= iTmpCount1; ii++)
+                        for (ii = lStartPoint; ii <= iMessageCount; ii++)
                         {
                             if (StopFlag || (strProductType == "1" && iTotConvertedEmailsCount + iQueued >= 25))
                             {
@@ -1964,7 +1962,7 @@ namespace MacMBoxExport
                             int iRet = 1;
                             if (iExportType == 20 || iExportType == 21)
                             {
-                                Aspose.Email.MailMessage mm1 = null;
+                                Aspose.Email.MailMessage mailMessage = null;
                                 try
                                 {
                                     MailBee.Mime.MailMessage msg = imap.DownloadEntireMessage(ii, false);
@@ -1973,7 +1971,7 @@ namespace MacMBoxExport
                                         MemoryStream stream1 = new MemoryStream();
                                         msg.SaveMessage(stream1);
                                         stream1.Position = 0;
-                                        mm1 = Aspose.Email.MailMessage.Load(stream1);
+                                        mailMessage = Aspose.Email.MailMessage.Load(stream1);
                                     }
                                 }
                                 catch (Exception exTH09)
@@ -1982,15 +1980,15 @@ namespace MacMBoxExport
                                     Log.WriteErrorLog(" " + strNemsg1 + " in VC.TH09");
                                     Log.WriteErrorLog("Message no : " + ii + ", Folder : " + folder);
                                 }
-                                if (mm1 == null)
+                                if (mailMessage == null)
                                 {
-                                    FailedEMailsPerFolderCountList[iDummy]++;
+                                    FailedEMailsPerFolderCountList[iFolderIndex]++;
                                     iTotFailedEmailsCount++;
                                     iRet = 1;
                                 }
                                 else
                                 {
-                                    iRet = ExportFetchedMessage(mm1, iDummy, strUploadDir, false);
+                                    iRet = ExportFetchedMessage(mailMessage, iFolderIndex, strUploadDir, false);
                                 }
                                 if (iRet == 0)
                                 {
@@ -1999,7 +1997,7 @@ namespace MacMBoxExport
                             }
                             else
                             {
-                                iRet = ExportMessageThroughRetry(ref imap, folder, ii, iDummy, false);
+                                iRet = ExportMessageThroughRetry(ref imap, folder, ii, iFolderIndex, false);
                             }
                             if (iRet == 1)
                             {
@@ -2009,7 +2007,7 @@ namespace MacMBoxExport
                             {
                                 if (iExportType != 20 && iExportType != 21)
                                 {
-                                    IntermediateProgress = iDummy * ProgressValue + (ii - lStartPoint + 1) * (ProgressValue / (iTmpCount1 - lStartPoint + 1));
+                                    IntermediateProgress = iFolderIndex * ProgressValue + (ii - lStartPoint + 1) * (ProgressValue / (iMessageCount - lStartPoint + 1));
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         UpdateIntermediateProgressBar();
@@ -2031,7 +2029,7 @@ namespace MacMBoxExport
                                 {
                                     break;
                                 }
-                                if (ExportMessageThroughRetry(ref imap, folder, f, iDummy, true) != 1)
+                                if (ExportMessageThroughRetry(ref imap, folder, f, iFolderIndex, true) != 1)
                                 {
                                     lFailedMsgs.Remove(f);
                                 }
@@ -2042,25 +2040,25 @@ namespace MacMBoxExport
                     {
                         int iCount = 30;
                         Aspose.Email.Clients.Imap.PageSettings pageSettings1 = null;
-                        Aspose.Email.Clients.Imap.ImapPageInfo imapPageInfo1 = null;
+                        Aspose.Email.Clients.Imap.ImapPageInfo imapPageInfo = null;
                         try
                         {
                             imapClientSrc.SelectFolder(folder);
                             pageSettings1 = new Aspose.Email.Clients.Imap.PageSettings();
                             pageSettings1.AscendingSorting = true;
-                            imapPageInfo1 = imapClientSrc.ListMessagesByPage(iCount, pageSettings1);
+                            imapPageInfo = imapClientSrc.ListMessagesByPage(iCount, pageSettings1);
                         }
                         catch (Exception exTH11)
                         {
                             string strNemsg1 = string.Format("{0} exception caught", exTH11);
                             Log.WriteErrorLog(" " + strNemsg1 + " in VC.TH11");
                             iFlag1 = 2;
-                            imapPageInfo1 = null;
+                            imapPageInfo = null;
                         }
                         int iSeq = 0;
-                        while (imapPageInfo1 != null)
+                        while (imapPageInfo != null)
                         {
-                            foreach (Aspose.Email.Clients.Imap.ImapMessageInfo fInfo in imapPageInfo1.Items)
+                            foreach (Aspose.Email.Clients.Imap.ImapMessageInfo fInfo in imapPageInfo.Items)
                             {
                                 iSeq++;
                                 if (iSeq < lStartPoint)
@@ -2080,10 +2078,10 @@ namespace MacMBoxExport
                                     });
                                 }
                                 iTotalMessages++;
-                                Aspose.Email.MailMessage mm1 = null;
+                                Aspose.Email.MailMessage mailMessage = null;
                                 try
                                 {
-                                    mm1 = imapClientSrc.FetchMessage(fInfo.UniqueId);
+                                    mailMessage = imapClientSrc.FetchMessage(fInfo.UniqueId);
                                 }
                                 catch (Exception exTH12)
                                 {
@@ -2091,15 +2089,15 @@ namespace MacMBoxExport
                                     Log.WriteErrorLog(" " + strNemsg1 + " in VC.TH12");
                                 }
                                 int iRet;
-                                if (mm1 == null)
+                                if (mailMessage == null)
                                 {
-                                    FailedEMailsPerFolderCountList[iDummy]++;
+                                    FailedEMailsPerFolderCountList[iFolderIndex]++;
                                     iTotFailedEmailsCount++;
                                     iRet = 1;
                                 }
                                 else
                                 {
-                                    iRet = ExportFetchedMessage(mm1, iDummy, strUploadDir, false);
+                                    iRet = ExportFetchedMessage(mailMessage, iFolderIndex, strUploadDir, false);
                                 }
                                 if (iRet == 1)
                                 {
@@ -2118,11 +2116,11 @@ namespace MacMBoxExport
                             }
                             try
                             {
-                                if (imapPageInfo1.LastPage)
+                                if (imapPageInfo.LastPage)
                                 {
                                     break;
                                 }
-                                imapPageInfo1 = imapClientSrc.ListMessagesByPage(imapPageInfo1.NextPage, pageSettings1);
+                                imapPageInfo = imapClientSrc.ListMessagesByPage(imapPageInfo.NextPage, pageSettings1);
                             }
                             catch (Exception exTH13)
                             {
@@ -2133,7 +2131,7 @@ namespace MacMBoxExport
                             }
                         }
                         // ii is the first message not done; pages not listed yet still hold messages
-                        iTmpCount1 = (imapPageInfo1 != null && !imapPageInfo1.LastPage) ? ii : iSeq;
+                        iMessageCount = (imapPageInfo != null && !imapPageInfo.LastPage) ? ii : iSeq;
                         // retry for the failed ones
                         if (iExportType != 20 && iExportType != 21)
                         {
@@ -2143,17 +2141,17 @@ namespace MacMBoxExport
                                 {
                                     break;
                                 }
-                                Aspose.Email.MailMessage mm1 = null;
+                                Aspose.Email.MailMessage mailMessage = null;
                                 try
                                 {
-                                    mm1 = imapClientSrc.FetchMessage(lFailedUids[k]);
+                                    mailMessage = imapClientSrc.FetchMessage(lFailedUids[k]);
                                 }
                                 catch (Exception exTH14)
                                 {
                                     string strNemsg1 = string.Format("{0} exception caught", exTH14);
                                     Log.WriteErrorLog(" " + strNemsg1 + " in VC.TH14");
                                 }
-                                if (mm1 != null && ExportFetchedMessage(mm1, iDummy, strUploadDir, true) != 1)
+                                if (mailMessage != null && ExportFetchedMessage(mailMessage, iFolderIndex, strUploadDir, true) != 1)
                                 {
                                     lFailedMsgs.RemoveAt(k);
                                     lFailedUids.RemoveAt(k);
@@ -2167,7 +2165,7 @@ namespace MacMBoxExport
 
                     if (bFolderReady)
                     {
-                        if (ii <= iTmpCount1)
+                        if (ii <= iMessageCount)
                         {
                             int iNext = ii;
                             BeginInvokeOnMainThread(() =>
@@ -2455,13 +2453,13 @@ namespace MacMBoxExport
                     FailedList.Clear();
                     NewFailedList.Clear();
                     string sScanInfoStr = selectedSource + "," + Tab1SourceEmail + "," + folder;
-                    bool btmp1 = false;
+                    bool bEntryFound = false;
                     int lStartPoint = 1;
                     try
                     {
                         if (bResume)
                         {
-                            Log.FindEntryInInfoFile(sScanInfoStr, ref lStartPoint, ref btmp1);
+                            Log.FindEntryInInfoFile(sScanInfoStr, ref lStartPoint, ref bEntryFound);
                             if (lStartPoint < 1)
                             {
                                 lStartPoint = 1;
@@ -2506,7 +2504,7 @@ namespace MacMBoxExport
                     {
                         UpdateExportStatus();
                     });
-                    int iDummy = iForIndex;
+                    int iFolderIndex = iForIndex;
                     iFlag1 = 0;
 
                     string strDestFolderPath = folder;
@@ -2541,11 +2539,11 @@ namespace MacMBoxExport
                     }
 
                     int ii = lStartPoint;
-                    int iTmpCount1 = 0;
+                    int iMessageCount = 0;
                     if (messageInfoCollection != null)
                     {
-                        iTmpCount1 = messageInfoCollection.Count;
-                        for (ii = lStartPoint; ii <= iTmpCount1; ii++)
+                        iMessageCount = messageInfoCollection.Count;
+                        for (ii = lStartPoint; ii <= iMessageCount; ii++)
                         {
                             if (StopFlag || (strProductType == "1" && iTotConvertedEmailsCount >= 25))
                             {
@@ -2560,13 +2558,13 @@ namespace MacMBoxExport
                                 });
                             }
                             Aspose.Email.Clients.Exchange.ExchangeMessageInfo messageInfo = messageInfoCollection[ii - 1];
-                            Aspose.Email.MailMessage mm1 = null;
-                            int itry1 = 0;
-                            while (mm1 == null && itry1 < 2)
+                            Aspose.Email.MailMessage mailMessage = null;
+                            int iFetchTry = 0;
+                            while (mailMessage == null && iFetchTry < 2)
                             {
                                 try
                                 {
-                                    mm1 = ewsClientSource.FetchMessage(messageInfo.UniqueUri);
+                                    mailMessage = ewsClientSource.FetchMessage(messageInfo.UniqueUri);
                                 }
                                 catch (Exception exTS05)
                                 {
@@ -2579,11 +2577,11 @@ namespace MacMBoxExport
                                         ClientSource = ewsClientSource;
                                     }
                                 }
-                                itry1++;
+                                iFetchTry++;
                             }
-                            if (mm1 == null)
+                            if (mailMessage == null)
                             {
-                                FailedEMailsPerFolderCountList[iDummy]++;
+                                FailedEMailsPerFolderCountList[iFolderIndex]++;
                                 iTotFailedEmailsCount++;
                                 NewFailedList.Add(ii);
                                 BeginInvokeOnMainThread(() =>
@@ -2592,12 +2590,12 @@ namespace MacMBoxExport
                                 });
                                 continue;
                             }
-                            bool bDummy = true;
+                            bool bSaveMessage = true;
                             try
                             {
                                 if (bApplyFilters)
                                 {
-                                    bDummy = CheckMessageSave(mm1.From.ToString(), mm1.To.ToString(), mm1.Subject.ToString(), mm1.Date);
+                                    bSaveMessage = CheckMessageSave(mailMessage.From.ToString(), mailMessage.To.ToString(), mailMessage.Subject.ToString(), mailMessage.Date);
                                 }
                             }
                             catch (Exception exTS06)
@@ -2605,18 +2603,18 @@ namespace MacMBoxExport
                                 string strNemsg = string.Format("{0} exception caught", exTS06);
                                 Log.WriteErrorLog(" " + strNemsg + " in VC.TS06");
                             }
-                            if (!bDummy)
+                            if (!bSaveMessage)
                             {
                                 continue;
                             }
-                            KeepHeadersOnly(mm1);
-                            int itry2 = 0;
+                            KeepHeadersOnly(mailMessage);
+                            int iAppendTry = 0;
                             while (true)
                             {
                                 try
                                 {
-                                    ewsClient.AppendMessage(exchangeFolderInfo.Uri, mm1);
-                                    ConvertedEMailsPerFolderCountList[iDummy]++;
+                                    ewsClient.AppendMessage(exchangeFolderInfo.Uri, mailMessage);
+                                    ConvertedEMailsPerFolderCountList[iFolderIndex]++;
                                     iTotConvertedEmailsCount++;
                                     break;
                                 }
@@ -2624,14 +2622,14 @@ namespace MacMBoxExport
                                 {
                                     string strMsg1 = string.Format("{0} exception caught", exTS08);
                                     Log.WriteErrorLog(" " + strMsg1 + " in VC.TS08");
-                                    if (itry2 >= 2)
+                                    if (iAppendTry >= 2)
                                     {
-                                        FailedEMailsPerFolderCountList[iDummy]++;
+                                        FailedEMailsPerFolderCountList[iFolderIndex]++;
                                         iTotFailedEmailsCount++;
                                         NewFailedList.Add(ii);
                                         break;
                                     }
-                                    itry2++;
+                                    iAppendTry++;
                                     if (strMsg1.IndexOf(@"401") != -1 && iExportType == 16)
                                     {
                                         RefreshOfficeToken(16, strOffice365URINameTarget, ref exchangeFolderInfo, strDestFolderPath, "", "", false, false);
@@ -2645,7 +2643,7 @@ namespace MacMBoxExport
                             });
                             try
                             {
-                                IntermediateProgress = iDummy * ProgressValue + (ii - lStartPoint + 1) * (ProgressValue / (iTmpCount1 - lStartPoint + 1));
+                                IntermediateProgress = iFolderIndex * ProgressValue + (ii - lStartPoint + 1) * (ProgressValue / (iMessageCount - lStartPoint + 1));
                                 BeginInvokeOnMainThread(() =>
                                 {
                                     UpdateIntermediateProgressBar();
@@ -2657,7 +2655,7 @@ namespace MacMBoxExport
                                 Log.WriteErrorLog(" " + strMsg777 + " in VC.TS09");
                             }
                         }
-                        if (ii <= iTmpCount1)
+                        if (ii <= iMessageCount)
                         {
                             int iNext = ii;
                             BeginInvokeOnMainThread(() =>
