@@ -12,10 +12,10 @@ namespace MacMBoxExport
 
     public partial class ViewController : AppKit.NSViewController
     {
-        public void retry(MailBee.ImapMail.Imap imapClientObjMailBee, string item, int tempIndex)
+        public void retry(MailBee.ImapMail.Imap imapClientObjMailBee, string item, int iMsgFileNo)
         {
             NewFailedList.Clear();
-            foreach (int f in FailedList)
+            foreach (int iMsgNo in FailedList)
             {
 
 
@@ -33,20 +33,19 @@ namespace MacMBoxExport
                     {
                         return;
                     }
-                    int index = iForIndex;
-                    int tempIndex1 = tempIndex;
+                    int iFolderIndex = iForIndex;
                     Aspose.Email.MailMessage messageVal = null;
-                    MailBee.Mime.MailMessage messageVal1 = null;
+                    MailBee.Mime.MailMessage mailBeeMessage = null;
                     try
                     {
-                        messageVal1 = imapClientObjMailBee.DownloadEntireMessage(f, false);
-                        if (messageVal1 == null)
+                        mailBeeMessage = imapClientObjMailBee.DownloadEntireMessage(iMsgNo, false);
+                        if (mailBeeMessage == null)
                         {
                             iTotFailedEmailsCount++;
                             try
                             {
-                                FailedEMailsPerFolderCountList[index]++;
-                                NewFailedList.Add(f);
+                                FailedEMailsPerFolderCountList[iFolderIndex]++;
+                                NewFailedList.Add(iMsgNo);
 
                                 BeginInvokeOnMainThread(() =>
                                 {
@@ -97,14 +96,14 @@ namespace MacMBoxExport
                         string resultString1 = String.Format("{0} exception caught", ex);
                         Log.WriteErrorLog(" " + resultString1 + " in VC.TPR01");
 
-                        Log.WriteErrorLog("Message no : " + f.ToString() + ", Folder : " + item);
+                        Log.WriteErrorLog("Message no : " + iMsgNo.ToString() + ", Folder : " + item);
 
                         iTotFailedEmailsCount++;
 
                         try
                         {
-                            FailedEMailsPerFolderCountList[index]++;
-                            NewFailedList.Add(f);
+                            FailedEMailsPerFolderCountList[iFolderIndex]++;
+                            NewFailedList.Add(iMsgNo);
                             BeginInvokeOnMainThread(() =>
                             {
                                 UpdateExportStatus();
@@ -149,9 +148,9 @@ namespace MacMBoxExport
                         continue;
                     }
 
-                    System.IO.MemoryStream messageS = new System.IO.MemoryStream();
-                    messageVal1.SaveMessage(messageS);
-                    messageVal = Aspose.Email.MailMessage.Load(messageS);
+                    System.IO.MemoryStream messageStream = new System.IO.MemoryStream();
+                    mailBeeMessage.SaveMessage(messageStream);
+                    messageVal = Aspose.Email.MailMessage.Load(messageStream);
 
                     if (messageVal == null)
                     {
@@ -160,8 +159,8 @@ namespace MacMBoxExport
 
                         try
                         {
-                            FailedEMailsPerFolderCountList[index]++;
-                            NewFailedList.Add(f);
+                            FailedEMailsPerFolderCountList[iFolderIndex]++;
+                            NewFailedList.Add(iMsgNo);
                             BeginInvokeOnMainThread(() =>
                             {
                                 UpdateExportStatus();
@@ -184,7 +183,7 @@ namespace MacMBoxExport
 
                     try
                     {
-                        curSubject = f.ToString();
+                        curSubject = iMsgNo.ToString();
                         curSubjectEncode = messageVal.Subject + "_" + messageVal.From + "_" + messageVal.Date.ToString();
                     }
                     catch (Exception ex1) { 
@@ -267,7 +266,7 @@ namespace MacMBoxExport
 
                                     try
                                     {
-                                        FailedEMailsPerFolderCountList[index]++;
+                                        FailedEMailsPerFolderCountList[iFolderIndex]++;
                                         BeginInvokeOnMainThread(() =>
                                         {
                                             UpdateExportStatus();
@@ -291,7 +290,7 @@ namespace MacMBoxExport
 
                                 try
                                 {
-                                    FailedEMailsPerFolderCountList[index]++;
+                                    FailedEMailsPerFolderCountList[iFolderIndex]++;
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         UpdateExportStatus();
@@ -310,7 +309,7 @@ namespace MacMBoxExport
                                 try
                                 {
 
-                                    inputListFinPSTFolderInfo[index].AddMessage(messageValDest);
+                                    inputListFinPSTFolderInfo[iFolderIndex].AddMessage(messageValDest);
 
                                 }
                                 catch (Exception ex1)
@@ -321,7 +320,7 @@ namespace MacMBoxExport
 
                                     try
                                     {
-                                        FailedEMailsPerFolderCountList[index]++;
+                                        FailedEMailsPerFolderCountList[iFolderIndex]++;
                                         iTotFailedEmailsCount++;
                                         BeginInvokeOnMainThread(() =>
                                         {
@@ -334,20 +333,20 @@ namespace MacMBoxExport
                                         Log.WriteErrorLog(" " + resultString2 + " in VC.TPR10"); 
                                     }
 
-                                    if (ConvertedEMailsPerFolderCountList[index] + FailedEMailsPerFolderCountList[index] >= TotEMailsPerFolderCountList[index])
+                                    if (ConvertedEMailsPerFolderCountList[iFolderIndex] + FailedEMailsPerFolderCountList[iFolderIndex] >= TotEMailsPerFolderCountList[iFolderIndex])
                                     {
-                                        Log.WriteErrorLog("1=ConvertedEMailsPerFolderCountList[index] :" + ConvertedEMailsPerFolderCountList[index] + "FailedEMailsPerFolderCountList[index]" + FailedEMailsPerFolderCountList[index] + "TotEMailsPerFolderCountList[index]" + TotEMailsPerFolderCountList[index]);
+                                        Log.WriteErrorLog("1=ConvertedEMailsPerFolderCountList[index] :" + ConvertedEMailsPerFolderCountList[iFolderIndex] + "FailedEMailsPerFolderCountList[index]" + FailedEMailsPerFolderCountList[iFolderIndex] + "TotEMailsPerFolderCountList[index]" + TotEMailsPerFolderCountList[iFolderIndex]);
 
-                                        ExportedStatusList[index] = "Completed";
+                                        ExportedStatusList[iFolderIndex] = "Completed";
 
-                                        ThreadParam param = new ThreadParam("", index, 0);
+                                        ThreadParam param = new ThreadParam("", iFolderIndex, 0);
 
                                         BackgroundWorker worker = new BackgroundWorker();
                                         worker.DoWork += UpdateLog;
                                         worker.RunWorkerAsync(param);
 
 
-                                        Progress = ProgressValue * (index + 1);
+                                        Progress = ProgressValue * (iFolderIndex + 1);
 
                                         BeginInvokeOnMainThread(() =>
                                         {
@@ -359,7 +358,7 @@ namespace MacMBoxExport
                                     {
                                         try
                                         {
-                                            IntermediateProgress = index * ProgressValue + ConvertedEMailsPerFolderCountList[index] * (ProgressValue / TotEMailsPerFolderCountList[index]);
+                                            IntermediateProgress = iFolderIndex * ProgressValue + ConvertedEMailsPerFolderCountList[iFolderIndex] * (ProgressValue / TotEMailsPerFolderCountList[iFolderIndex]);
 
                                             BeginInvokeOnMainThread(() =>
                                             {
@@ -369,19 +368,19 @@ namespace MacMBoxExport
                                         catch (Exception ex2) { string.Format("{0} exception caught", ex2); Log.WriteErrorLog(" " + resultString + " in VC.TPR10-01"); }
 
 
-                                        if (strProductType == "1" && ConvertedEMailsPerFolderCountList[index] + FailedEMailsPerFolderCountList[index] >= 25)
+                                        if (strProductType == "1" && ConvertedEMailsPerFolderCountList[iFolderIndex] + FailedEMailsPerFolderCountList[iFolderIndex] >= 25)
                                         {
 
-                                            ExportedStatusList[index] = "Completed";
+                                            ExportedStatusList[iFolderIndex] = "Completed";
 
-                                            ThreadParam param = new ThreadParam("", index, 0);
+                                            ThreadParam param = new ThreadParam("", iFolderIndex, 0);
 
                                             BackgroundWorker worker = new BackgroundWorker();
                                             worker.DoWork += UpdateLog;
                                             worker.RunWorkerAsync(param);
 
 
-                                            Progress = ProgressValue * (index + 1);
+                                            Progress = ProgressValue * (iFolderIndex + 1);
 
                                             BeginInvokeOnMainThread(() =>
                                             {
@@ -392,13 +391,13 @@ namespace MacMBoxExport
                                         }
 
                                     }
-                                    NewFailedList.Add(f);
+                                    NewFailedList.Add(iMsgNo);
                                     continue;
                                 }
 
                                 try
                                 {
-                                    FailedEMailsPerFolderCountList[index]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[index]++; iTotConvertedEmailsCount++;
+                                    FailedEMailsPerFolderCountList[iFolderIndex]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[iFolderIndex]++; iTotConvertedEmailsCount++;
 
                                     BeginInvokeOnMainThread(() =>
                                     {
@@ -420,7 +419,7 @@ namespace MacMBoxExport
                                 string fileName1 = "";
                                 try
                                 {
-                                    fileName = GetSavingName(messageValDest, messageVal, ConvertedEMailsPerFolderCountList[index]);
+                                    fileName = GetSavingName(messageValDest, messageVal, ConvertedEMailsPerFolderCountList[iFolderIndex]);
                                 }
                                 catch (Exception ex1)
                                 {
@@ -429,23 +428,23 @@ namespace MacMBoxExport
                                     fileName = iCurConvertedEMailsPerFolder.ToString();
                                 }
 
-                                fileName1 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + ".eml";
+                                fileName1 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + ".eml";
 
-                                if (System.IO.File.Exists(fileName1)) { fileName1 = ""; fileName1 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + "_" + ConvertedEMailsPerFolderCountList[index].ToString() + ".eml"; }
+                                if (System.IO.File.Exists(fileName1)) { fileName1 = ""; fileName1 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + "_" + ConvertedEMailsPerFolderCountList[iFolderIndex].ToString() + ".eml"; }
 
                                 try
                                 {
                                     if (fileName1.Length > 250)
                                     {
-                                        string fileName2 = "";
-                                        fileName2 = fileName1;
-                                        fileName2 = fileName2.Remove(250, fileName2.Length - 250);
-                                        fileName1 = fileName2;
+                                        string truncatedPath = "";
+                                        truncatedPath = fileName1;
+                                        truncatedPath = truncatedPath.Remove(250, truncatedPath.Length - 250);
+                                        fileName1 = truncatedPath;
                                         fileName1 = fileName1 + ".eml";
                                         int i3 = 0;
                                         while (System.IO.File.Exists(fileName1))
                                         {
-                                            fileName1 = fileName2 + "_" + i3.ToString() + ".eml";
+                                            fileName1 = truncatedPath + "_" + i3.ToString() + ".eml";
                                             i3++;
                                         }
                                     }
@@ -467,16 +466,16 @@ namespace MacMBoxExport
                                     {
                                         string resultString = String.Format("{0} exception caught", ex1);
                                         Log.WriteErrorLog(" " + resultString + " in VC.TPR14");
-                                        fileName1 = strDestFilePath + "/" + ConvertedEMailsPerFolderCountList[index].ToString() + ".eml";
+                                        fileName1 = strDestFilePath + "/" + ConvertedEMailsPerFolderCountList[iFolderIndex].ToString() + ".eml";
                                     }
                                 }
-                                else { fileName1 = strDestFilePath + "/" + ConvertedEMailsPerFolderCountList[index].ToString() + ".eml"; }
+                                else { fileName1 = strDestFilePath + "/" + ConvertedEMailsPerFolderCountList[iFolderIndex].ToString() + ".eml"; }
 
                                 string msgFileName = "";
                                 if (iExportType == 2)
                                 {
                                     fileName1 = fileName1 + "x";
-                                    msgFileName = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + ".msg";
+                                    msgFileName = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + ".msg";
                                 }
 
                                 try
@@ -502,7 +501,7 @@ namespace MacMBoxExport
 
                                     try
                                     {
-                                        FailedEMailsPerFolderCountList[index]++;
+                                        FailedEMailsPerFolderCountList[iFolderIndex]++;
                                         iTotFailedEmailsCount++;
                                         BeginInvokeOnMainThread(() =>
                                         {
@@ -514,13 +513,13 @@ namespace MacMBoxExport
                                         string resultString2 = String.Format("{0} exception caught", ex2);
                                         Log.WriteErrorLog(" " + resultString2 + " in VC.TPR16");
                                     }
-                                    NewFailedList.Add(f);
+                                    NewFailedList.Add(iMsgNo);
                                     continue;
                                 }
 
                                 try
                                 {
-                                    FailedEMailsPerFolderCountList[index]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[index]++; iTotConvertedEmailsCount++;
+                                    FailedEMailsPerFolderCountList[iFolderIndex]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[iFolderIndex]++; iTotConvertedEmailsCount++;
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         UpdateExportStatus();
@@ -548,23 +547,23 @@ namespace MacMBoxExport
                                     fileName = iCurConvertedEMailsPerFolder.ToString();
                                 }
 
-                                fileName1 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + ".msg";
+                                fileName1 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + ".msg";
 
-                                if (System.IO.File.Exists(fileName1)) { fileName1 = ""; fileName1 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + "_" + iCurConvertedEMailsPerFolder.ToString() + ".msg"; }
+                                if (System.IO.File.Exists(fileName1)) { fileName1 = ""; fileName1 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + "_" + iCurConvertedEMailsPerFolder.ToString() + ".msg"; }
 
                                 try
                                 {
                                     if (fileName1.Length > 250)
                                     {
-                                        string fileName2 = "";
-                                        fileName2 = fileName1;
-                                        fileName2 = fileName2.Remove(250, fileName2.Length - 250);
-                                        fileName1 = fileName2;
+                                        string truncatedPath = "";
+                                        truncatedPath = fileName1;
+                                        truncatedPath = truncatedPath.Remove(250, truncatedPath.Length - 250);
+                                        fileName1 = truncatedPath;
                                         fileName1 = fileName1 + ".msg";
                                         int i3 = 0;
                                         while (System.IO.File.Exists(fileName1))
                                         {
-                                            fileName1 = fileName2 + "_" + i3.ToString() + ".msg";
+                                            fileName1 = truncatedPath + "_" + i3.ToString() + ".msg";
                                             i3++;
                                         }
                                     }
@@ -606,7 +605,7 @@ namespace MacMBoxExport
 
                                     try
                                     {
-                                        FailedEMailsPerFolderCountList[index]++;
+                                        FailedEMailsPerFolderCountList[iFolderIndex]++;
                                         iTotFailedEmailsCount++;
                                         BeginInvokeOnMainThread(() =>
                                         {
@@ -619,13 +618,13 @@ namespace MacMBoxExport
                                         Log.WriteErrorLog(" " + resultString2 + " in VC.TPR22"); 
                                     }
 
-                                    NewFailedList.Add(f);
+                                    NewFailedList.Add(iMsgNo);
                                     continue;
                                 }
 
                                 try
                                 {
-                                    FailedEMailsPerFolderCountList[index]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[index]++; iTotConvertedEmailsCount++;
+                                    FailedEMailsPerFolderCountList[iFolderIndex]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[iFolderIndex]++; iTotConvertedEmailsCount++;
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         UpdateExportStatus();
@@ -642,7 +641,7 @@ namespace MacMBoxExport
                             {
                                 try
                                 {
-                                    inputListFinMBOXFileInfo[index].WriteMessage(messageVal);
+                                    inputListFinMBOXFileInfo[iFolderIndex].WriteMessage(messageVal);
 
                                 }
                                 catch (Exception ex1)
@@ -652,7 +651,7 @@ namespace MacMBoxExport
 
                                     try
                                     {
-                                        FailedEMailsPerFolderCountList[index]++;
+                                        FailedEMailsPerFolderCountList[iFolderIndex]++;
                                         iTotFailedEmailsCount++;
                                         BeginInvokeOnMainThread(() =>
                                         {
@@ -664,13 +663,13 @@ namespace MacMBoxExport
                                         string resultString2 = String.Format("{0} exception caught", ex2);
                                         Log.WriteErrorLog(" " + resultString2 + " in VC.TPR25"); 
                                     }
-                                    NewFailedList.Add(f);
+                                    NewFailedList.Add(iMsgNo);
                                     continue;
                                 }
 
                                 try
                                 {
-                                    FailedEMailsPerFolderCountList[index]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[index]++; iTotConvertedEmailsCount++;
+                                    FailedEMailsPerFolderCountList[iFolderIndex]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[iFolderIndex]++; iTotConvertedEmailsCount++;
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         UpdateExportStatus();
@@ -703,23 +702,23 @@ namespace MacMBoxExport
                                         fileName = iCurConvertedEMailsPerFolder.ToString();
                                     }
 
-                                    fileName1 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + ".mht";
+                                    fileName1 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + ".mht";
 
-                                    if (System.IO.File.Exists(fileName1)) { fileName1 = ""; fileName1 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + "_" + iCurConvertedEMailsPerFolder.ToString() + ".mht"; }
+                                    if (System.IO.File.Exists(fileName1)) { fileName1 = ""; fileName1 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + "_" + iCurConvertedEMailsPerFolder.ToString() + ".mht"; }
 
                                     try
                                     {
                                         if (fileName1.Length > 250)
                                         {
-                                            string fileName2 = "";
-                                            fileName2 = fileName1;
-                                            fileName2 = fileName2.Remove(250, fileName2.Length - 250);
-                                            fileName1 = fileName2;
+                                            string truncatedPath = "";
+                                            truncatedPath = fileName1;
+                                            truncatedPath = truncatedPath.Remove(250, truncatedPath.Length - 250);
+                                            fileName1 = truncatedPath;
                                             fileName1 = fileName1 + ".mht";
                                             int i3 = 0;
                                             while (System.IO.File.Exists(fileName1))
                                             {
-                                                fileName1 = fileName2 + "_" + i3.ToString() + ".mht";
+                                                fileName1 = truncatedPath + "_" + i3.ToString() + ".mht";
                                                 i3++;
                                             }
                                         }
@@ -760,7 +759,7 @@ namespace MacMBoxExport
 
                                         try
                                         {
-                                            FailedEMailsPerFolderCountList[index]++;
+                                            FailedEMailsPerFolderCountList[iFolderIndex]++;
                                             iTotFailedEmailsCount++;
                                             BeginInvokeOnMainThread(() =>
                                             {
@@ -772,13 +771,13 @@ namespace MacMBoxExport
                                             string resultString2 = String.Format("{0} exception caught", ex2);
                                             Log.WriteErrorLog(" " + resultString2 + " in VC.TPR32"); 
                                         }
-                                        NewFailedList.Add(f);
+                                        NewFailedList.Add(iMsgNo);
                                         continue;
                                     }
 
                                     try
                                     {
-                                        FailedEMailsPerFolderCountList[index]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[index]++; iTotConvertedEmailsCount++;
+                                        FailedEMailsPerFolderCountList[iFolderIndex]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[iFolderIndex]++; iTotConvertedEmailsCount++;
                                         BeginInvokeOnMainThread(() =>
                                         {
                                             UpdateExportStatus();
@@ -813,14 +812,14 @@ namespace MacMBoxExport
                                         }
 
                                         string  tempFileloc = strDestFilePath;
-                                        fileName1 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + ".html";
+                                        fileName1 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + ".html";
 
                                         try
                                         {
                                             if (System.IO.Directory.Exists(tempFileloc))
 
                                             {
-                                                tempFileloc = tempFileloc + "/" + curFolderList[index] +  "/Attachments";
+                                                tempFileloc = tempFileloc + "/" + curFolderList[iFolderIndex] +  "/Attachments";
 
                                                 try
                                                 {
@@ -843,21 +842,21 @@ namespace MacMBoxExport
                                         }
 
 
-                                        if (System.IO.File.Exists(fileName1)) { fileName1 = ""; fileName1 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + "_" + iCurConvertedEMailsPerFolder.ToString() + ".html"; }
+                                        if (System.IO.File.Exists(fileName1)) { fileName1 = ""; fileName1 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + "_" + iCurConvertedEMailsPerFolder.ToString() + ".html"; }
 
                                         try
                                         {
                                             if (fileName1.Length > 250)
                                             {
-                                                string fileName2 = "";
-                                                fileName2 = fileName1;
-                                                fileName2 = fileName2.Remove(250, fileName2.Length - 250);
-                                                fileName1 = fileName2;
+                                                string truncatedPath = "";
+                                                truncatedPath = fileName1;
+                                                truncatedPath = truncatedPath.Remove(250, truncatedPath.Length - 250);
+                                                fileName1 = truncatedPath;
                                                 fileName1 = fileName1 + ".html";
                                                 int i3 = 0;
                                                 while (System.IO.File.Exists(fileName1))
                                                 {
-                                                    fileName1 = fileName2 + "_" + i3.ToString() + ".html";
+                                                    fileName1 = truncatedPath + "_" + i3.ToString() + ".html";
                                                     i3++;
                                                 }
                                             }
@@ -899,7 +898,7 @@ namespace MacMBoxExport
 
                                             try
                                             {
-                                                FailedEMailsPerFolderCountList[index]++;
+                                                FailedEMailsPerFolderCountList[iFolderIndex]++;
                                                 iTotFailedEmailsCount++;
                                                 BeginInvokeOnMainThread(() =>
                                                 {
@@ -912,13 +911,13 @@ namespace MacMBoxExport
                                                 Log.WriteErrorLog(" " + resultString2 + " in VC.TPR40"); 
                                             }
 
-                                            NewFailedList.Add(f);
+                                            NewFailedList.Add(iMsgNo);
                                             continue;
                                         }
 
                                         try
                                         {
-                                            FailedEMailsPerFolderCountList[index]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[index]++; iTotConvertedEmailsCount++;
+                                            FailedEMailsPerFolderCountList[iFolderIndex]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[iFolderIndex]++; iTotConvertedEmailsCount++;
 
                                             BeginInvokeOnMainThread(() =>
                                             {
@@ -952,11 +951,11 @@ namespace MacMBoxExport
                                             string resultString = String.Format("{0} exception caught", ex1);
                                             Log.WriteErrorLog(" " + resultString + " in VC.TPR43"); 
                                         }
-                                        string messageReceivedTime1 = string.Empty;
+                                        string ccAddresses = string.Empty;
                                         try
                                         {
                                             if (messageVal.CC.Count > 0)
-                                            { messageReceivedTime1 = messageVal.CC.ToString(); }
+                                            { ccAddresses = messageVal.CC.ToString(); }
                                         }
                                         catch (Exception ex1)
                                         {
@@ -1000,8 +999,8 @@ namespace MacMBoxExport
                                                 fName = fName.Replace('\t', '_');
                                                 fName = fName.Replace('\n', '_');
 
-                                                string d = tempFileloc + "/" + fName;
-                                                attachment.Save(d);
+                                                string attachmentPath = tempFileloc + "/" + fName;
+                                                attachment.Save(attachmentPath);
                                             }
                                         }
                                         catch (Exception ex1) {
@@ -1014,18 +1013,18 @@ namespace MacMBoxExport
                                         string tempString2 = string.Empty;
                                         curSubject1 = string.Empty;
                                         tempString2 = string.Empty;
-                                        string tempString1 = string.Empty;
+                                        string charset = string.Empty;
                                         string curMsgBody = string.Empty;
                                         try
                                         {
-                                            tempString1 = "utf-8";
+                                            charset = "utf-8";
                                         }
                                         catch (Exception ex1) {
                                             string resultString = String.Format("{0} exception caught", ex1);
                                             Log.WriteErrorLog(" " + resultString + " in VC.TPR46"); 
                                         }
 
-                                        MsgSubject = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + tempString1 + "\"></head><body>";
+                                        MsgSubject = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + charset + "\"></head><body>";
                                         try
                                         {
                                             if (messageValDest.DeliveryTime.ToString().Length > 0)
@@ -1140,8 +1139,8 @@ namespace MacMBoxExport
                                 {
                                     if (!System.IO.File.Exists(strCsvFileName))
                                     {
-                                        string tempSL = "\"Date\",\"Subject\",\"Body\",\"From:\",\"To:\",\"CC:\",\"Attachments:\",\"Attachments Path:\"";
-                                        System.IO.File.WriteAllText(inputListFinCSVFolderInfo[index], tempSL, System.Text.Encoding.UTF8);
+                                        string csvHeader = "\"Date\",\"Subject\",\"Body\",\"From:\",\"To:\",\"CC:\",\"Attachments:\",\"Attachments Path:\"";
+                                        System.IO.File.WriteAllText(inputListFinCSVFolderInfo[iFolderIndex], csvHeader, System.Text.Encoding.UTF8);
 
                                     }
 
@@ -1152,10 +1151,10 @@ namespace MacMBoxExport
                                 }
 
 
-                                string tempSLEmail = string.Empty;
+                                string csvLine = string.Empty;
                                 try
                                 {
-                                    tempSLEmail = GetCSVStringFromEmail(messageValDest, messageVal, inputListFinCSVAttFolderInfo[index]);
+                                    csvLine = GetCSVStringFromEmail(messageValDest, messageVal, inputListFinCSVAttFolderInfo[iFolderIndex]);
 
                                 }
                                 catch (Exception ex1) {
@@ -1167,8 +1166,8 @@ namespace MacMBoxExport
                                 try
                                 {
 
-                                    System.IO.File.AppendAllText(inputListFinCSVFolderInfo[index], "\n");
-                                    System.IO.File.AppendAllText(inputListFinCSVFolderInfo[index], tempSLEmail);
+                                    System.IO.File.AppendAllText(inputListFinCSVFolderInfo[iFolderIndex], "\n");
+                                    System.IO.File.AppendAllText(inputListFinCSVFolderInfo[iFolderIndex], csvLine);
                                 }
                                 catch (Exception ex1)
                                 {
@@ -1178,7 +1177,7 @@ namespace MacMBoxExport
 
                                     try
                                     {
-                                        FailedEMailsPerFolderCountList[index]++;
+                                        FailedEMailsPerFolderCountList[iFolderIndex]++;
                                         iTotFailedEmailsCount++;
                                         BeginInvokeOnMainThread(() =>
                                         {
@@ -1190,14 +1189,14 @@ namespace MacMBoxExport
                                         string resultString2 = String.Format("{0} exception caught", ex2);
                                         Log.WriteErrorLog(" " + resultString2 + " in VC.TPR58"); 
                                     }
-                                    NewFailedList.Add(f);
+                                    NewFailedList.Add(iMsgNo);
                                     continue;
                                 }
 
 
                                 try
                                 {
-                                    FailedEMailsPerFolderCountList[index]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[index]++; iTotConvertedEmailsCount++;
+                                    FailedEMailsPerFolderCountList[iFolderIndex]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[iFolderIndex]++; iTotConvertedEmailsCount++;
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         UpdateExportStatus();
@@ -1215,18 +1214,18 @@ namespace MacMBoxExport
                             else if (iExportType == 12) //PDF Saving Option
                             {
 
-                                string fileName11 = System.IO.Path.GetTempPath();
-                                if (fileName11.Substring(fileName11.Length - 1, 1) != "/") { fileName11 = fileName11 + "/"; }
+                                string pdfAttachDir = System.IO.Path.GetTempPath();
+                                if (pdfAttachDir.Substring(pdfAttachDir.Length - 1, 1) != "/") { pdfAttachDir = pdfAttachDir + "/"; }
                                 string fileName1 = string.Empty;
 
                                 try
                                 {
-                                    fileName11 = fileName11 + "TalsaTix/Pdf";
+                                    pdfAttachDir = pdfAttachDir + "TalsaTix/Pdf";
 
-                                    if (!System.IO.Directory.Exists(fileName11)) { System.IO.Directory.CreateDirectory(fileName11); }
+                                    if (!System.IO.Directory.Exists(pdfAttachDir)) { System.IO.Directory.CreateDirectory(pdfAttachDir); }
                                     else
                                     {
-                                        foreach (string file in System.IO.Directory.EnumerateFiles(fileName11, "*.*", SearchOption.TopDirectoryOnly))
+                                        foreach (string file in System.IO.Directory.EnumerateFiles(pdfAttachDir, "*.*", SearchOption.TopDirectoryOnly))
                                         {
                                             // Delete each file found
                                             System.IO.File.Delete(file);
@@ -1257,23 +1256,23 @@ namespace MacMBoxExport
                                         fileName = iCurConvertedEMailsPerFolder.ToString();
                                     }
 
-                                    fileName2 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + ".html";
+                                    fileName2 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + ".html";
 
-                                    if (System.IO.File.Exists(fileName2)) { fileName2 = ""; fileName2 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + "_" + iCurConvertedEMailsPerFolder.ToString() + ".html"; }
+                                    if (System.IO.File.Exists(fileName2)) { fileName2 = ""; fileName2 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + "_" + iCurConvertedEMailsPerFolder.ToString() + ".html"; }
 
                                     try
                                     {
                                         if (fileName2.Length > 250)
                                         {
-                                            string fileName1112 = "";
-                                            fileName1112 = fileName2;
-                                            fileName1112 = fileName1112.Remove(250, fileName1112.Length - 250);
-                                            fileName2 = fileName1112;
+                                            string truncatedPath = "";
+                                            truncatedPath = fileName2;
+                                            truncatedPath = truncatedPath.Remove(250, truncatedPath.Length - 250);
+                                            fileName2 = truncatedPath;
                                             fileName2 = fileName2 + ".html";
                                             int i3 = 0;
                                             while (System.IO.File.Exists(fileName2))
                                             {
-                                                fileName2 = fileName1112 + "_" + i3.ToString() + ".html";
+                                                fileName2 = truncatedPath + "_" + i3.ToString() + ".html";
                                                 i3++;
                                             }
                                         }
@@ -1289,7 +1288,7 @@ namespace MacMBoxExport
                                     {
                                         System.IO.File.Delete(fileName2);
                                     }
-                                    else { fileName2 = strDestFilePath + "/" + ((fileName).ToString() + ".html"); }
+                                    else { fileName2 = strDestFilePath + "/" + fileName + ".html"; }
 
 
                                     string fileName3 = fileName2;
@@ -1307,7 +1306,7 @@ namespace MacMBoxExport
 
                                         try
                                         {
-                                            FailedEMailsPerFolderCountList[index]++;
+                                            FailedEMailsPerFolderCountList[iFolderIndex]++;
                                             iTotFailedEmailsCount++;
                                             BeginInvokeOnMainThread(() =>
                                             {
@@ -1336,7 +1335,7 @@ namespace MacMBoxExport
 
                                         try
                                         {
-                                            FailedEMailsPerFolderCountList[index]++;
+                                            FailedEMailsPerFolderCountList[iFolderIndex]++;
                                             iTotFailedEmailsCount++;
                                             BeginInvokeOnMainThread(() =>
                                             {
@@ -1359,11 +1358,11 @@ namespace MacMBoxExport
                                         string resultString = String.Format("{0} exception caught", ex1);
                                         Log.WriteErrorLog(" " + resultString + " in VC.TPR67"); 
                                     }
-                                    string messageReceivedTime1 = string.Empty;
+                                    string ccAddresses = string.Empty;
                                     try
                                     {
                                         if (messageVal.CC.Count > 0)
-                                        { messageReceivedTime1 = messageVal.CC.ToString(); }
+                                        { ccAddresses = messageVal.CC.ToString(); }
                                     }
                                     catch (Exception ex1) { 
                                         string resultString = String.Format("{0} exception caught", ex1);
@@ -1404,26 +1403,26 @@ namespace MacMBoxExport
                                         fName = fName.Replace('\t', '_');
                                         fName = fName.Replace('\n', '_');
 
-                                        string d = fileName11 + "/" + fName;
-                                        attachment.Save(d);
+                                        string attachmentPath = pdfAttachDir + "/" + fName;
+                                        attachment.Save(attachmentPath);
                                     }
                                     string MsgSubject = string.Empty;
                                     string curSubject1 = string.Empty;
                                     string tempString2 = string.Empty;
                                     curSubject1 = string.Empty;
                                     tempString2 = string.Empty;
-                                    string tempString1 = string.Empty;
+                                    string charset = string.Empty;
                                     string curMsgBody = string.Empty;
                                     try
                                     {
-                                        tempString1 = "utf-8";
+                                        charset = "utf-8";
                                     }
                                     catch (Exception ex1) { 
                                         string resultString = String.Format("{0} exception caught", ex1);
                                         Log.WriteErrorLog(" " + resultString + " in VC.TPR69"); 
                                     }
 
-                                    MsgSubject = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + tempString1 + "\"></head><body>";
+                                    MsgSubject = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + charset + "\"></head><body>";
                                     try
                                     {
                                         if (messageValDest.DeliveryTime.ToString().Length > 0)
@@ -1520,23 +1519,23 @@ namespace MacMBoxExport
                                     System.IO.File.WriteAllBytes(fileName3, Encoding.UTF8.GetBytes(MsgSubject));
 
                                     string fileName4 = "";
-                                    fileName4 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + ".pdf";
+                                    fileName4 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + ".pdf";
 
-                                    if (System.IO.File.Exists(fileName4)) { fileName4 = ""; fileName4 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + "_" + ConvertedEMailsPerFolderCountList[index].ToString() + ".pdf"; }
+                                    if (System.IO.File.Exists(fileName4)) { fileName4 = ""; fileName4 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + "_" + ConvertedEMailsPerFolderCountList[iFolderIndex].ToString() + ".pdf"; }
 
                                     try
                                     {
                                         if (fileName4.Length > 250)
                                         {
-                                            string fileName44 = "";
-                                            fileName44 = fileName4;
-                                            fileName44 = fileName44.Remove(250, fileName44.Length - 250);
-                                            fileName4 = fileName44;
+                                            string truncatedPath = "";
+                                            truncatedPath = fileName4;
+                                            truncatedPath = truncatedPath.Remove(250, truncatedPath.Length - 250);
+                                            fileName4 = truncatedPath;
                                             fileName4 = fileName4 + ".pdf";
                                             int i3 = 0;
                                             while (System.IO.File.Exists(fileName4))
                                             {
-                                                fileName4 = fileName44 + "_" + i3.ToString() + ".pdf";
+                                                fileName4 = truncatedPath + "_" + i3.ToString() + ".pdf";
                                                 i3++;
                                             }
                                         }
@@ -1552,7 +1551,7 @@ namespace MacMBoxExport
                                     {
                                         System.IO.File.Delete(fileName4);
                                     }
-                                    else { fileName4 = strDestFilePath + "/" + ConvertedEMailsPerFolderCountList[index].ToString() + ".pdf"; }
+                                    else { fileName4 = strDestFilePath + "/" + ConvertedEMailsPerFolderCountList[iFolderIndex].ToString() + ".pdf"; }
 
                                     try
                                     {
@@ -1583,7 +1582,7 @@ namespace MacMBoxExport
                                             PdfDocument document = new PdfDocument(reader, writer);
                                             iText.Layout.Document doc1 = new iText.Layout.Document(document);
 
-                                            foreach (string file in System.IO.Directory.EnumerateFiles(fileName11, "*.*", SearchOption.TopDirectoryOnly))
+                                            foreach (string file in System.IO.Directory.EnumerateFiles(pdfAttachDir, "*.*", SearchOption.TopDirectoryOnly))
                                             {
                                                 System.IO.FileInfo fi = new System.IO.FileInfo(file);
                                                 byte[] bytes1 = System.IO.File.ReadAllBytes(file);
@@ -1621,7 +1620,7 @@ namespace MacMBoxExport
 
                                     try
                                     {
-                                        FailedEMailsPerFolderCountList[index]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[index]++; iTotConvertedEmailsCount++;
+                                        FailedEMailsPerFolderCountList[iFolderIndex]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[iFolderIndex]++; iTotConvertedEmailsCount++;
 
                                         BeginInvokeOnMainThread(() =>
                                         {
@@ -1640,7 +1639,7 @@ namespace MacMBoxExport
 
                                     fileName1 = fileName3;
 
-                                    foreach (string file in System.IO.Directory.EnumerateFiles(fileName11, "*.*", SearchOption.TopDirectoryOnly))
+                                    foreach (string file in System.IO.Directory.EnumerateFiles(pdfAttachDir, "*.*", SearchOption.TopDirectoryOnly))
                                     {
                                         // Delete each file found
                                         System.IO.File.Delete(file);
@@ -1668,10 +1667,10 @@ namespace MacMBoxExport
                                     {
                                         try
                                         {
-                                            inputListFinTBFileInfo[index].WriteMessage(messageVal);
+                                            inputListFinTBFileInfo[iFolderIndex].WriteMessage(messageVal);
                                             try
                                             {
-                                                FailedEMailsPerFolderCountList[index]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[index]++; iTotConvertedEmailsCount++;
+                                                FailedEMailsPerFolderCountList[iFolderIndex]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[iFolderIndex]++; iTotConvertedEmailsCount++;
                                                 BeginInvokeOnMainThread(() =>
                                                 {
                                                     UpdateExportStatus();
@@ -1688,7 +1687,7 @@ namespace MacMBoxExport
                                             Log.WriteErrorLog(" " + resultString + " in VC.TPR85");
                                             try
                                             {
-                                                FailedEMailsPerFolderCountList[index]++;
+                                                FailedEMailsPerFolderCountList[iFolderIndex]++;
                                                 iTotFailedEmailsCount++;
                                                 BeginInvokeOnMainThread(() =>
                                                 {
@@ -1740,7 +1739,7 @@ namespace MacMBoxExport
 
                                             try
                                             {
-                                                FailedEMailsPerFolderCountList[index]++;
+                                                FailedEMailsPerFolderCountList[iFolderIndex]++;
                                                 iTotFailedEmailsCount++;
                                                 BeginInvokeOnMainThread(() =>
                                                 {
@@ -1768,7 +1767,7 @@ namespace MacMBoxExport
                                                     imapClientDest.AppendMessages(IMAPDestPath, messageVal);
                                                     try
                                                     {
-                                                        FailedEMailsPerFolderCountList[index]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[index]++; iTotConvertedEmailsCount++;
+                                                        FailedEMailsPerFolderCountList[iFolderIndex]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[iFolderIndex]++; iTotConvertedEmailsCount++;
                                                         BeginInvokeOnMainThread(() =>
                                                         {
                                                             UpdateExportStatus();
@@ -1799,7 +1798,7 @@ namespace MacMBoxExport
                                                 if (IMAPAppendAlertReturnFlag == 1)
                                                 {
                                                     iTotFailedEmailsCount++;
-                                                    FailedEMailsPerFolderCountList[index]++;
+                                                    FailedEMailsPerFolderCountList[iFolderIndex]++;
 
                                                     break;
                                                 }
@@ -1842,14 +1841,14 @@ namespace MacMBoxExport
 
                                     string tempFileloc = strDestFilePath;
 
-                                    fileName1 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + ".html";
+                                    fileName1 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + ".html";
 
                                     try
                                     {
                                         if (System.IO.Directory.Exists(tempFileloc))
 
                                         {
-                                            tempFileloc = tempFileloc + "/" + curFolderList[index]  + "/Attachments";
+                                            tempFileloc = tempFileloc + "/" + curFolderList[iFolderIndex]  + "/Attachments";
 
                                             try
 
@@ -1872,21 +1871,21 @@ namespace MacMBoxExport
                                         tempFileloc = strDestFilePath;
                                     }
 
-                                    if (System.IO.File.Exists(fileName1)) { fileName1 = ""; fileName1 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + "_" + iCurConvertedEMailsPerFolder.ToString() + ".html"; }
+                                    if (System.IO.File.Exists(fileName1)) { fileName1 = ""; fileName1 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + "_" + iCurConvertedEMailsPerFolder.ToString() + ".html"; }
 
                                     try
                                     {
                                         if (fileName1.Length > 250)
                                         {
-                                            string fileName11 = "";
-                                            fileName11 = fileName1;
-                                            fileName11 = fileName11.Remove(250, fileName11.Length - 250);
-                                            fileName1 = fileName11;
+                                            string truncatedPath = "";
+                                            truncatedPath = fileName1;
+                                            truncatedPath = truncatedPath.Remove(250, truncatedPath.Length - 250);
+                                            fileName1 = truncatedPath;
                                             fileName1 = fileName1 + ".html";
                                             int i3 = 0;
                                             while (System.IO.File.Exists(fileName1))
                                             {
-                                                fileName1 = fileName11 + "_" + i3.ToString() + ".html";
+                                                fileName1 = truncatedPath + "_" + i3.ToString() + ".html";
                                                 i3++;
                                             }
                                         }
@@ -1928,7 +1927,7 @@ namespace MacMBoxExport
 
                                         try
                                         {
-                                            FailedEMailsPerFolderCountList[index]++;
+                                            FailedEMailsPerFolderCountList[iFolderIndex]++;
                                             iTotFailedEmailsCount++;
                                             BeginInvokeOnMainThread(() =>
                                             {
@@ -1953,15 +1952,15 @@ namespace MacMBoxExport
                                         fileName5 = fileName5 + "doc";
                                         if (fileName5.Length > 250)
                                         {
-                                            string fileName22 = "";
-                                            fileName22 = fileName3;
-                                            fileName22 = fileName22.Remove(250, fileName22.Length - 250);
-                                            fileName5 = fileName22;
+                                            string truncatedPath = "";
+                                            truncatedPath = fileName3;
+                                            truncatedPath = truncatedPath.Remove(250, truncatedPath.Length - 250);
+                                            fileName5 = truncatedPath;
                                             fileName5 = fileName5 + ".doc";
                                             int i3 = 0;
                                             while (System.IO.File.Exists(fileName5))
                                             {
-                                                fileName5 = fileName22 + "_" + i3.ToString() + ".doc";
+                                                fileName5 = truncatedPath + "_" + i3.ToString() + ".doc";
                                                 i3++;
                                             }
                                         }
@@ -2001,11 +2000,11 @@ namespace MacMBoxExport
                                         string resultString = String.Format("{0} exception caught", ex1);
                                         Log.WriteErrorLog(" " + resultString + " in VC.TPR104"); 
                                     }
-                                    string messageReceivedTime1 = string.Empty;
+                                    string ccAddresses = string.Empty;
                                     try
                                     {
                                         if (messageVal.CC.Count > 0)
-                                        { messageReceivedTime1 = messageVal.CC.ToString(); }
+                                        { ccAddresses = messageVal.CC.ToString(); }
                                     }
                                     catch (Exception ex1) { 
                                         string resultString = String.Format("{0} exception caught", ex1);
@@ -2048,8 +2047,8 @@ namespace MacMBoxExport
                                             fName = fName.Replace('\t', '_');
                                             fName = fName.Replace('\n', '_');
 
-                                            string d = tempFileloc + "/" + fName;
-                                            attachment.Save(d);
+                                            string attachmentPath = tempFileloc + "/" + fName;
+                                            attachment.Save(attachmentPath);
                                         }
                                     }
                                     catch (Exception ex1) { 
@@ -2062,17 +2061,17 @@ namespace MacMBoxExport
                                     string tempString2 = string.Empty;
                                     curSubject1 = string.Empty;
                                     tempString2 = string.Empty;
-                                    string tempString1 = string.Empty;
+                                    string charset = string.Empty;
                                     string curMsgBody = string.Empty;
                                     try
                                     {
-                                        tempString1 = "utf-8";
+                                        charset = "utf-8";
                                     }
                                     catch (Exception ex1) { 
                                         string resultString = String.Format("{0} exception caught", ex1);
                                         Log.WriteErrorLog(" " + resultString + " in VC.TPR107"); }
 
-                                    MsgSubject = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + tempString1 + "\"></head><body>";
+                                    MsgSubject = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + charset + "\"></head><body>";
                                     try
                                     {
                                         if (messageValDest.DeliveryTime.ToString().Length > 0)
@@ -2168,11 +2167,11 @@ namespace MacMBoxExport
                                     try
                                     {
 
-                                        string fileName22 = fileName5.Substring(0, fileName5.Length - 5);
+                                        string docPathStem = fileName5.Substring(0, fileName5.Length - 5);
                                         int i3 = 1;
                                         while (System.IO.File.Exists(fileName5))
                                         {
-                                            fileName5 = fileName22 + "_" + i3.ToString() + ".doc";
+                                            fileName5 = docPathStem + "_" + i3.ToString() + ".doc";
                                             i3++;
                                         }
 
@@ -2189,7 +2188,7 @@ namespace MacMBoxExport
 
                                         try
                                         {
-                                            FailedEMailsPerFolderCountList[index]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[index]++; iTotConvertedEmailsCount++;
+                                            FailedEMailsPerFolderCountList[iFolderIndex]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[iFolderIndex]++; iTotConvertedEmailsCount++;
                                             BeginInvokeOnMainThread(() =>
                                             {
                                                 UpdateExportStatus();
@@ -2212,7 +2211,7 @@ namespace MacMBoxExport
                                         Log.WriteErrorLog(" " + resultString + " in VC.Thread115");
                                         try
                                         {
-                                            FailedEMailsPerFolderCountList[index]++;
+                                            FailedEMailsPerFolderCountList[iFolderIndex]++;
                                             iTotFailedEmailsCount++;
                                             BeginInvokeOnMainThread(() =>
                                             {
@@ -2259,14 +2258,14 @@ namespace MacMBoxExport
 
 
                                     string  tempFileloc = strDestFilePath;
-                                    fileName1 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + ".html";
+                                    fileName1 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + ".html";
 
                                     try
                                     {
                                         if (System.IO.Directory.Exists(tempFileloc))
 
                                         {
-                                            tempFileloc = tempFileloc + "/" + curFolderList[index]  + "/Attachments";
+                                            tempFileloc = tempFileloc + "/" + curFolderList[iFolderIndex]  + "/Attachments";
 
                                             try
                                             {
@@ -2292,21 +2291,21 @@ namespace MacMBoxExport
 
 
 
-                                    if (System.IO.File.Exists(fileName1)) { fileName1 = ""; fileName1 = strDestFilePath + "/" + curFolderList[index] + "/" + fileName + "_" + iCurConvertedEMailsPerFolder.ToString() + ".html"; }
+                                    if (System.IO.File.Exists(fileName1)) { fileName1 = ""; fileName1 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + "_" + iCurConvertedEMailsPerFolder.ToString() + ".html"; }
 
                                     try
                                     {
                                         if (fileName1.Length > 250)
                                         {
-                                            string fileName2 = "";
-                                            fileName2 = fileName1;
-                                            fileName2 = fileName2.Remove(250, fileName2.Length - 250);
-                                            fileName1 = fileName2;
+                                            string truncatedPath = "";
+                                            truncatedPath = fileName1;
+                                            truncatedPath = truncatedPath.Remove(250, truncatedPath.Length - 250);
+                                            fileName1 = truncatedPath;
                                             fileName1 = fileName1 + ".html";
                                             int i3 = 0;
                                             while (System.IO.File.Exists(fileName1))
                                             {
-                                                fileName1 = fileName2 + "_" + i3.ToString() + ".html";
+                                                fileName1 = truncatedPath + "_" + i3.ToString() + ".html";
                                                 i3++;
                                             }
                                         }
@@ -2348,7 +2347,7 @@ namespace MacMBoxExport
 
                                         try
                                         {
-                                            FailedEMailsPerFolderCountList[index]++;
+                                            FailedEMailsPerFolderCountList[iFolderIndex]++;
                                             iTotFailedEmailsCount++;
                                             BeginInvokeOnMainThread(() =>
                                             {
@@ -2374,15 +2373,15 @@ namespace MacMBoxExport
                                         fileName7 = fileName7 + "txt";
                                         if (fileName7.Length > 250)
                                         {
-                                            string fileName4 = "";
-                                            fileName4 = fileName3;
-                                            fileName4 = fileName4.Remove(250, fileName4.Length - 250);
-                                            fileName7 = fileName4;
+                                            string truncatedPath = "";
+                                            truncatedPath = fileName3;
+                                            truncatedPath = truncatedPath.Remove(250, truncatedPath.Length - 250);
+                                            fileName7 = truncatedPath;
                                             fileName7 = fileName7 + ".txt";
                                             int i3 = 0;
                                             while (System.IO.File.Exists(fileName7))
                                             {
-                                                fileName7 = fileName4 + "_" + i3.ToString() + ".txt";
+                                                fileName7 = truncatedPath + "_" + i3.ToString() + ".txt";
                                                 i3++;
                                             }
                                         }
@@ -2415,11 +2414,11 @@ namespace MacMBoxExport
                                         string resultString = String.Format("{0} exception caught", ex1);
                                         Log.WriteErrorLog(" " + resultString + " in VC.TPR127"); 
                                     }
-                                    string messageReceivedTime1 = string.Empty;
+                                    string ccAddresses = string.Empty;
                                     try
                                     {
                                         if (messageVal.CC.Count > 0)
-                                        { messageReceivedTime1 = messageVal.CC.ToString(); }
+                                        { ccAddresses = messageVal.CC.ToString(); }
                                     }
                                     catch (Exception ex1) { 
                                         string resultString = String.Format("{0} exception caught", ex1);
@@ -2462,8 +2461,8 @@ namespace MacMBoxExport
                                             fName = fName.Replace('\t', '_');
                                             fName = fName.Replace('\n', '_');
 
-                                            string d = tempFileloc + "/" + fName;
-                                            attachment.Save(d);
+                                            string attachmentPath = tempFileloc + "/" + fName;
+                                            attachment.Save(attachmentPath);
                                         }
                                     }
                                     catch (Exception ex1) { 
@@ -2476,18 +2475,18 @@ namespace MacMBoxExport
                                     string tempString2 = string.Empty;
                                     curSubject1 = string.Empty;
                                     tempString2 = string.Empty;
-                                    string tempString1 = string.Empty;
+                                    string charset = string.Empty;
                                     string curMsgBody = string.Empty;
                                     try
                                     {
-                                        tempString1 = "utf-8";
+                                        charset = "utf-8";
                                     }
                                     catch (Exception ex1) {
                                         string resultString = String.Format("{0} exception caught", ex1);
                                         Log.WriteErrorLog(" " + resultString + " in VC.TPR130"); 
                                     }
 
-                                    MsgSubject = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + tempString1 + "\"></head><body>";
+                                    MsgSubject = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + charset + "\"></head><body>";
 
                                     try
                                     {
@@ -2582,11 +2581,11 @@ namespace MacMBoxExport
                                     try
                                     {
 
-                                        string fileName8 = fileName7.Substring(0, fileName7.Length - 5);
+                                        string txtPathStem = fileName7.Substring(0, fileName7.Length - 5);
                                         int i3 = 1;
                                         while (System.IO.File.Exists(fileName7))
                                         {
-                                            fileName7 = fileName8 + "_" + i3.ToString() + ".txt";
+                                            fileName7 = txtPathStem + "_" + i3.ToString() + ".txt";
                                             i3++;
                                         }
 
@@ -2605,7 +2604,7 @@ namespace MacMBoxExport
 
                                         try
                                         {
-                                            FailedEMailsPerFolderCountList[index]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[index]++; iTotConvertedEmailsCount++;
+                                            FailedEMailsPerFolderCountList[iFolderIndex]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[iFolderIndex]++; iTotConvertedEmailsCount++;
                                             BeginInvokeOnMainThread(() =>
                                             {
                                                 UpdateExportStatus();
@@ -2627,7 +2626,7 @@ namespace MacMBoxExport
                                         Log.WriteErrorLog(" " + resultString + " in VC.TPR138");
                                         try
                                         {
-                                            FailedEMailsPerFolderCountList[index]++;
+                                            FailedEMailsPerFolderCountList[iFolderIndex]++;
                                             iTotFailedEmailsCount++;
                                             BeginInvokeOnMainThread(() =>
                                             {
@@ -2652,11 +2651,11 @@ namespace MacMBoxExport
                             {
                                 try
                                 {
-                                    string fileName = inputListFinOLMFolderInfo[index] + "/" + "message_0000" + tempIndex1.ToString() + ".xml";
-                                    CreateXMLFile(messageVal, messageValDest, fileName, inputListFinOLMFolderInfo[index]);
+                                    string fileName = inputListFinOLMFolderInfo[iFolderIndex] + "/" + "message_0000" + iMsgFileNo.ToString() + ".xml";
+                                    CreateXMLFile(messageVal, messageValDest, fileName, inputListFinOLMFolderInfo[iFolderIndex]);
                                     try
                                     {
-                                        FailedEMailsPerFolderCountList[index]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[index]++; iTotConvertedEmailsCount++;
+                                        FailedEMailsPerFolderCountList[iFolderIndex]--; iTotFailedEmailsCount--; ConvertedEMailsPerFolderCountList[iFolderIndex]++; iTotConvertedEmailsCount++;
                                         BeginInvokeOnMainThread(() =>
                                         {
                                             UpdateExportStatus();
@@ -2672,7 +2671,7 @@ namespace MacMBoxExport
 
                             try
                             {
-                                IntermediateProgress = index * ProgressValue + ConvertedEMailsPerFolderCountList[index] * (ProgressValue / TotEMailsPerFolderCountList[index]);
+                                IntermediateProgress = iFolderIndex * ProgressValue + ConvertedEMailsPerFolderCountList[iFolderIndex] * (ProgressValue / TotEMailsPerFolderCountList[iFolderIndex]);
 
                                 BeginInvokeOnMainThread(() =>
                                 {
@@ -2692,9 +2691,9 @@ namespace MacMBoxExport
                         catch (Exception ex1) { 
                             string resultString = String.Format("{0} exception caught", ex1);
                             Log.WriteErrorLog(" " + resultString + " in VC.TPR95");
-                            NewFailedList.Add(f); }
+                            NewFailedList.Add(iMsgNo); }
 
-                        tempIndex++;
+                        iMsgFileNo++;
                     }
 
                 }
@@ -2702,13 +2701,13 @@ namespace MacMBoxExport
                 {
                     try
                     {
-                        string fileName1 = "Mail not converted number : " + iTotalMessages.ToString();
+                        string logLine = "Mail not converted number : " + iTotalMessages.ToString();
 
                         if (curSubjectEncode.Length > 0)
                         {
-                            fileName1 = "Previous Mail converted number(Mail Subject_From_Date): " + curSubject.ToString() + "(" + curSubjectEncode + ")";
+                            logLine = "Previous Mail converted number(Mail Subject_From_Date): " + curSubject.ToString() + "(" + curSubjectEncode + ")";
                         }
-                        Log.WriteErrorLog(" " + fileName1 + " in VC.ThreadPR20");
+                        Log.WriteErrorLog(" " + logLine + " in VC.ThreadPR20");
                     }
                     catch (Exception ex1)
                     {
@@ -2716,7 +2715,7 @@ namespace MacMBoxExport
                         string resultString = String.Format("{0} exception caught", ex1);
                         Log.WriteErrorLog(" " + resultString + " in VC.ThreadPR21");
                     }
-                    NewFailedList.Add(f);
+                    NewFailedList.Add(iMsgNo);
                 }
 
 
