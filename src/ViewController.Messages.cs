@@ -24,9 +24,9 @@ namespace MacMBoxExport
                 try
                 {
                     string strTimeNow = System.DateTime.Now.ToString("dd-MM-yyyy hh-mm");
-                    string strZipFileNameO = "Outlook for Mac Archive_" + strTimeNow + ".olm";
-                    string strOLMPathO = strDestFilePath + "/" + strZipFileNameO;
-                    CreateOLMFile(strDestFilePath, strOLMPathO);
+                    string strOLMFileName = "Outlook for Mac Archive_" + strTimeNow + ".olm";
+                    string strOLMPath = strDestFilePath + "/" + strOLMFileName;
+                    CreateOLMFile(strDestFilePath, strOLMPath);
                 }
                 catch (Exception ex)
                 {
@@ -757,8 +757,7 @@ namespace MacMBoxExport
                     break;
                 }
 
-                List<ImapPageInfo> singleFolderPageInfoList = new List<ImapPageInfo>();
-                singleFolderPageInfoList = pagesListArr[i];
+                List<ImapPageInfo> singleFolderPageInfoList = pagesListArr[i];
 
                 int iFolderIndex = i;
                 try
@@ -870,8 +869,7 @@ namespace MacMBoxExport
                 if (ReturnValue == 1001)
                 {
                     imapClientDest.Dispose();
-                    int iport = 993;
-                    iport = int.Parse(IMAPPortDest);
+                    int iport = int.Parse(IMAPPortDest);
 
                     try
                     {

@@ -30,7 +30,7 @@ namespace MacMBoxExport
 
                 try
                 {
-                    string strAttacmentTage = string.Empty;
+                    string strAttachmentTag = string.Empty;
 
                     string strFolderCalledAttachment = strFolderPath + @"/" + "com.microsoft.__Attachments";
 
@@ -42,7 +42,7 @@ namespace MacMBoxExport
                         }
                         try
                         {
-                            strAttacmentTage = "<" + "OPFMessageCopyAttachmentList" + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">";
+                            strAttachmentTag = "<" + "OPFMessageCopyAttachmentList" + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">";
                         }
                         catch (Exception ex)
                         {
@@ -114,10 +114,10 @@ namespace MacMBoxExport
                                     }
                                     else
                                     {
-                                        int iPostotion = strAttachmentFileName.LastIndexOf(".");
-                                        if (iPostotion != -1)
+                                        int iDotIndex = strAttachmentFileName.LastIndexOf(".");
+                                        if (iDotIndex != -1)
                                         {
-                                            strAttachmentExtension = strAttachmentFileName.Substring(iPostotion + 1);
+                                            strAttachmentExtension = strAttachmentFileName.Substring(iDotIndex + 1);
                                         }
                                     }
 
@@ -125,9 +125,9 @@ namespace MacMBoxExport
 
                                     strAttachmentInfo += " ";
 
-                                    string strFileSize = @"X";
+                                    string strHexFormat = @"X";
 
-                                    string strLength = (lAttachmentFileSize).ToString(strFileSize);
+                                    string strLength = (lAttachmentFileSize).ToString(strHexFormat);
 
                                     strAttachmentInfo += "OPFAttachmentContentFileSize" + "=" + "\"" + strLength + "\"";
 
@@ -158,7 +158,7 @@ namespace MacMBoxExport
                                     strAttachmentInfo += "OPFAttachmentURL" + "=" + "\"" + SecurityElement.Escape(strAttachmentLocalURL) + "\"" + @"></messageAttachment>";
 
 
-                                    strAttacmentTage += strAttachmentInfo;
+                                    strAttachmentTag += strAttachmentInfo;
                                 }
                             }
                             catch (Exception ex)
@@ -185,10 +185,10 @@ namespace MacMBoxExport
 
                                 string strAttachmentExtension = string.Empty;
 
-                                int iPostotion = mailAttachment.Name.LastIndexOf(".");
-                                if (iPostotion != -1)
+                                int iDotIndex = mailAttachment.Name.LastIndexOf(".");
+                                if (iDotIndex != -1)
                                 {
-                                    strAttachmentExtension = mailAttachment.Name.Substring(iPostotion + 1);
+                                    strAttachmentExtension = mailAttachment.Name.Substring(iDotIndex + 1);
                                 }
 
                                 strAttachmentInfo += "OPFAttachmentContentExtension" + "=" + "\"" + SecurityElement.Escape(strAttachmentExtension) + "\"";
@@ -196,9 +196,9 @@ namespace MacMBoxExport
                                 strAttachmentInfo += " ";
 
 
-                                string strFileSize = @"X";
+                                string strHexFormat = @"X";
 
-                                string strLength = (lAttachmentFileSize).ToString(strFileSize);
+                                string strLength = (lAttachmentFileSize).ToString(strHexFormat);
 
                                 strAttachmentInfo += "OPFAttachmentContentFileSize" + "=" + "\"" + strLength + "\"";
 
@@ -220,7 +220,7 @@ namespace MacMBoxExport
 
                                 strAttachmentInfo += "OPFAttachmentURL" + "=" + "\"" + SecurityElement.Escape(strAttachmentLocalURL) + "\"" + @"></messageAttachment>";
 
-                                strAttacmentTage += strAttachmentInfo;
+                                strAttachmentTag += strAttachmentInfo;
                             }
                         }
                         catch (Exception ex)
@@ -232,14 +232,14 @@ namespace MacMBoxExport
 
                     if (mailMessage.Attachments.Count > 0 || mapiMessage.Attachments.Count > 0)
                     {
-                        strAttacmentTage += "</OPFMessageCopyAttachmentList>";
+                        strAttachmentTag += "</OPFMessageCopyAttachmentList>";
 
                         // insert attachmentTag before attribute <OPFMessageCopyBody
-                        string strAttachmentCopyTage = "<OPFMessageCopyBody";
+                        string strCopyBodyTag = "<OPFMessageCopyBody";
 
-                        int iCopyTageIndex = str.IndexOf(strAttachmentCopyTage, 0);
+                        int iCopyBodyTagIndex = str.IndexOf(strCopyBodyTag, 0);
 
-                        str = str.Insert(iCopyTageIndex, strAttacmentTage);
+                        str = str.Insert(iCopyBodyTagIndex, strAttachmentTag);
                     }
                 }
                 catch (Exception ex)
@@ -261,28 +261,28 @@ namespace MacMBoxExport
 
                     /* <OPFMessageCopyBody xml:space="preserve"></OPFMessageCopyBody>*/
 
-                    string strStartCopyTage = string.Empty;
-                    string strEndCopyTage = string.Empty;
+                    string strStartCopyTag = string.Empty;
+                    string strEndCopyTag = string.Empty;
 
                     if (mapiMessage.BodyType == Aspose.Email.Mapi.BodyContentType.Html)
                     {
-                        strStartCopyTage = "<OPFMessageCopyHTMLBody";
-                        strEndCopyTage = "</OPFMessageCopyHTMLBody>";
+                        strStartCopyTag = "<OPFMessageCopyHTMLBody";
+                        strEndCopyTag = "</OPFMessageCopyHTMLBody>";
                     }
                     else
                     {
-                        strStartCopyTage = "<OPFMessageCopyBody";
-                        strEndCopyTage = "</OPFMessageCopyBody>";
+                        strStartCopyTag = "<OPFMessageCopyBody";
+                        strEndCopyTag = "</OPFMessageCopyBody>";
                     }
 
-                    int iMessageBodyCopyTageIndex = str.IndexOf(strStartCopyTage, 0);
+                    int iMessageBodyCopyTagIndex = str.IndexOf(strStartCopyTag, 0);
 
-                    int iEndTageIndex = str.IndexOf(strEndCopyTage, iMessageBodyCopyTageIndex);
+                    int iEndTagIndex = str.IndexOf(strEndCopyTag, iMessageBodyCopyTagIndex);
 
-                    iEndTageIndex += strEndCopyTage.Length;
+                    iEndTagIndex += strEndCopyTag.Length;
 
 
-                    str = str.Remove(iMessageBodyCopyTageIndex, iEndTageIndex - iMessageBodyCopyTageIndex);
+                    str = str.Remove(iMessageBodyCopyTagIndex, iEndTagIndex - iMessageBodyCopyTagIndex);
 
                     string strCopyMessageBody = string.Empty;
                     string strMessageBody = string.Empty;
@@ -299,9 +299,9 @@ namespace MacMBoxExport
                     strMessageBody = strMessageBody.Replace("<", "&lt;");
                     strMessageBody = strMessageBody.Replace(">", "&gt;");
 
-                    strCopyMessageBody = strStartCopyTage + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + strMessageBody + strEndCopyTage;
+                    strCopyMessageBody = strStartCopyTag + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + strMessageBody + strEndCopyTag;
 
-                    str = str.Insert(iMessageBodyCopyTageIndex, strCopyMessageBody);
+                    str = str.Insert(iMessageBodyCopyTagIndex, strCopyMessageBody);
                 }
                 catch (Exception ex)
                 {
@@ -317,41 +317,41 @@ namespace MacMBoxExport
                      <emailAddress OPFContactEmailAddressAddress="..." OPFContactEmailAddressName="..." OPFContactEmailAddressType="0"></emailAddress>
                      </OPFMessageCopyCCAddresses>*/
 
-                    string strCCAddressTage = string.Empty;
+                    string strCCAddressTag = string.Empty;
 
                     if (mailMessage.CC.Count > 0)
                     {
-                        strCCAddressTage = "<" + "OPFMessageCopyCCAddresses" + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">";
+                        strCCAddressTag = "<" + "OPFMessageCopyCCAddresses" + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">";
                     }
                     for (int iIndex = 0; iIndex < mailMessage.CC.Count; iIndex++)
                     {
                         string strCCEmailNickName = mailMessage.CC[iIndex].User;
                         string strCCEmailAddress = mailMessage.CC[iIndex].Address;
 
-                        strCCAddressTage += "<" + "emailAddress" + " " + "xml:space=" + "\"" + "preserve" + "\"" + " ";
+                        strCCAddressTag += "<" + "emailAddress" + " " + "xml:space=" + "\"" + "preserve" + "\"" + " ";
 
-                        strCCAddressTage += "OPFContactEmailAddressAddress" + "=" + "\"" + SecurityElement.Escape(strCCEmailAddress) + "\"" + " ";
+                        strCCAddressTag += "OPFContactEmailAddressAddress" + "=" + "\"" + SecurityElement.Escape(strCCEmailAddress) + "\"" + " ";
 
-                        strCCAddressTage += "OPFContactEmailAddressName" + "=" + "\"" + SecurityElement.Escape(strCCEmailNickName) + "\"" + " ";
+                        strCCAddressTag += "OPFContactEmailAddressName" + "=" + "\"" + SecurityElement.Escape(strCCEmailNickName) + "\"" + " ";
 
-                        strCCAddressTage += "OPFContactEmailAddressType" + "=" + "\"" + "0\"" + ">" + "</emailAddress>";
+                        strCCAddressTag += "OPFContactEmailAddressType" + "=" + "\"" + "0\"" + ">" + "</emailAddress>";
                     }
 
                     if (mailMessage.CC.Count > 0)
                     {
-                        strCCAddressTage += "</OPFMessageCopyCCAddresses>";
+                        strCCAddressTag += "</OPFMessageCopyCCAddresses>";
                     }
 
 
-                    if (mailMessage.CC.Count > 0 && strCCAddressTage.Length > 0)
+                    if (mailMessage.CC.Count > 0 && strCCAddressTag.Length > 0)
                     {
 
                         // insert Cc address before <OPFMessageCopyToAddresses
-                        string strCCAddressopyTage = "<OPFMessageCopyToAddresses";
+                        string strToAddressCopyTag = "<OPFMessageCopyToAddresses";
 
-                        int iCCAddressTageIndex = str.IndexOf(strCCAddressopyTage, 0);
+                        int iCCAddressTagIndex = str.IndexOf(strToAddressCopyTag, 0);
 
-                        str = str.Insert(iCCAddressTageIndex, strCCAddressTage);
+                        str = str.Insert(iCCAddressTagIndex, strCCAddressTag);
                     }
                 }
                 catch (Exception ex)
@@ -372,19 +372,19 @@ namespace MacMBoxExport
 
                     // must set start and end position
 
-                    string strStartFromAddressCopyTage = "<OPFMessageCopyFromAddresses";
-                    string strEndFromAddressCopyTage = "</OPFMessageCopyFromAddresses>";
+                    string strStartFromAddressCopyTag = "<OPFMessageCopyFromAddresses";
+                    string strEndFromAddressCopyTag = "</OPFMessageCopyFromAddresses>";
 
                     // remove all duplcated fields to avoid XML update errors
 
-                    int iStartFromAddressCopyTageIndex = str.IndexOf(strStartFromAddressCopyTage, 0);
+                    int iStartFromAddressCopyTagIndex = str.IndexOf(strStartFromAddressCopyTag, 0);
 
-                    int iEndFromAddressTageIndex = str.IndexOf(strEndFromAddressCopyTage, iStartFromAddressCopyTageIndex);
+                    int iEndFromAddressTagIndex = str.IndexOf(strEndFromAddressCopyTag, iStartFromAddressCopyTagIndex);
 
-                    iEndFromAddressTageIndex += strEndFromAddressCopyTage.Length;
+                    iEndFromAddressTagIndex += strEndFromAddressCopyTag.Length;
 
 
-                    str = str.Remove(iStartFromAddressCopyTageIndex, iEndFromAddressTageIndex - iStartFromAddressCopyTageIndex);
+                    str = str.Remove(iStartFromAddressCopyTagIndex, iEndFromAddressTagIndex - iStartFromAddressCopyTagIndex);
 
                     string strCopyFromAddressBody = "<OPFMessageCopyFromAddresses" + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">";
 
@@ -405,7 +405,7 @@ namespace MacMBoxExport
 
                     strCopyFromAddressBody += "</OPFMessageCopyFromAddresses>";
 
-                    str = str.Insert(iStartFromAddressCopyTageIndex, strCopyFromAddressBody);
+                    str = str.Insert(iStartFromAddressCopyTagIndex, strCopyFromAddressBody);
                 }
                 catch (Exception ex)
                 {
@@ -426,16 +426,16 @@ namespace MacMBoxExport
 
                     // must set start and end position
 
-                    string strStartToAddressCopyTage = "<OPFMessageCopyToAddresses";
-                    string strEndToAddressCopyTage = "</OPFMessageCopyToAddresses>";
+                    string strStartToAddressCopyTag = "<OPFMessageCopyToAddresses";
+                    string strEndToAddressCopyTag = "</OPFMessageCopyToAddresses>";
 
-                    int iToAddressCopyTageIndex = str.IndexOf(strStartToAddressCopyTage, 0);
+                    int iToAddressCopyTagIndex = str.IndexOf(strStartToAddressCopyTag, 0);
 
-                    int iEndToAddressTageIndex = str.IndexOf(strEndToAddressCopyTage, iToAddressCopyTageIndex);
+                    int iEndToAddressTagIndex = str.IndexOf(strEndToAddressCopyTag, iToAddressCopyTagIndex);
 
-                    iEndToAddressTageIndex += strEndToAddressCopyTage.Length;
+                    iEndToAddressTagIndex += strEndToAddressCopyTag.Length;
 
-                    str = str.Remove(iToAddressCopyTageIndex, iEndToAddressTageIndex - iToAddressCopyTageIndex);
+                    str = str.Remove(iToAddressCopyTagIndex, iEndToAddressTagIndex - iToAddressCopyTagIndex);
 
                     string strCopyToAddressBody = "<OPFMessageCopyToAddresses" + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">";
 
@@ -457,7 +457,7 @@ namespace MacMBoxExport
                     strCopyToAddressBody += "</OPFMessageCopyToAddresses>";
 
 
-                    str = str.Insert(iToAddressCopyTageIndex, strCopyToAddressBody);
+                    str = str.Insert(iToAddressCopyTagIndex, strCopyToAddressBody);
                 }
                 catch (Exception ex)
                 {
@@ -471,25 +471,25 @@ namespace MacMBoxExport
 
                     /*   <OPFMessageCopySubject xml:space="preserve">Qz测试邮件-1</OPFMessageCopySubject>*/
 
-                    string strSubjectCopyTage = "<OPFMessageCopySubject";
+                    string strSubjectCopyTag = "<OPFMessageCopySubject";
 
-                    string strEndSubjectCopyTage = "</OPFMessageCopySubject>";
+                    string strEndSubjectCopyTag = "</OPFMessageCopySubject>";
 
-                    int iSubjectCopyTageIndex = str.IndexOf(strSubjectCopyTage, 0);
+                    int iSubjectCopyTagIndex = str.IndexOf(strSubjectCopyTag, 0);
 
-                    int iEndSubjectTageIndex = str.IndexOf(strEndSubjectCopyTage, iSubjectCopyTageIndex);
+                    int iEndSubjectTagIndex = str.IndexOf(strEndSubjectCopyTag, iSubjectCopyTagIndex);
 
-                    iEndSubjectTageIndex += strEndSubjectCopyTage.Length;
+                    iEndSubjectTagIndex += strEndSubjectCopyTag.Length;
 
 
-                    str = str.Remove(iSubjectCopyTageIndex, iEndSubjectTageIndex - iSubjectCopyTageIndex);
+                    str = str.Remove(iSubjectCopyTagIndex, iEndSubjectTagIndex - iSubjectCopyTagIndex);
 
                     string strSubjectBody = string.Empty;
 
-                    strSubjectBody = strSubjectCopyTage + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + SecurityElement.Escape(mapiMessage.Subject) + strEndSubjectCopyTage;
+                    strSubjectBody = strSubjectCopyTag + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + SecurityElement.Escape(mapiMessage.Subject) + strEndSubjectCopyTag;
 
 
-                    str = str.Insert(iSubjectCopyTageIndex, strSubjectBody);
+                    str = str.Insert(iSubjectCopyTagIndex, strSubjectBody);
                 }
                 catch (Exception ex)
                 {
@@ -505,27 +505,27 @@ namespace MacMBoxExport
                         <OPFMessageCopyReceivedTime xml:space="preserve">2018-03-21T12:34:51</OPFMessageCopyReceivedTime>
                         <OPFMessageCopySentTime xml:space="preserve">2018-03-21T12:34:51</OPFMessageCopySentTime>
                         */
-                    string strStartDateCopyTage = "<OPFMessageCopyModDate";
+                    string strStartDateCopyTag = "<OPFMessageCopyModDate";
 
-                    string strEndDatetCopyTage = "</OPFMessageCopyModDate>";
+                    string strEndDateCopyTag = "</OPFMessageCopyModDate>";
 
-                    int iStartDateCopyTageIndex = str.IndexOf(strStartDateCopyTage, 0);
+                    int iStartDateCopyTagIndex = str.IndexOf(strStartDateCopyTag, 0);
 
-                    int iEndDateTageIndex = str.IndexOf(strEndDatetCopyTage, iStartDateCopyTageIndex);
+                    int iEndDateTagIndex = str.IndexOf(strEndDateCopyTag, iStartDateCopyTagIndex);
 
-                    iEndDateTageIndex += strEndDatetCopyTage.Length;
+                    iEndDateTagIndex += strEndDateCopyTag.Length;
 
 
-                    str = str.Remove(iStartDateCopyTageIndex, iEndDateTageIndex - iStartDateCopyTageIndex);
+                    str = str.Remove(iStartDateCopyTagIndex, iEndDateTagIndex - iStartDateCopyTagIndex);
 
 
                     string strDateBody = string.Empty;
 
                     string dateValue = mapiMessage.DeliveryTime.ToString("s");
 
-                    strDateBody = strStartDateCopyTage + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + dateValue + strEndDatetCopyTage;
+                    strDateBody = strStartDateCopyTag + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + dateValue + strEndDateCopyTag;
 
-                    str = str.Insert(iStartDateCopyTageIndex, strDateBody);
+                    str = str.Insert(iStartDateCopyTagIndex, strDateBody);
                 }
                 catch (Exception ex)
                 {
@@ -537,27 +537,27 @@ namespace MacMBoxExport
                 {
                     // update receiveTime
 
-                    string strStartReceiveTimeTage = "<OPFMessageCopyReceivedTime";
+                    string strStartReceiveTimeTag = "<OPFMessageCopyReceivedTime";
 
-                    string strEndReceiveTimetCopyTage = "</OPFMessageCopyReceivedTime>";
+                    string strEndReceiveTimeCopyTag = "</OPFMessageCopyReceivedTime>";
 
-                    int iStartReceiveTimeTageIndex = str.IndexOf(strStartReceiveTimeTage, 0);
+                    int iStartReceiveTimeTagIndex = str.IndexOf(strStartReceiveTimeTag, 0);
 
-                    int iEndReceiveTimetTageIndex = str.IndexOf(strEndReceiveTimetCopyTage, iStartReceiveTimeTageIndex);
+                    int iEndReceiveTimeTagIndex = str.IndexOf(strEndReceiveTimeCopyTag, iStartReceiveTimeTagIndex);
 
-                    iEndReceiveTimetTageIndex += strEndReceiveTimetCopyTage.Length;
+                    iEndReceiveTimeTagIndex += strEndReceiveTimeCopyTag.Length;
 
 
-                    str = str.Remove(iStartReceiveTimeTageIndex, iEndReceiveTimetTageIndex - iStartReceiveTimeTageIndex);
+                    str = str.Remove(iStartReceiveTimeTagIndex, iEndReceiveTimeTagIndex - iStartReceiveTimeTagIndex);
 
 
                     string strReceiveTimeBody = string.Empty;
 
                     string receiveValue = mapiMessage.DeliveryTime.ToString("s");
 
-                    strReceiveTimeBody = strStartReceiveTimeTage + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + receiveValue + strEndReceiveTimetCopyTage;
+                    strReceiveTimeBody = strStartReceiveTimeTag + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + receiveValue + strEndReceiveTimeCopyTag;
 
-                    str = str.Insert(iStartReceiveTimeTageIndex, strReceiveTimeBody);
+                    str = str.Insert(iStartReceiveTimeTagIndex, strReceiveTimeBody);
                 }
                 catch (Exception ex)
                 {
@@ -569,27 +569,27 @@ namespace MacMBoxExport
                 {
                     // update sentTime
 
-                    string strStartSentTimeTage = "<OPFMessageCopySentTime";
+                    string strStartSentTimeTag = "<OPFMessageCopySentTime";
 
-                    string strEndSentTimetCopyTage = "</OPFMessageCopySentTime>";
+                    string strEndSentTimeCopyTag = "</OPFMessageCopySentTime>";
 
-                    int iStartSentTimeTageIndex = str.IndexOf(strStartSentTimeTage, 0);
+                    int iStartSentTimeTagIndex = str.IndexOf(strStartSentTimeTag, 0);
 
-                    int iEndSentTimetTageIndex = str.IndexOf(strEndSentTimetCopyTage, iStartSentTimeTageIndex);
+                    int iEndSentTimeTagIndex = str.IndexOf(strEndSentTimeCopyTag, iStartSentTimeTagIndex);
 
-                    iEndSentTimetTageIndex += strEndSentTimetCopyTage.Length;
+                    iEndSentTimeTagIndex += strEndSentTimeCopyTag.Length;
 
 
-                    str = str.Remove(iStartSentTimeTageIndex, iEndSentTimetTageIndex - iStartSentTimeTageIndex);
+                    str = str.Remove(iStartSentTimeTagIndex, iEndSentTimeTagIndex - iStartSentTimeTagIndex);
 
 
                     string strSentTimeBody = string.Empty;
 
                     string sentValue = mapiMessage.DeliveryTime.ToString("s");
 
-                    strSentTimeBody = strStartSentTimeTage + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + sentValue + strEndSentTimetCopyTage;
+                    strSentTimeBody = strStartSentTimeTag + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + sentValue + strEndSentTimeCopyTag;
 
-                    str = str.Insert(iStartSentTimeTageIndex, strSentTimeBody);
+                    str = str.Insert(iStartSentTimeTagIndex, strSentTimeBody);
                 }
                 catch (Exception ex)
                 {
@@ -603,24 +603,24 @@ namespace MacMBoxExport
                     try
                     {
 
-                        string strGetHasHTMLCopyTage = "<OPFMessageGetHasHTML";
+                        string strGetHasHTMLCopyTag = "<OPFMessageGetHasHTML";
 
-                        string strEndGetHasHTMLCopyTage = "</OPFMessageGetHasHTML>";
+                        string strEndGetHasHTMLCopyTag = "</OPFMessageGetHasHTML>";
 
-                        int iGetHasHTMLCopyTageIndex = str.IndexOf(strGetHasHTMLCopyTage, 0);
+                        int iGetHasHTMLCopyTagIndex = str.IndexOf(strGetHasHTMLCopyTag, 0);
 
-                        int iEndGetHasHTMLTageIndex = str.IndexOf(strEndGetHasHTMLCopyTage, iGetHasHTMLCopyTageIndex);
+                        int iEndGetHasHTMLTagIndex = str.IndexOf(strEndGetHasHTMLCopyTag, iGetHasHTMLCopyTagIndex);
 
-                        iEndGetHasHTMLTageIndex += strEndGetHasHTMLCopyTage.Length;
+                        iEndGetHasHTMLTagIndex += strEndGetHasHTMLCopyTag.Length;
 
-                        str = str.Remove(iGetHasHTMLCopyTageIndex, iEndGetHasHTMLTageIndex - iGetHasHTMLCopyTageIndex);
+                        str = str.Remove(iGetHasHTMLCopyTagIndex, iEndGetHasHTMLTagIndex - iGetHasHTMLCopyTagIndex);
 
 
                         string strGetHasHTMLBody = string.Empty;
 
-                        strGetHasHTMLBody = strGetHasHTMLCopyTage + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + "1" + strEndGetHasHTMLCopyTage;
+                        strGetHasHTMLBody = strGetHasHTMLCopyTag + " " + "xml:space=" + "\"" + "preserve" + "\"" + ">" + "1" + strEndGetHasHTMLCopyTag;
 
-                        str = str.Insert(iGetHasHTMLCopyTageIndex, strGetHasHTMLBody);
+                        str = str.Insert(iGetHasHTMLCopyTagIndex, strGetHasHTMLBody);
 
                     }
                     catch (Exception ex)
@@ -947,31 +947,31 @@ namespace MacMBoxExport
 
                 olmFile.Write(buffer8Total1, 0, 8);
 
-                byte[] iTotal = new byte[4];
-                iTotal[3] = (byte)((offsetList.Count >> 24) & 0xFF);
-                iTotal[2] = (byte)((offsetList.Count >> 16) & 0xFF);
-                iTotal[1] = (byte)((offsetList.Count >> 8) & 0xFF);
-                iTotal[0] = (byte)((offsetList.Count) & 0xFF);
+                byte[] totalEntries = new byte[4];
+                totalEntries[3] = (byte)((offsetList.Count >> 24) & 0xFF);
+                totalEntries[2] = (byte)((offsetList.Count >> 16) & 0xFF);
+                totalEntries[1] = (byte)((offsetList.Count >> 8) & 0xFF);
+                totalEntries[0] = (byte)((offsetList.Count) & 0xFF);
 
-                olmFile.Write(iTotal, 0, 4);
+                olmFile.Write(totalEntries, 0, 4);
 
                 olmFile.Write(buffer8Total1, 0, 4);
 
-                olmFile.Write(iTotal, 0, 4);
+                olmFile.Write(totalEntries, 0, 4);
                 olmFile.Write(buffer8Total1, 0, 4);
 
-                byte[] i14Diff = new byte[8];
+                byte[] centralDirectorySize = new byte[8];
 
-                i14Diff[7] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 56 & 0xFF);
-                i14Diff[6] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 48 & 0xFF);
-                i14Diff[5] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 40 & 0xFF);
-                i14Diff[4] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 32 & 0xFF);
-                i14Diff[3] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 24 & 0xFF);
-                i14Diff[2] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 16 & 0xFF);
-                i14Diff[1] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 8 & 0xFF);
-                i14Diff[0] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) & 0xFF);
+                centralDirectorySize[7] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 56 & 0xFF);
+                centralDirectorySize[6] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 48 & 0xFF);
+                centralDirectorySize[5] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 40 & 0xFF);
+                centralDirectorySize[4] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 32 & 0xFF);
+                centralDirectorySize[3] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 24 & 0xFF);
+                centralDirectorySize[2] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 16 & 0xFF);
+                centralDirectorySize[1] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) >> 8 & 0xFF);
+                centralDirectorySize[0] = (byte)((offsetCentralDirectoryEnd - (centralHeaderOffsetStart)) & 0xFF);
 
-                olmFile.Write(i14Diff, 0, 8);
+                olmFile.Write(centralDirectorySize, 0, 8);
 
                 byte[] lastLocationStart = new byte[8];
                 lastLocationStart[7] = (byte)((centralHeaderOffsetStart >> 56) & 0xFF);
