@@ -9,28 +9,28 @@ namespace MacMBoxExport
         public int FillDataForTab2Tree()
         {
             nodeTree.NodeList.Clear();
-            nodeTree.State = 2;
+            nodeTree.State = Constants.CHECKBOX_SELECTED;
             long iNodeCount;
-            long iCount;
+            long iParentId;
 
             if (iLibFlag == 1)
             {
                 try
                 {
                     iNodeCount = 102;
-                    iCount = 0;
+                    iParentId = 0;
 
                     MailBee.ImapMail.FolderCollection objFolders = objMailBee.DownloadFolders();
                     Log.WriteErrorLog("Folder Count :" + objFolders.Count);
 
-                    Node object1Lib1 = nodeTree;
-                    Node NNObj1Lib1 = nodeTree;
+                    Node objRootNode = nodeTree;
+                    Node objParentNode = nodeTree;
 
-                    foreach (MailBee.ImapMail.Folder strFolder in objFolders)
+                    foreach (MailBee.ImapMail.Folder objFolder in objFolders)
                     {
-                        MailBeeDelimiter = strFolder.Delimiter;
+                        MailBeeDelimiter = objFolder.Delimiter;
 
-                        Log.WriteErrorLog("Folder name :" + strFolder.Name);
+                        Log.WriteErrorLog("Folder name :" + objFolder.Name);
                         if (Tab2StopFlag == 1)
                         {
                             break;
@@ -41,7 +41,7 @@ namespace MacMBoxExport
                         //This code is added to avoid exception in case of non-selectable folders
                         try
                         {
-                            if (objMailBee.SelectFolder(strFolder.Name))
+                            if (objMailBee.SelectFolder(objFolder.Name))
                             {
                                 iMsgCount = objMailBee.MessageCount;
                             }
@@ -52,12 +52,12 @@ namespace MacMBoxExport
                             Log.WriteErrorLog(" " + strErrMsg + " in VC.FDFT2.001");
                         }
 
-                        Node object2Lib1 = nodeTree;
+                        Node objFoundNode = nodeTree;
                         int iNextDir = 0;
 
-                        int iRet = FindNodeTree(ref object2Lib1, nodeTree.Name, strFolder.Name, ref iNextDir);
+                        int iRet = FindNodeTree(ref objFoundNode, nodeTree.Name, objFolder.Name, ref iNextDir);
 
-                        string[] strSubStr = getSubDirInfoTree(nodeTree.Name, strFolder.Name);
+                        string[] strSubStr = getSubDirInfoTree(nodeTree.Name, objFolder.Name);
                         if (strSubStr == null)
                         {
                             Log.WriteErrorLog("VC.FDFT2.002");
@@ -68,8 +68,8 @@ namespace MacMBoxExport
 
                         if (iRet == 1)
                         {
-                            iCount = iNodeCount;
-                            NNObj1Lib1 = object2Lib1;
+                            iParentId = iNodeCount;
+                            objParentNode = objFoundNode;
                             string strTemp = "";
                             if (iNextDir == 0)
                             {
@@ -107,8 +107,8 @@ namespace MacMBoxExport
                                     iMsgCount = 0;
                                 }
 
-                                Node _objNode = new Node(strSubStr[i] + " (" + iMsgCount + ")", strSubStr[i], strTemp, iNodeCount, iCount, 1, 0, iMsgCount);
-                                if (_objNode == null)
+                                Node objNewNode = new Node(strSubStr[i] + " (" + iMsgCount + ")", strSubStr[i], strTemp, iNodeCount, iParentId, 1, 0, iMsgCount);
+                                if (objNewNode == null)
                                 {
                                     NSAlert alert = new NSAlert()
                                     {
@@ -117,22 +117,22 @@ namespace MacMBoxExport
                                         MessageText = "Memory allocation error during dir2 Tree creation."
                                     };
                                     alert.RunModal();
-                                    Log.WriteErrorLog("FileInfo1: " + nodeTree.Name + "FileInfo2: " + strFolder.Name + " Memory allocation error in VC.FDFT2.003");
+                                    Log.WriteErrorLog("FileInfo1: " + nodeTree.Name + "FileInfo2: " + objFolder.Name + " Memory allocation error in VC.FDFT2.003");
                                     return 1;
                                 }
-                                _objNode.State = 2;
-                                _objNode.Parent = NNObj1Lib1;
-                                NNObj1Lib1.NodeList.Add(_objNode);
-                                iCount = iNodeCount;
+                                objNewNode.State = Constants.CHECKBOX_SELECTED;
+                                objNewNode.Parent = objParentNode;
+                                objParentNode.NodeList.Add(objNewNode);
+                                iParentId = iNodeCount;
                                 iNodeCount++;
-                                NNObj1Lib1 = _objNode;
+                                objParentNode = objNewNode;
 
                             }
                         }
                         else
                         {
-                            iCount = 1;
-                            NNObj1Lib1 = object1Lib1;
+                            iParentId = 1;
+                            objParentNode = objRootNode;
                             string strTemp = "";
                             int iCounter = 0;
                             foreach (string strSub in strSubStr)
@@ -163,8 +163,8 @@ namespace MacMBoxExport
 
                                 iCounter = iCounter + 1;
 
-                                Node _objNode = new Node(strSub + " (" + iMsgCount + ")", strSub, strTemp, iNodeCount, iCount, 1, 0, iMsgCount);
-                                if (_objNode == null)
+                                Node objNewNode = new Node(strSub + " (" + iMsgCount + ")", strSub, strTemp, iNodeCount, iParentId, 1, 0, iMsgCount);
+                                if (objNewNode == null)
                                 {
                                     NSAlert alert = new NSAlert()
                                     {
@@ -173,15 +173,15 @@ namespace MacMBoxExport
                                         MessageText = "Memory allocation error during dir3 Tree creation."
                                     };
                                     alert.RunModal();
-                                    Log.WriteErrorLog("FileInfo1: " + nodeTree.Name + "FileInfo2: " + strFolder.Name + " Memory allocation error in VC.FDFT2.005");
+                                    Log.WriteErrorLog("FileInfo1: " + nodeTree.Name + "FileInfo2: " + objFolder.Name + " Memory allocation error in VC.FDFT2.005");
                                     return 1;
                                 }
-                                _objNode.State = 2;
-                                _objNode.Parent = NNObj1Lib1;
-                                NNObj1Lib1.NodeList.Add(_objNode);
-                                iCount = iNodeCount;
+                                objNewNode.State = Constants.CHECKBOX_SELECTED;
+                                objNewNode.Parent = objParentNode;
+                                objParentNode.NodeList.Add(objNewNode);
+                                iParentId = iNodeCount;
                                 iNodeCount++;
-                                NNObj1Lib1 = _objNode;
+                                objParentNode = objNewNode;
                             }
                         }
 
@@ -224,7 +224,7 @@ namespace MacMBoxExport
 
                 try
                 {
-                    long iNodeCountAspose = 102;
+                    long iNodeId = 102;
                     long iRootId = 101;
 
                     ImapFolderInfo folderAspose = null;
@@ -267,20 +267,19 @@ namespace MacMBoxExport
                             UpdateTab2Status();
                         });
 
-                        Node object1Lib2 = new Node(strStatusText, item.Name, "", iNodeCountAspose, iRootId, 1, 0, iMsgCountAspose);
-                        if (object1Lib2 == null)
+                        Node objFolderNode = new Node(strStatusText, item.Name, "", iNodeId, iRootId, 1, 0, iMsgCountAspose);
+                        if (objFolderNode == null)
                         {
                             Log.WriteErrorLog("Null reference for in VC.FDFT2T04");
                             continue;
                         }
-                        object1Lib2.Parent = nodeTree;
-                        object1Lib2.State = 2;
+                        objFolderNode.Parent = nodeTree;
+                        objFolderNode.State = Constants.CHECKBOX_SELECTED;
                         iTotMsgFilesCount = iTotMsgFilesCount + iMsgCountAspose;
 
-                        getSubDir GetSourceSubDirInst = GetSourceSubDir;
-                        GetSourceSubDirInst(item.Name, "", "", ref iNodeCountAspose, object1Lib2);
-                        iNodeCountAspose = iNodeCountAspose + 1;
-                        nodeTree.NodeList.Add(object1Lib2);
+                        GetSourceSubDir(item.Name, "", "", ref iNodeId, objFolderNode);
+                        iNodeId = iNodeId + 1;
+                        nodeTree.NodeList.Add(objFolderNode);
                         BeginInvokeOnMainThread(() =>
                         {
                             RefreshTab2();
@@ -302,7 +301,7 @@ namespace MacMBoxExport
         }
 
         //For only Aspose
-        public void GetSourceSubDir(string dir, string root, string superRoot, ref long Pid, Node NN)
+        public void GetSourceSubDir(string dir, string root, string superRoot, ref long Pid, Node parentNode)
         {
             try
             {
@@ -331,43 +330,43 @@ namespace MacMBoxExport
 
                         int iMsgCountAspose = 0;
                         string strStatusText = string.Empty;
-                        string strStatus = childAspose.Name;
-                        int preSufIndex = -1;
+                        string strFolderName = childAspose.Name;
+                        int iSlashIndex = -1;
 
                         if (folderAspose == null)
                         {
-                            preSufIndex = childAspose.Name.LastIndexOf("/");
-                            if (preSufIndex != -1)
+                            iSlashIndex = childAspose.Name.LastIndexOf("/");
+                            if (iSlashIndex != -1)
                             {
-                                strStatus = childAspose.Name.Remove(0, preSufIndex + 1);
+                                strFolderName = childAspose.Name.Remove(0, iSlashIndex + 1);
                             }
-                            strStatusText = strStatus + " (" + 0 + ")";
+                            strStatusText = strFolderName + " (" + 0 + ")";
                         }
                         else
                         {
-                            preSufIndex = folderAspose.Name.LastIndexOf("/");
-                            if (preSufIndex != -1)
+                            iSlashIndex = folderAspose.Name.LastIndexOf("/");
+                            if (iSlashIndex != -1)
                             {
-                                strStatus = folderAspose.Name.Remove(0, preSufIndex + 1);
+                                strFolderName = folderAspose.Name.Remove(0, iSlashIndex + 1);
                             }
-                            strStatusText = strStatus + " (" + folderAspose.TotalMessageCount + ")";
+                            strStatusText = strFolderName + " (" + folderAspose.TotalMessageCount + ")";
                             iMsgCountAspose = folderAspose.TotalMessageCount;
                         }
 
                         Pid++;
-                        Node NN1Aspose = new Node(strStatusText, childAspose.Name, "", Pid, RootId, 1, 0, iMsgCountAspose);
-                        if (NN1Aspose == null)
+                        Node childNode = new Node(strStatusText, childAspose.Name, "", Pid, RootId, 1, 0, iMsgCountAspose);
+                        if (childNode == null)
                         {
                             Log.WriteErrorLog(" Memory allocation error in VC.GSSD01");
                             return;
                         }
 
-                        NN1Aspose.State = 2;
+                        childNode.State = Constants.CHECKBOX_SELECTED;
 
-                        NN1Aspose.Parent = NN;
+                        childNode.Parent = parentNode;
 
-                        GetSourceSubDir(childAspose.Name, "", "", ref Pid, NN1Aspose);
-                        NN.leaf.Add(NN1Aspose);
+                        GetSourceSubDir(childAspose.Name, "", "", ref Pid, childNode);
+                        parentNode.leaf.Add(childNode);
 
                         BeginInvokeOnMainThread(() =>
                         {
@@ -392,8 +391,7 @@ namespace MacMBoxExport
         {
             try
             {
-                int srcPort = 993;
-                srcPort = int.Parse(Tab1SourcePort);
+                int srcPort = int.Parse(Tab1SourcePort);
                 bool bFlag = false;
                 objMailBee = new MailBee.ImapMail.Imap();
 
@@ -627,9 +625,9 @@ namespace MacMBoxExport
                         {
 
                             bFlag = false;
-                            string mailUrl = Tab1SourceHost;
-                            mailUrl = mailUrl.Replace("mail.", "");
-                            if (objMailBee.Connect(mailUrl, srcPort))
+                            string strHost = Tab1SourceHost;
+                            strHost = strHost.Replace("mail.", "");
+                            if (objMailBee.Connect(strHost, srcPort))
                             {
                                 if (objMailBee.Login(Tab1SourceEmail, Tab1SourcePass))
                                 {
@@ -662,13 +660,13 @@ namespace MacMBoxExport
                         {
 
                             bFlag = false;
-                            string mailUrl = Tab1SourceHost;
-                            int iPreSuffldx = Tab1SourceEmail.IndexOf("@");
-                            if (iPreSuffldx != -1)
+                            string strHost = Tab1SourceHost;
+                            int iAtIndex = Tab1SourceEmail.IndexOf("@");
+                            if (iAtIndex != -1)
                             {
-                                mailUrl = Tab1SourceEmail.Substring(iPreSuffldx + 1);
+                                strHost = Tab1SourceEmail.Substring(iAtIndex + 1);
                             }
-                            if (objMailBee.Connect(mailUrl, srcPort))
+                            if (objMailBee.Connect(strHost, srcPort))
                             {
                                 if (objMailBee.Login(Tab1SourceEmail, Tab1SourcePass))
                                 {
@@ -861,9 +859,9 @@ namespace MacMBoxExport
                         {
 
                             bFlag = false;
-                            string mailUrl = Tab1SourceHost;
-                            mailUrl = mailUrl.Replace("mail.", "");
-                            if (objMailBee.Connect(mailUrl, srcPort))
+                            string strHost = Tab1SourceHost;
+                            strHost = strHost.Replace("mail.", "");
+                            if (objMailBee.Connect(strHost, srcPort))
                             {
                                 if (objMailBee.Login(Tab1SourceEmail, Tab1SourcePass))
                                 {
@@ -896,13 +894,13 @@ namespace MacMBoxExport
                         {
 
                             bFlag = false;
-                            string mailUrl = Tab1SourceHost;
-                            int iPreSuffldx = Tab1SourceEmail.IndexOf("@");
-                            if (iPreSuffldx != -1)
+                            string strHost = Tab1SourceHost;
+                            int iAtIndex = Tab1SourceEmail.IndexOf("@");
+                            if (iAtIndex != -1)
                             {
-                                mailUrl = Tab1SourceEmail.Substring(iPreSuffldx + 1);
+                                strHost = Tab1SourceEmail.Substring(iAtIndex + 1);
                             }
-                            if (objMailBee.Connect(mailUrl, srcPort))
+                            if (objMailBee.Connect(strHost, srcPort))
                             {
                                 if (objMailBee.Login(Tab1SourceEmail, Tab1SourcePass))
                                 {

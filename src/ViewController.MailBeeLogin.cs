@@ -13,8 +13,7 @@ namespace MacMBoxExport
         {
             try
             {
-                int portInt = 993;
-                portInt = Int32.Parse(Tab1SourcePort);
+                int portInt = Int32.Parse(Tab1SourcePort);
                 bool isloginrequired = false;
                 #region Amazon Workmail
                 if (selectedSource == "Amazon Workmail")
@@ -227,9 +226,9 @@ namespace MacMBoxExport
                         try
                         {
                             isloginrequired = false;
-                            string tempstr = Tab1SourceHost;
-                            tempstr = tempstr.Replace("mail.", "");
-                            if (objMailBeeL.Connect(tempstr, portInt))
+                            string strHost = Tab1SourceHost;
+                            strHost = strHost.Replace("mail.", "");
+                            if (objMailBeeL.Connect(strHost, portInt))
                             {
                                 if (objMailBeeL.Login(Tab1SourceEmail, Tab1SourcePass))
                                 {
@@ -256,13 +255,13 @@ namespace MacMBoxExport
                         try
                         {
                             isloginrequired = false;
-                            string tempstr = Tab1SourceHost;
+                            string strHost = Tab1SourceHost;
                             int emailIndex = Tab1SourceEmail.IndexOf("@");
                             if (emailIndex != -1)
                             {
-                                tempstr = Tab1SourceEmail.Substring(emailIndex + 1);
+                                strHost = Tab1SourceEmail.Substring(emailIndex + 1);
                             }
-                            if (objMailBeeL.Connect(tempstr, portInt))
+                            if (objMailBeeL.Connect(strHost, portInt))
                             {
                                 if (objMailBeeL.Login(Tab1SourceEmail, Tab1SourcePass))
                                 {
@@ -426,15 +425,15 @@ namespace MacMBoxExport
                     }
                     #endregion
                     #region alternate 2
-                    //if removing mail string for host in one is full proof
+                    //try the host without its "mail." prefix
                     if (isloginrequired)
                     {
                         try 
                         {
                             isloginrequired = false;
-                            string tempstr = Tab1SourceHost;
-                            tempstr = tempstr.Replace("mail.", "");
-                            if (objMailBeeL.Connect(tempstr, portInt))
+                            string strHost = Tab1SourceHost;
+                            strHost = strHost.Replace("mail.", "");
+                            if (objMailBeeL.Connect(strHost, portInt))
                             {
                                 if (objMailBeeL.Login(Tab1SourceEmail, Tab1SourcePass))
                                 {
@@ -461,13 +460,13 @@ namespace MacMBoxExport
                         try
                         {
                             isloginrequired=false;
-                            string tempstr = Tab1SourceHost;
+                            string strHost = Tab1SourceHost;
                             int emailIndex = Tab1SourceEmail.IndexOf("@");
                             if (emailIndex != -1)
                             {
-                                tempstr = Tab1SourceEmail.Substring(emailIndex + 1);
+                                strHost = Tab1SourceEmail.Substring(emailIndex + 1);
                             }
-                            if (objMailBeeL.Connect(tempstr, portInt))
+                            if (objMailBeeL.Connect(strHost, portInt))
                             {
                                 if (objMailBeeL.Login(Tab1SourceEmail, Tab1SourcePass))
                                 {
@@ -490,7 +489,7 @@ namespace MacMBoxExport
                     #endregion
                 }
                 #endregion
-                #region alternate 1
+                #region default host
                 else
                 {
                         try
@@ -536,8 +535,7 @@ namespace MacMBoxExport
         {
             try
             {
-                int portInt=993;
-                portInt = Int32.Parse(Tab1SourcePort);
+                int portInt = Int32.Parse(Tab1SourcePort);
                 #region Amazon Workmail16
                 if (selectedSource == "Amazon Workmail")
                 {
@@ -687,9 +685,9 @@ namespace MacMBoxExport
                         try
                         {
                             imapClient?.Dispose();
-                            string tempstr = Tab1SourceHost;
-                            tempstr = tempstr.Replace("mail.", "");
-                            imapClient = new Aspose.Email.Clients.Imap.ImapClient(tempstr, portInt, Tab1SourceEmail, Tab1SourcePass);
+                            string strHost = Tab1SourceHost;
+                            strHost = strHost.Replace("mail.", "");
+                            imapClient = new Aspose.Email.Clients.Imap.ImapClient(strHost, portInt, Tab1SourceEmail, Tab1SourcePass);
                             imapClient.Timeout = 15000;
                         }
                         catch (Exception tt11)
@@ -699,13 +697,13 @@ namespace MacMBoxExport
                             try
                             {
                                 imapClient?.Dispose();
-                                string tempstr = Tab1SourceHost;
+                                string strHost = Tab1SourceHost;
                                 int emailIndex = Tab1SourceEmail.IndexOf("@");
                                 if (emailIndex != -1)
                                 {
-                                    tempstr = Tab1SourceEmail.Substring(emailIndex + 1);
+                                    strHost = Tab1SourceEmail.Substring(emailIndex + 1);
                                 }
-                                imapClient = new Aspose.Email.Clients.Imap.ImapClient(tempstr, portInt, Tab1SourceEmail, Tab1SourcePass);
+                                imapClient = new Aspose.Email.Clients.Imap.ImapClient(strHost, portInt, Tab1SourceEmail, Tab1SourcePass);
                                 imapClient.Timeout = 15000;
                             }
                             catch (Exception tt2)
@@ -832,9 +830,9 @@ namespace MacMBoxExport
                         try
                         {
                             imapClient?.Dispose();
-                            string tempstr = Tab1SourceHost;
-                            tempstr = tempstr.Replace("mail.", "");
-                            imapClient = new Aspose.Email.Clients.Imap.ImapClient(tempstr, portInt, Tab1SourceEmail, Tab1SourcePass);
+                            string strHost = Tab1SourceHost;
+                            strHost = strHost.Replace("mail.", "");
+                            imapClient = new Aspose.Email.Clients.Imap.ImapClient(strHost, portInt, Tab1SourceEmail, Tab1SourcePass);
                             imapClient.Timeout = 15000;
                         }
                         catch (Exception tt1)
@@ -844,13 +842,13 @@ namespace MacMBoxExport
                             try
                             {
                                 imapClient?.Dispose();
-                                string tempstr = Tab1SourceHost;
+                                string strHost = Tab1SourceHost;
                                 int emailIndex = Tab1SourceEmail.IndexOf("@");
                                 if (emailIndex != -1)
                                 {
-                                    tempstr = Tab1SourceEmail.Substring(emailIndex + 1);
+                                    strHost = Tab1SourceEmail.Substring(emailIndex + 1);
                                 }
-                                imapClient = new Aspose.Email.Clients.Imap.ImapClient(tempstr, portInt, Tab1SourceEmail, Tab1SourcePass);
+                                imapClient = new Aspose.Email.Clients.Imap.ImapClient(strHost, portInt, Tab1SourceEmail, Tab1SourcePass);
                                 imapClient.Timeout = 15000;
                             }
                             catch (Exception tt2)
@@ -892,7 +890,7 @@ namespace MacMBoxExport
                     }
                 }
                 #endregion
-                #region alternate 1
+                #region default host
                 else
                 {
                     try
@@ -936,7 +934,7 @@ namespace MacMBoxExport
                     }
                     try
                     {
-                        var TempString = imapClient.AccessToken;
+                        var strAccessToken = imapClient.AccessToken;
                     }
                                         catch (Exception tt1)
                     {
@@ -945,7 +943,7 @@ namespace MacMBoxExport
                     }
                     try
                     {
-                        var TempString = imapClient.CurrentConnection;
+                        var objConnection = imapClient.CurrentConnection;
                     }
                     catch (Exception tt1)
                     {

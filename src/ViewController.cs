@@ -17,8 +17,6 @@ namespace MacMBoxExport
 {
     public partial class ViewController : NSViewController
     {
-        public delegate void getSubDir(string dir, string root, string superRoot, ref long Pid, Node NN);
-
         // Product / config file
         string strProductType = "";
         string CONFIGFILEPATH = "";
