@@ -24,8 +24,7 @@ namespace MacMBoxExport
 
             try
             {
-                int iPort = 993;
-                iPort = int.Parse(Tab1SourcePort);
+                int iPort = int.Parse(Tab1SourcePort);
 
                 if (selectedSource == "Amazon Workmail")
                 {
@@ -175,9 +174,9 @@ namespace MacMBoxExport
                         try
                         {
                             imapClientObj.Dispose();
-                            string strTmpSource = Tab1SourceHost;
-                            strTmpSource = strTmpSource.Replace("mail.", "");
-                            imapClientObj = new ImapClient(strTmpSource, iPort, Tab1SourceEmail, Tab1SourcePass);
+                            string strHost = Tab1SourceHost;
+                            strHost = strHost.Replace("mail.", "");
+                            imapClientObj = new ImapClient(strHost, iPort, Tab1SourceEmail, Tab1SourcePass);
                             imapClientObj.Timeout = 15000;
                         }
                         catch (Exception ex1)
@@ -187,13 +186,13 @@ namespace MacMBoxExport
                             try
                             {
                                 imapClientObj.Dispose();
-                                string strTmp = Tab1SourceHost;
-                                int iPos = Tab1SourceEmail.IndexOf("@");
-                                if (iPos != -1)
+                                string strHost = Tab1SourceHost;
+                                int iAtIndex = Tab1SourceEmail.IndexOf("@");
+                                if (iAtIndex != -1)
                                 {
-                                    strTmp = Tab1SourceEmail.Substring(iPos + 1);
+                                    strHost = Tab1SourceEmail.Substring(iAtIndex + 1);
                                 }
-                                imapClientObj = new ImapClient(strTmp, iPort, Tab1SourceEmail, Tab1SourcePass);
+                                imapClientObj = new ImapClient(strHost, iPort, Tab1SourceEmail, Tab1SourcePass);
                                 imapClientObj.Timeout = 15000;
                             }
                             catch (Exception ex2)
@@ -321,9 +320,9 @@ namespace MacMBoxExport
                         try
                         {
                             imapClientObj.Dispose();
-                            string strTmpSource = Tab1SourceHost;
-                            strTmpSource = strTmpSource.Replace("mail.", "");
-                            imapClientObj = new ImapClient(strTmpSource, iPort, Tab1SourceEmail, Tab1SourcePass);
+                            string strHost = Tab1SourceHost;
+                            strHost = strHost.Replace("mail.", "");
+                            imapClientObj = new ImapClient(strHost, iPort, Tab1SourceEmail, Tab1SourcePass);
                             imapClientObj.Timeout = 15000;
                         }
                         catch (Exception ex1)
@@ -333,13 +332,13 @@ namespace MacMBoxExport
                             try
                             {
                                 imapClientObj.Dispose();
-                                string strTmp = Tab1SourceHost;
-                                int iPos = Tab1SourceEmail.IndexOf("@");
-                                if (iPos != -1)
+                                string strHost = Tab1SourceHost;
+                                int iAtIndex = Tab1SourceEmail.IndexOf("@");
+                                if (iAtIndex != -1)
                                 {
-                                    strTmp = Tab1SourceEmail.Substring(iPos + 1);
+                                    strHost = Tab1SourceEmail.Substring(iAtIndex + 1);
                                 }
-                                imapClientObj = new ImapClient(strTmp, iPort, Tab1SourceEmail, Tab1SourcePass);
+                                imapClientObj = new ImapClient(strHost, iPort, Tab1SourceEmail, Tab1SourcePass);
                                 imapClientObj.Timeout = 15000;
                             }
                             catch (Exception ex2)
@@ -428,7 +427,7 @@ namespace MacMBoxExport
 
                     try
                     {
-                        var cc = imapClientObj.CurrentConnection;
+                        var currentConnection = imapClientObj.CurrentConnection;
                     }
                     catch (Exception ex)
                     {
@@ -514,7 +513,7 @@ namespace MacMBoxExport
             Tab2WaitMessage.StringValue = "";
             Tab2StopButton.Enabled = true;
 
-            var VCTabItem = TabView.Item((nint)1);
+            var VCTabItem = TabView.Item(1);
             TabView.Select(VCTabItem);
         }
 
@@ -526,7 +525,7 @@ namespace MacMBoxExport
 
             StartEmailBackupClick(this);
 
-            var VCTabItem = TabView.Item((nint)1);
+            var VCTabItem = TabView.Item(1);
             TabView.Select(VCTabItem);
         }
 
@@ -541,7 +540,7 @@ namespace MacMBoxExport
 
             HideTab2TreeStatusUI();
 
-            var VCTabItem = TabView.Item((nint)1);
+            var VCTabItem = TabView.Item(1);
             TabView.Select(VCTabItem);
         }
 
@@ -623,22 +622,22 @@ namespace MacMBoxExport
 
                 if (selectedSource == "Exchange Server")
                 {
-                    string EwsServerurl = "https://" + EWSServer + "/ews/exchange.asmx";
-                    int iTmp = Tab1SourceEmail.IndexOf("\\");
+                    string strEwsServerUrl = "https://" + EWSServer + "/ews/exchange.asmx";
+                    int iBackslashIndex = Tab1SourceEmail.IndexOf("\\");
 
                     string strUsername = string.Empty;
                     string strDomain = string.Empty;
-                    if (iTmp != -1)
+                    if (iBackslashIndex != -1)
                     {
-                        strDomain = Tab1SourceEmail.Substring(0, iTmp);
-                        strUsername = Tab1SourceEmail.Substring(iTmp + 1);
+                        strDomain = Tab1SourceEmail.Substring(0, iBackslashIndex);
+                        strUsername = Tab1SourceEmail.Substring(iBackslashIndex + 1);
                     }
                     else
                     {
                         strUsername = Tab1SourceEmail;
                     }
 
-                    ClientSource = EWSClient.GetEWSClient(EwsServerurl, strUsername, Tab1SourcePass, strDomain);
+                    ClientSource = EWSClient.GetEWSClient(strEwsServerUrl, strUsername, Tab1SourcePass, strDomain);
 
                     mailboxInfoSource = ClientSource.GetMailboxInfo();
                     if (ClientSource == null)

@@ -179,14 +179,14 @@ namespace MacMBoxExport
                 case "SquirrelMail Webmail":
                 case "Zimbra Cloud":
                     Tab1SourcePort = Constants.IMAP_PORT;
-                    int i = Tab1SourceEmail.IndexOf('@');
+                    int iAtIndex = Tab1SourceEmail.IndexOf('@');
                     string domain = "";
                     Tab1SourceHost = "";
 
-                    if (i != -1)
+                    if (iAtIndex != -1)
                     {
                         // Extract the part of the string after the '@' character
-                        domain = Tab1SourceEmail.Substring(i + 1);
+                        domain = Tab1SourceEmail.Substring(iAtIndex + 1);
                         Tab1SourceHost = "mail." + domain;
                     }
 
@@ -615,10 +615,9 @@ namespace MacMBoxExport
         {
             try
             {
-                int rlen = root.Length;
-                string row = file.Remove(0, rlen + 1);
+                string strRelativePath = file.Remove(0, root.Length + 1);
 
-                return row.Split('/');
+                return strRelativePath.Split('/');
             }
             catch (Exception e)
             {
@@ -718,8 +717,6 @@ namespace MacMBoxExport
             try
             {
                 int found = 0;
-
-                found = 0;
                 node = searchFolder(node, folder, ref found);
                 if (node == null)
                 {
@@ -787,13 +784,13 @@ namespace MacMBoxExport
             {
                 if (node.Name == "Root")
                 {
-                    if (node.State == 2 && !node.HasChildren)
+                    if (node.State == Constants.CHECKBOX_SELECTED && !node.HasChildren)
                     {
                     }
                 }
                 else if (node.HasChildren)
                 {
-                    if (node.State == 2 || node.State == 3)
+                    if (node.State == Constants.CHECKBOX_SELECTED || node.State == Constants.CHECKBOX_MIXED)
                     {
                         if (node.FullName != Tab1SourceEmail)
                         {
@@ -805,7 +802,7 @@ namespace MacMBoxExport
                 }
                 else        // leaf node
                 {
-                    if (node.State == 2 || node.State == 3)
+                    if (node.State == Constants.CHECKBOX_SELECTED || node.State == Constants.CHECKBOX_MIXED)
                     {
                         if (node.FullName != Tab1SourceEmail)
                         {
@@ -877,7 +874,7 @@ namespace MacMBoxExport
                 Log.WriteErrorLog(" " + strException + " in UpdateProgressBar func");
             }
         }
-        public void UpdateProgressBarFromThread1(NSNotification nSNotification)
+        public void UpdateProgressBarFromThread1(NSNotification notification)
         {
             try
             {
@@ -905,7 +902,7 @@ namespace MacMBoxExport
                 Log.WriteErrorLog(" " + strException + " in UPBFT1.01");
             }
         }
-        public void UpdateProgressBarFromGDThread1(NSNotification nSNotification)
+        public void UpdateProgressBarFromGDThread1(NSNotification notification)
         {
             try
             {
@@ -934,7 +931,7 @@ namespace MacMBoxExport
             }
         }
 
-        public void UpdateFailedProgressBarFromGDThread1(NSNotification nSNotification)
+        public void UpdateFailedProgressBarFromGDThread1(NSNotification notification)
         {
             try
             {
@@ -988,14 +985,14 @@ namespace MacMBoxExport
         
         public void OnExceptionRaisedInThread()
         {
-            NSAlert window = new NSAlert
+            NSAlert alert = new NSAlert
             {
                 AlertStyle = NSAlertStyle.Critical,
                 Icon = NSImage.ImageNamed(NSImageName.Caution),
                 MessageText = strExpString,
             };
 
-            window.RunModal();
+            alert.RunModal();
         }
     }
 }
