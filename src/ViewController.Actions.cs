@@ -26,8 +26,8 @@ namespace MacMBoxExport
 		private void EMonthClick (Foundation.NSObject sender) {
 			if (EMonth.SelectedItem.Title == "Feb")
 			{
-				int n = Int32.Parse (EYear.SelectedItem.Title);
-				if ((n % 4 == 0 && n % 100 != 0) || n % 400 == 0)
+				int iYear = Int32.Parse (EYear.SelectedItem.Title);
+				if ((iYear % 4 == 0 && iYear % 100 != 0) || iYear % 400 == 0)
 				{
 					if (Int32.Parse(EDate.SelectedItem.Title) > 29)
 					EDate.SelectItem (28);
@@ -61,7 +61,7 @@ namespace MacMBoxExport
 			}
 			else
 			{
-				var sel = EDate.IndexOfSelectedItem;
+				var iSelectedDateIndex = EDate.IndexOfSelectedItem;
 				try {
 					EDate.AddItem ("29");}
 				catch {
@@ -74,15 +74,15 @@ namespace MacMBoxExport
 					EDate.AddItem ("31");}
 				catch {
 				}
-				EDate.SelectItem (sel);
+				EDate.SelectItem (iSelectedDateIndex);
 			}
 		}
 
 		[Action ("EYearClick:")]
 		private void EYearClick (Foundation.NSObject sender) {
 			try {
-				int n = Int32.Parse (EYear.SelectedItem.Title);
-				if ((n % 4 == 0 && n % 100 != 0) || (n % 400 == 0))
+				int iYear = Int32.Parse (EYear.SelectedItem.Title);
+				if ((iYear % 4 == 0 && iYear % 100 != 0) || (iYear % 400 == 0))
 				{
 					if (EMonth.SelectedItem.Title == "Feb") {
 						if (Int32.Parse(EDate.SelectedItem.Title) > 29) {
@@ -117,7 +117,7 @@ namespace MacMBoxExport
 						}
 					}
 					else {
-						var sel = EDate.IndexOfSelectedItem;
+						var iSelectedDateIndex = EDate.IndexOfSelectedItem;
 						try {
 							EDate.AddItem ("30");}
 						catch(Exception ex) {
@@ -130,7 +130,7 @@ namespace MacMBoxExport
 							var msg= String.Format("{0} exception caught", ex);
 							Log.WriteErrorLog(" " + msg + " in EC06");
 						}
-						EDate.SelectItem(sel);
+						EDate.SelectItem(iSelectedDateIndex);
 					}
 				}
 				else
@@ -162,7 +162,7 @@ namespace MacMBoxExport
 						}
 					}
 					else {
-						var sel = EDate.IndexOfSelectedItem;
+						var iSelectedDateIndex = EDate.IndexOfSelectedItem;
 						try {
 							EDate.AddItem ("29");}
 						catch(Exception ex) {
@@ -181,11 +181,11 @@ namespace MacMBoxExport
 							var msg = String.Format("{0} exception caught", ex);
 							Log.WriteErrorLog(" " + msg + " in EC12");
 						}
-						EDate.SelectItem (sel);
+						EDate.SelectItem (iSelectedDateIndex);
 					}
 				}
 
-				DateTime.IsLeapYear(n);
+				DateTime.IsLeapYear(iYear);
 			}
 			catch(Exception ex) {
 				var msg = String.Format("{0} exception caught", ex);
@@ -203,8 +203,8 @@ namespace MacMBoxExport
 
 			Tab2LeftPane.Hidden = true;
 			Tab1LeftPane.Hidden = false;
-			var filt = TabView.Item (2);
-			TabView.Select (filt);
+			var filterTabItem = TabView.Item (2);
+			TabView.Select (filterTabItem);
 		}
 
 
@@ -410,10 +410,10 @@ namespace MacMBoxExport
 
 				if (Tab2Combo.SelectedItem.Title == "Thunderbird") {
 					try {
-						string cpath = FindThunderbirdPath ();
-						if (cpath != "Not Found") {
-							strDestFilePathTab3 = cpath;
-							DestPathField.StringValue = cpath;
+						string strThunderbirdPath = FindThunderbirdPath ();
+						if (strThunderbirdPath != "Not Found") {
+							strDestFilePathTab3 = strThunderbirdPath;
+							DestPathField.StringValue = strThunderbirdPath;
 							Tab2Box1DestPathHelp.Hidden = true;
 						}
 						else { 
@@ -456,8 +456,8 @@ namespace MacMBoxExport
 
 			Tab2LeftPane.Hidden = false;
 			Tab1LeftPane.Hidden = true;
-			var sels = TabView.Item (0);
-			TabView.Select (sels);
+			var sourceTabItem = TabView.Item (0);
+			TabView.Select (sourceTabItem);
 		}
 			
 
@@ -465,8 +465,8 @@ namespace MacMBoxExport
 		private void SMonthClick (Foundation.NSObject sender) {
 			if (SMonth.SelectedItem.Title == "Feb")
 			{
-				int n = Int32.Parse (SYear.SelectedItem.Title);
-				if ((n % 4 == 0 && n % 100 != 0) || n % 400 == 0)
+				int iYear = Int32.Parse (SYear.SelectedItem.Title);
+				if ((iYear % 4 == 0 && iYear % 100 != 0) || iYear % 400 == 0)
 				{
 					if (Int32.Parse(SDate.SelectedItem.Title) > 29)
 						SDate.SelectItem (28);
@@ -499,7 +499,7 @@ namespace MacMBoxExport
 			}
 			else
 			{
-				var sel = SDate.IndexOfSelectedItem;
+				var iSelectedDateIndex = SDate.IndexOfSelectedItem;
 				try {
 					SDate.AddItem ("29");
 				} catch {
@@ -512,7 +512,7 @@ namespace MacMBoxExport
 					SDate.AddItem ("31");
 				} catch {
 				}
-				SDate.SelectItem (sel);
+				SDate.SelectItem (iSelectedDateIndex);
 			}
 		}
 
@@ -677,14 +677,14 @@ namespace MacMBoxExport
 				}
 
 				var attributedStringColor = NSColor.Blue;
-				var mas1 = new NSMutableAttributedString (Tab1Box1PassHelp.Cell.Title);
-				var range1 = new NSRange (0, Tab1Box1PassHelp.Cell.Title.Length);
-				mas1.AddAttribute (NSStringAttributeKey.ForegroundColor, attributedStringColor, range1);
-				Tab1Box1PassHelp.Cell.AttributedTitle = mas1;
-				var mas = new NSMutableAttributedString (Tab1Help1.Cell.Title);
-				var range = new NSRange (0, Tab1Help1.Cell.Title.Length);
-				mas.AddAttribute (NSStringAttributeKey.ForegroundColor, attributedStringColor, range);
-				Tab1Help1.Cell.AttributedTitle = mas;
+				var passHelpTitle = new NSMutableAttributedString (Tab1Box1PassHelp.Cell.Title);
+				var passHelpRange = new NSRange (0, Tab1Box1PassHelp.Cell.Title.Length);
+				passHelpTitle.AddAttribute (NSStringAttributeKey.ForegroundColor, attributedStringColor, passHelpRange);
+				Tab1Box1PassHelp.Cell.AttributedTitle = passHelpTitle;
+				var helpTitle = new NSMutableAttributedString (Tab1Help1.Cell.Title);
+				var helpRange = new NSRange (0, Tab1Help1.Cell.Title.Length);
+				helpTitle.AddAttribute (NSStringAttributeKey.ForegroundColor, attributedStringColor, helpRange);
+				Tab1Help1.Cell.AttributedTitle = helpTitle;
 			} catch (Exception ex) {
 				var msg= String.Format("{0} exception caught", ex);
 				Log.WriteErrorLog (" " + msg + " in VC.SLVC01");
@@ -701,8 +701,8 @@ namespace MacMBoxExport
 
 			Tab2LeftPane.Hidden = true;
 			Tab1LeftPane.Hidden = false;
-			var strt = TabView.Item (1);
-			TabView.Select (strt);
+			var startTabItem = TabView.Item (1);
+			TabView.Select (startTabItem);
 		}
 
 	}

@@ -119,15 +119,15 @@ namespace MacMBoxExport
 				OverwriteAlert.AddButton ("Ok");
 				OverwriteAlert.AddButton ("Cancel");
 
-				nint returnnint = OverwriteAlert.RunModal();
+				nint nResponse = OverwriteAlert.RunModal();
 
 				ConnectionAlertResponse = 1;
-				if(returnnint == 1000)
+				if(nResponse == 1000)
 				{
 					ConnectionAlertFlag = true;
 				}
 
-				if(returnnint == 1001)
+				if(nResponse == 1001)
 				{
 					ConnectionAlertFlag = false;
 				}
@@ -308,7 +308,7 @@ namespace MacMBoxExport
 				}
 				OverwriteAlert.AddButton("Ok");
 				OverwriteAlert.AddButton("Cancel");
-				nint returnnint = OverwriteAlert.RunModal();
+				nint nResponse = OverwriteAlert.RunModal();
 				if (strProductType == "1")
 				{
 					NSAlert OverwriteAlert1 = new NSAlert()
@@ -321,7 +321,7 @@ namespace MacMBoxExport
 					OverwriteAlert1.RunModal();
 				}
 
-				if (returnnint == 1000)
+				if (nResponse == 1000)
 				{
 					string fileMigrationLog = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 					fileMigrationLog += "/TalsaTix" + "/" + Constants.PRODUCTNAMEDIR + "/" + "SavingLog.txt";
@@ -385,7 +385,7 @@ namespace MacMBoxExport
 				OverwriteAlert.AddButton ("Ok");
 				OverwriteAlert.AddButton ("Cancel");
 
-				nint returnnint = OverwriteAlert.RunModal ();
+				nint nResponse = OverwriteAlert.RunModal ();
 				if (strProductType == "1") {
 					NSAlert OverwriteAlert1 = new NSAlert () {
 						AlertStyle = NSAlertStyle.Informational,
@@ -396,7 +396,7 @@ namespace MacMBoxExport
 					OverwriteAlert1.RunModal ();
 				}
 
-				if (returnnint == 1000)
+				if (nResponse == 1000)
 				{
 					string fileMigrationLog = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 					fileMigrationLog += "/TalsaTix" + "/" + Constants.PRODUCTNAMEDIR + "/" + "SavingLog.txt";
@@ -428,8 +428,8 @@ namespace MacMBoxExport
 
 		public void GetSelectedExportType()
 		{
-			string ExportType = Tab2Combo.SelectedItem.Title;
-			switch (ExportType) {
+			string strExportType = Tab2Combo.SelectedItem.Title;
+			switch (strExportType) {
 			case "PST":
 				iExportType = 0;
 				break;
@@ -646,37 +646,36 @@ namespace MacMBoxExport
 
     
 
-        public int CreateIMAPFolder(ref string dir, ImapClient imapClient)
+        public int CreateIMAPFolder(ref string dir, ImapClient imapClientTarget)
 		{
-			int iDashCount = 0;
+			int iSlashIndex = 0;
 			string dirString = dir;
 			string destFolder = "";
 			try
 			{
-				while (iDashCount != -1)
+				while (iSlashIndex != -1)
 				{
-					iDashCount = dirString.IndexOf('/');
-					if (iDashCount != -1)
+					iSlashIndex = dirString.IndexOf('/');
+					if (iSlashIndex != -1)
 					{
-						string d1="";
-						d1 = dirString.Substring(0,iDashCount);
+						string strSubFolder = dirString.Substring(0,iSlashIndex);
 						if(destFolder.Length > 0) {
-							destFolder = destFolder + imapClient.Delimiter + d1;
+							destFolder = destFolder + imapClientTarget.Delimiter + strSubFolder;
 						}else {
-							destFolder = d1;
+							destFolder = strSubFolder;
 						}
 
-						var f = imapClient.CurrentFolder;
-						if(!imapClient.ExistFolder(destFolder)) {
+						var currentFolder = imapClientTarget.CurrentFolder;
+						if(!imapClientTarget.ExistFolder(destFolder)) {
 							try {
-								imapClient.CreateFolder(destFolder);
+								imapClientTarget.CreateFolder(destFolder);
 							}catch (Exception e) {
 								string err = string.Format ("{0} exception caught", e);
 								Log.WriteErrorLog (" " + err + " in VC.CIF01");
 								if(err.ToUpper().Contains("NAME NOT ALLOWED")) {
 									try {
 										destFolder += "1";
-										imapClient.CreateFolder(destFolder);
+										imapClientTarget.CreateFolder(destFolder);
 									} catch (Exception e1) {
 										string err1 = string.Format ("{0} exception caught", e1);
 										Log.WriteErrorLog (" " + err1 + " in VC.CIF0101");
@@ -687,21 +686,21 @@ namespace MacMBoxExport
 								}
 							}
 						}
-						dirString = dirString.Remove(0,iDashCount+1);
+						dirString = dirString.Remove(0,iSlashIndex+1);
 					}else
 					{
 						if(destFolder.Length > 0) {
-							destFolder = destFolder + imapClient.Delimiter + dirString;
+							destFolder = destFolder + imapClientTarget.Delimiter + dirString;
 						}else {
 							destFolder = dirString;
 						}
-						if (imapClient.ExistFolder (destFolder))
+						if (imapClientTarget.ExistFolder (destFolder))
 						{
 							break;
 						}
 						try
 						{
-							imapClient.CreateFolder (destFolder);
+							imapClientTarget.CreateFolder (destFolder);
 							break;
 						}
 						catch(Exception e)
@@ -711,7 +710,7 @@ namespace MacMBoxExport
 							if(err.ToUpper().Contains("NAME NOT ALLOWED")) {
 								try {
 									destFolder +="1";
-									imapClient.CreateFolder(destFolder);
+									imapClientTarget.CreateFolder(destFolder);
 								} catch (Exception e1) {
 									string err1 = string.Format ("{0} exception caught", e1);
 									Log.WriteErrorLog (" " + err1 + " in VC.CIF0101");
@@ -841,8 +840,7 @@ namespace MacMBoxExport
 		{
 			try
 			{
-				int port = 993;
-				port = Int32.Parse (IMAPPortDest);
+				int port = Int32.Parse (IMAPPortDest);
 					try
 					{
 					imapClientDest = new ImapClient (IMAPHostDest, port, IMAPEmailDest, IMAPPassDest);
@@ -865,10 +863,10 @@ namespace MacMBoxExport
 					return 1;
 				}
 
-					string token001 = imapClientDest.AccessToken;
+					string strAccessToken = imapClientDest.AccessToken;
 					try
 					{
-						var cc = imapClientDest.CurrentConnection;
+						var currentConnection = imapClientDest.CurrentConnection;
 					}catch (Exception exc)
 					{
 					string err1 = string.Format("{0} exception caught", exc);
@@ -920,8 +918,8 @@ namespace MacMBoxExport
 						.Build ();
 						string[] scopes = { "https://outlook.office.com/EWS.AccessAsUser.All" };
 
-						string stoken1 = (await clientApp.AcquireTokenInteractive (scopes).ExecuteAsync ()).AccessToken;
-						credentialsTarget = new OAuthNetworkCredential (stoken1);
+						string strAccessToken = (await clientApp.AcquireTokenInteractive (scopes).ExecuteAsync ()).AccessToken;
+						credentialsTarget = new OAuthNetworkCredential (strAccessToken);
 						publicClientAppBkpTarget = clientApp;
 					} else {
 						credentials = new NetworkCredential (EWSEmail, EWSPass ,"");
@@ -958,16 +956,16 @@ namespace MacMBoxExport
 
 				if (iExportType == 22) {
 					string strServerName = "https://" + EWSServer + "/ews/exchange.asmx";
-					int indInFET = EWSEmail.IndexOf ("\\");
-					string strFETname = string.Empty;
-					string strFETdomain = string.Empty;
-					if (indInFET != -1) {
-						strFETdomain = EWSEmail.Substring (0, indInFET);
-						strFETname = EWSEmail.Substring (indInFET + 1);
+					int iBackslashIndex = EWSEmail.IndexOf ("\\");
+					string strUsername = string.Empty;
+					string strDomain = string.Empty;
+					if (iBackslashIndex != -1) {
+						strDomain = EWSEmail.Substring (0, iBackslashIndex);
+						strUsername = EWSEmail.Substring (iBackslashIndex + 1);
 					} else {
-						strFETname = EWSEmail;
+						strUsername = EWSEmail;
 					}
-					Client = EWSClient.GetEWSClient (strServerName, strFETname, EWSPass, strFETdomain);
+					Client = EWSClient.GetEWSClient (strServerName, strUsername, EWSPass, strDomain);
 					Client.UseSlashAsFolderSeparator = true;
 					this.mailboxInfo = Client.GetMailboxInfo ();
 					if (Client == null) {

@@ -121,12 +121,12 @@ namespace MacMBoxExport
                         if ((AuthCombo.StringValue != null) && (AuthCombo.StringValue.Length > 0))
                         {
                             profileAdded = AuthCombo.StringValue;
-                            for (int loop = 0; loop < AuthCombo.Count; loop++)
+                            for (int iItem = 0; iItem < AuthCombo.Count; iItem++)
                             {
                                 try
                                 {
-                                    string strT = AuthCombo.GetItemObject(loop).ToString();
-                                    if (strT == AuthCombo.StringValue)
+                                    string strItem = AuthCombo.GetItemObject(iItem).ToString();
+                                    if (strItem == AuthCombo.StringValue)
                                     {
                                         bProfileExist = true;
                                         break;
@@ -184,26 +184,26 @@ namespace MacMBoxExport
                         }
 
                     }
-                    string fPath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-                    string credPath = fPath + "/" + Constants.PRODUCTNAMEDIR + "/" + Constants.TokFile;
+                    string strUserProfilePath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+                    string credPath = strUserProfilePath + "/" + Constants.PRODUCTNAMEDIR + "/" + Constants.TokFile;
                     if (System.IO.Directory.Exists(credPath))
                     {
-                        IEnumerable<string> tFiles = System.IO.Directory.EnumerateFiles(credPath, "*.*", SearchOption.TopDirectoryOnly);
+                        IEnumerable<string> tokenFiles = System.IO.Directory.EnumerateFiles(credPath, "*.*", SearchOption.TopDirectoryOnly);
                         if (bProfileExist)
                         {
-                            foreach (string strFullName in tFiles)
+                            foreach (string strFullName in tokenFiles)
                             {
                                 try
                                 {
-                                    string tStr1 = new FileInfo(strFullName).Name;
-                                    int index = tStr1.IndexOf("___");
+                                    string strTokenFileName = new FileInfo(strFullName).Name;
+                                    int index = strTokenFileName.IndexOf("___");
                                     if (index != -1)
                                     {
-                                        string tStr2 = tStr1.Substring(0, index);
-                                        if (tStr2 == profileAdded)
+                                        string strNamePart = strTokenFileName.Substring(0, index);
+                                        if (strNamePart == profileAdded)
                                         {
-                                            tStr2 = tStr1.Remove(0, index + 3);
-                                            System.IO.File.Move(strFullName, credPath + "/" + tStr2);
+                                            strNamePart = strTokenFileName.Remove(0, index + 3);
+                                            System.IO.File.Move(strFullName, credPath + "/" + strNamePart);
                                             Constants.strSelectedGDProfile = profileAdded;
                                             break;
                                         }
@@ -249,8 +249,8 @@ namespace MacMBoxExport
                                     Log.WriteErrorLog(" " + error + " in VC.DPAC02");
                                 }
                             }
-                            IEnumerable<string> tFiles1 = System.IO.Directory.EnumerateFiles(credPath, "*.*", SearchOption.TopDirectoryOnly);
-                            foreach (string strFullName in tFiles1)
+                            IEnumerable<string> tokenFiles = System.IO.Directory.EnumerateFiles(credPath, "*.*", SearchOption.TopDirectoryOnly);
+                            foreach (string strFullName in tokenFiles)
                             {
                                 if (strFullName.IndexOf("___") == -1)
                                 {
