@@ -14,11 +14,6 @@ namespace MacMBoxExport
 		public Node Parent;
 		public List<Node> NodeList = new List<Node>();
 
-		public List<Node> leaf
-		{
-			get { return NodeList; }
-		}
-
 		public bool HasChildren
 		{
 			get { return NodeList.Count > 0; }

@@ -40,7 +40,7 @@ namespace MacMBoxExport
 					if (node.Parent == null && node.HasChildren)
 					{
 						int count = 0;
-						foreach (Node child in node.leaf)
+						foreach (Node child in node.NodeList)
 						{
 							if (child.State != Constants.CHECKBOX_UNSELECTED)
 							{
@@ -72,7 +72,7 @@ namespace MacMBoxExport
 				int flag = 0;
 				if (node.HasChildren)
 				{
-					foreach (Node child in node.leaf)
+					foreach (Node child in node.NodeList)
 					{
 						if (state != child.State)
 						{
@@ -98,7 +98,7 @@ namespace MacMBoxExport
 			{
 				if (node.HasChildren)
 				{
-					foreach (Node child in node.leaf)
+					foreach (Node child in node.NodeList)
 					{
 						child.State = state;
 						ShowAllNodes(child, state);

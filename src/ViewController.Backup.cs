@@ -316,7 +316,7 @@ namespace MacMBoxExport
                     iTotalMessages = 0;
                     num = 0;
                     int iProcessedCount = 0;
-                    iFlag1 = 0;
+                    iPageListStatus = 0;
 
 
 
@@ -789,7 +789,7 @@ namespace MacMBoxExport
                             }
                         }
                         NewFailedList.Clear();
-                        iFlag1 = 0;
+                        iPageListStatus = 0;
                         if (ii < iMessageCount)
                         {
                             BeginInvokeOnMainThread(() =>
@@ -1152,7 +1152,7 @@ namespace MacMBoxExport
                             }
                             num1 = 0;
                             iFlag = 0;
-                            iFlag1 = 0;
+                            iPageListStatus = 0;
                             while (num1 < 5)
                             {
                                 try
@@ -1161,7 +1161,7 @@ namespace MacMBoxExport
                                     {
                                         imapPageInfo = imapClient.ListMessagesByPage(imapPageInfo.NextPage, pageSettings1);
                                         imapMessageInfoCollection = imapPageInfo.Items;
-                                        iFlag1 = 1;
+                                        iPageListStatus = 1;
                                         break;
                                     }
                                     else
@@ -1174,11 +1174,11 @@ namespace MacMBoxExport
                                 {
                                     string strMsg = string.Format("{0} exception caught", exTP22);
                                     Log.WriteErrorLog(" " + strMsg + " in VC.Thread22");
-                                    iFlag1 = 2;
+                                    iPageListStatus = 2;
                                     num1++;
                                 }
                             }
-                        } while (iFlag != 1 && iFlag1 != 2);
+                        } while (iFlag != 1 && iPageListStatus != 2);
                     }
 
                     if (StopFlag)
@@ -1187,7 +1187,7 @@ namespace MacMBoxExport
                     }
                     else
                     {
-                        if (iFlag1 == 2)
+                        if (iPageListStatus == 2)
                         {
                             ExportedStatusList[iForIndex] = "Failed";
                         }
@@ -1654,11 +1654,11 @@ namespace MacMBoxExport
                 Thread uploadThread;
                 if (iExportType == 20)
                 {
-                    uploadThread = new Thread(ThreadDPUpload);
+                    uploadThread = new Thread(ThreadDropboxUpload);
                 }
                 else
                 {
-                    uploadThread = new Thread(ThreadGDUpload);
+                    uploadThread = new Thread(ThreadGoogleDriveUpload);
                 }
                 uploadThread.Start();
                 while (bIsThreadRunning)
@@ -1917,14 +1917,14 @@ namespace MacMBoxExport
                     }
 
                     iTotalMessages = 0;
-                    iFlag1 = 0;
+                    iPageListStatus = 0;
                     int iQueued = 0;
                     int iFolderIndex = iForIndex;
                     int ii = lStartPoint;
                     int iMessageCount = 0;
                     if (!bFolderReady)
                     {
-                        iFlag1 = 2;
+                        iPageListStatus = 2;
                     }
                     else if (iLibFlag == 1)
                     {
@@ -1937,7 +1937,7 @@ namespace MacMBoxExport
                         {
                             string strNemsg1 = string.Format("{0} exception caught", exTH08);
                             Log.WriteErrorLog(" " + strNemsg1 + " in VC.TH08");
-                            iFlag1 = 2;
+                            iPageListStatus = 2;
                             ConnectionAlertResponse = 0;
                             BeginInvokeOnMainThread(() =>
                             {
@@ -2052,7 +2052,7 @@ namespace MacMBoxExport
                         {
                             string strNemsg1 = string.Format("{0} exception caught", exTH11);
                             Log.WriteErrorLog(" " + strNemsg1 + " in VC.TH11");
-                            iFlag1 = 2;
+                            iPageListStatus = 2;
                             imapPageInfo = null;
                         }
                         int iSeq = 0;
@@ -2126,7 +2126,7 @@ namespace MacMBoxExport
                             {
                                 string strMsg = string.Format("{0} exception caught", exTH13);
                                 Log.WriteErrorLog(" " + strMsg + " in VC.TH13");
-                                iFlag1 = 2;
+                                iPageListStatus = 2;
                                 break;
                             }
                         }
@@ -2173,7 +2173,7 @@ namespace MacMBoxExport
                                 Log.AddEntryToInfoFile(sScanInfoStr, iNext);
                             });
                         }
-                        else if (iFlag1 != 2)
+                        else if (iPageListStatus != 2)
                         {
                             BeginInvokeOnMainThread(() =>
                             {
@@ -2188,7 +2188,7 @@ namespace MacMBoxExport
                     {
                         ExportedStatusList[iForIndex] = "Aborted";
                     }
-                    else if (iFlag1 == 2)
+                    else if (iPageListStatus == 2)
                     {
                         ExportedStatusList[iForIndex] = "Failed";
                     }
@@ -2505,7 +2505,7 @@ namespace MacMBoxExport
                         UpdateExportStatus();
                     });
                     int iFolderIndex = iForIndex;
-                    iFlag1 = 0;
+                    iPageListStatus = 0;
 
                     string strDestFolderPath = folder;
                     Aspose.Email.Clients.Exchange.ExchangeFolderInfo exchangeFolderInfo = null;
@@ -2535,7 +2535,7 @@ namespace MacMBoxExport
                             RefreshOffice365SourceToken(ref ewsClientSource, Tab1SourceEmail);
                             ClientSource = ewsClientSource;
                         }
-                        iFlag1 = 2;
+                        iPageListStatus = 2;
                     }
 
                     int ii = lStartPoint;
@@ -2676,7 +2676,7 @@ namespace MacMBoxExport
                     {
                         ExportedStatusList[iForIndex] = "Aborted";
                     }
-                    else if (iFlag1 == 2)
+                    else if (iPageListStatus == 2)
                     {
                         ExportedStatusList[iForIndex] = "Failed";
                     }
@@ -2807,9 +2807,9 @@ namespace MacMBoxExport
                 bFromFilter = Tab3Check1FromCheck.State == NSCellStateValue.On;
                 bToFilter = Tab3Check1ToCheck.State == NSCellStateValue.On;
                 bSubjectFilter = Tab3Check1SubCheck.State == NSCellStateValue.On;
-                strFromCtrl = Tab3Check1FromText.StringValue.Trim();
-                strToCtrl = Tab3Check1ToText.StringValue.Trim();
-                strSubCtrl = Tab3Check1SubText.StringValue.Trim();
+                strFromFilter = Tab3Check1FromText.StringValue.Trim();
+                strToFilter = Tab3Check1ToText.StringValue.Trim();
+                strSubjectFilter = Tab3Check1SubText.StringValue.Trim();
                 if (bApplyFilters && bDateRangeFilter)
                 {
                     try
@@ -2817,8 +2817,8 @@ namespace MacMBoxExport
                         // the popups only trim February's days: a 31 left on a 30-day month means its last day
                         int iSY = Int32.Parse(SYear.SelectedItem.Title), iSM = DateTime.ParseExact(SMonth.SelectedItem.Title, "MMM", System.Globalization.CultureInfo.InvariantCulture).Month;
                         int iEY = Int32.Parse(EYear.SelectedItem.Title), iEM = DateTime.ParseExact(EMonth.SelectedItem.Title, "MMM", System.Globalization.CultureInfo.InvariantCulture).Month;
-                        nsDate1 = new DateTime(iSY, iSM, Math.Min(Int32.Parse(SDate.SelectedItem.Title), DateTime.DaysInMonth(iSY, iSM)));
-                        nsDate2 = new DateTime(iEY, iEM, Math.Min(Int32.Parse(EDate.SelectedItem.Title), DateTime.DaysInMonth(iEY, iEM)));
+                        dtStartDate = new DateTime(iSY, iSM, Math.Min(Int32.Parse(SDate.SelectedItem.Title), DateTime.DaysInMonth(iSY, iSM)));
+                        dtEndDate = new DateTime(iEY, iEM, Math.Min(Int32.Parse(EDate.SelectedItem.Title), DateTime.DaysInMonth(iEY, iEM)));
                     }
                     catch (Exception exT2SB01)
                     {

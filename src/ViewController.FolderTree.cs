@@ -366,7 +366,7 @@ namespace MacMBoxExport
                         childNode.Parent = parentNode;
 
                         GetSourceSubDir(childAspose.Name, "", "", ref Pid, childNode);
-                        parentNode.leaf.Add(childNode);
+                        parentNode.NodeList.Add(childNode);
 
                         BeginInvokeOnMainThread(() =>
                         {

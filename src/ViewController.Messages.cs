@@ -167,7 +167,7 @@ namespace MacMBoxExport
                         strSubjectToSave = strSubjectToSave.Replace('\t', '_');
                         strSubjectToSave = strSubjectToSave.Replace('\n', '_');
                     }
-                    string strSubjectToMatch = strSubCtrl;
+                    string strSubjectToMatch = strSubjectFilter;
 
                     if (((strSubjectToSave.Length > 0) && (strSubjectToMatch.Length > 0)) && (strSubjectToSave.ToLower().IndexOf(strSubjectToMatch.ToLower(), 0) != -1))
                     {
@@ -198,7 +198,7 @@ namespace MacMBoxExport
                         strFromToSave = strFromToSave.Replace('\t', '_');
                         strFromToSave = strFromToSave.Replace('\n', '_');
                     }
-                    string strFromToMatch = strFromCtrl;
+                    string strFromToMatch = strFromFilter;
 
                     if (((strFromToSave.Length > 0) && (strFromToMatch.Length > 0)) && (strFromToSave.ToLower().IndexOf(strFromToMatch.ToLower(), 0) != -1))
                     {
@@ -230,7 +230,7 @@ namespace MacMBoxExport
                         strToToSave = strToToSave.Replace('\n', '_');
                     }
 
-                    string strToToMatch = strToCtrl;
+                    string strToToMatch = strToFilter;
                     if (((strToToSave.Length > 0) && (strToToMatch.Length > 0)) && (strToToSave.ToLower().IndexOf(strToToMatch.ToLower(), 0) != -1))
                     {
                         MatchedItemCount++;
@@ -245,11 +245,11 @@ namespace MacMBoxExport
                 {
                     SelectedItemCount++;
 
-                    System.DateTime DayDateTimePicker1 = new DateTime(nsDate1.Year, nsDate1.Month, nsDate1.Day);
+                    System.DateTime DayDateTimePicker1 = new DateTime(dtStartDate.Year, dtStartDate.Month, dtStartDate.Day);
                     System.DateTime DayDateTimeMessage = new DateTime(dtDeliveryTimeToSave.Year, dtDeliveryTimeToSave.Month, dtDeliveryTimeToSave.Day);
                     if ((System.DateTime.Compare(DayDateTimeMessage, DayDateTimePicker1)) >= 0)
                     {
-                        System.DateTime DayDateTimePicker2 = new DateTime(nsDate2.Year, nsDate2.Month, nsDate2.Day);
+                        System.DateTime DayDateTimePicker2 = new DateTime(dtEndDate.Year, dtEndDate.Month, dtEndDate.Day);
                         if ((System.DateTime.Compare(DayDateTimeMessage, DayDateTimePicker2)) < 0)
                         {
                             MatchedItemCount++;

@@ -1050,14 +1050,14 @@ namespace MacMBoxExport
             }
         }
 
-        public void ThreadDPUpload()
+        public void ThreadDropboxUpload()
         {
             DropBoxImpl.StartDropBoxSaving();
 
             bIsThreadRunning = false;
         }
 
-        public void ThreadGDUpload()
+        public void ThreadGoogleDriveUpload()
         {
             GoogleDriveAPIV3.upload();
 

@@ -700,7 +700,7 @@ namespace MacMBoxExport
 
         private void NextButtonClick_Tab1_Thread(object sender, DoWorkEventArgs e)
         {
-            if (iTab1SourceConnectionStatus == false)
+            if (bTab1SourceConnected == false)
             {
                 int iRet = IMAPLogin();
                 if (iRet == 1)
@@ -713,7 +713,7 @@ namespace MacMBoxExport
                     {
                         StopTab1ProgressBar();
                     });
-                    iTab1SourceConnectionStatus = false;
+                    bTab1SourceConnected = false;
                     BeginInvokeOnMainThread(() =>
                     {
                         EnableTab1LoginButton();
@@ -736,7 +736,7 @@ namespace MacMBoxExport
                 {
                     StopTab1ProgressBar();
                 });
-                iTab1SourceConnectionStatus = true;
+                bTab1SourceConnected = true;
 
                 BeginInvokeOnMainThread(() =>
                 {
@@ -791,7 +791,7 @@ namespace MacMBoxExport
 
                 BeginInvokeOnMainThread(() =>
                 {
-                    Tab2UIStatusUpdatePostOLMScan();
+                    Tab2UIStatusUpdatePostFolderScan();
                 });
             }
             catch (Exception ex)
@@ -802,7 +802,7 @@ namespace MacMBoxExport
                 });
                 BeginInvokeOnMainThread(() =>
                 {
-                    Tab2UIStatusUpdatePostOLMScan();
+                    Tab2UIStatusUpdatePostFolderScan();
                 });
                 string strEvent = String.Format("{0} exception caught", ex);
                 Log.WriteErrorLog(" " + strEvent + " in VC.bkThreadTab1Next_DoWork func");

@@ -605,7 +605,7 @@ namespace MacMBoxExport
             }
             Tab1ProgressBar.StartAnimation(this);
             Tab1ConnectionStatusText.StringValue = "Connecting. Please wait...";
-            iTab1SourceConnectionStatus = false;
+            bTab1SourceConnected = false;
             BackgroundWorker coreWorker = new BackgroundWorker();
             coreWorker.DoWork += new DoWorkEventHandler(NextButtonClick_Tab1_Thread);
             coreWorker.RunWorkerAsync();
@@ -627,7 +627,7 @@ namespace MacMBoxExport
             }
         }
         
-        public void Tab2UIStatusUpdatePostOLMScan()
+        public void Tab2UIStatusUpdatePostFolderScan()
         {
             try
             {
@@ -680,7 +680,7 @@ namespace MacMBoxExport
                 Tab2OutlineView.ExpandItem(nodeTree, false);
                 if (nodeTree.HasChildren)
                 {
-                    foreach (var leaf in nodeTree.leaf)
+                    foreach (var leaf in nodeTree.NodeList)
                     {
                         Tab2OutlineView.ExpandItem(leaf, false);
                     }
@@ -699,7 +699,7 @@ namespace MacMBoxExport
             {
                 if (node.HasChildren && node.Parent != null)
                 {
-                    foreach (var leaf in node.leaf)
+                    foreach (var leaf in node.NodeList)
                     {
                         ShowAllNodes(leaf);
                     }
@@ -757,7 +757,7 @@ namespace MacMBoxExport
 
                 if (node.HasChildren)
                 {
-                    foreach (var leaf in node.leaf)
+                    foreach (var leaf in node.NodeList)
                     {
                         folderNode = searchFolder(leaf, folder, ref found);
                         if (found == 1)
@@ -814,7 +814,7 @@ namespace MacMBoxExport
                     return;
                 }
 
-                foreach (var leaf in node.leaf)
+                foreach (var leaf in node.NodeList)
                 {
                     GetSelectedItems(leaf);
                 }

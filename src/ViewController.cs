@@ -28,7 +28,7 @@ namespace MacMBoxExport
         string Tab1SourcePass = "";
         string Tab1SourceHost = "";
         string Tab1SourcePort = "";
-        bool iTab1SourceConnectionStatus = false;
+        bool bTab1SourceConnected = false;
         bool sourceLoginFlag = false;
         int iLibFlag = 0;
         MailBee.ImapMail.Imap objMailBee;
@@ -79,11 +79,11 @@ namespace MacMBoxExport
         bool bSubjectFilter = false;
         bool bAdvancedOptions = false;
         bool bHeadersOnly = false;
-        System.DateTime nsDate1;
-        System.DateTime nsDate2;
-        string strFromCtrl = "";
-        string strToCtrl = "";
-        string strSubCtrl = "";
+        System.DateTime dtStartDate;
+        System.DateTime dtEndDate;
+        string strFromFilter = "";
+        string strToFilter = "";
+        string strSubjectFilter = "";
         int SelectedNamingCon = 0;
 
         // Backup run (tab 4)
@@ -100,7 +100,7 @@ namespace MacMBoxExport
         string curFolder = "";
         string strCsvFileName = "";
         int iForIndex = 0;
-        int iFlag1 = 0;
+        int iPageListStatus = 0;
         int num = 0;
         int iTotalMessages = 0;
         int iCurMsgFilesCount = 0;
