@@ -1008,11 +1008,9 @@ namespace MacMBoxExport
                                             Log.WriteErrorLog(" " + resultString + " in VC.TPR45"); 
                                         }
 
-                                        string MsgSubject = string.Empty;
+                                        string strMsgHtml = string.Empty;
                                         string curSubject1 = string.Empty;
-                                        string tempString2 = string.Empty;
-                                        curSubject1 = string.Empty;
-                                        tempString2 = string.Empty;
+                                        string strAddress = string.Empty;
                                         string charset = string.Empty;
                                         string curMsgBody = string.Empty;
                                         try
@@ -1024,13 +1022,13 @@ namespace MacMBoxExport
                                             Log.WriteErrorLog(" " + resultString + " in VC.TPR46"); 
                                         }
 
-                                        MsgSubject = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + charset + "\"></head><body>";
+                                        strMsgHtml = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + charset + "\"></head><body>";
                                         try
                                         {
                                             if (messageValDest.DeliveryTime.ToString().Length > 0)
-                                            { MsgSubject = MsgSubject + "<b>Date : " + messageValDest.DeliveryTime.ToString() + "</b><br />"; }
+                                            { strMsgHtml = strMsgHtml + "<b>Date : " + messageValDest.DeliveryTime.ToString() + "</b><br />"; }
                                             else if (messageVal.Date.ToString().Length > 0)
-                                            { MsgSubject = MsgSubject + "<b>Date : " + messageVal.Date.ToString() + "</b><br />"; }
+                                            { strMsgHtml = strMsgHtml + "<b>Date : " + messageVal.Date.ToString() + "</b><br />"; }
                                         }
                                         catch (Exception ex1) {
                                             string resultString = String.Format("{0} exception caught", ex1);
@@ -1039,7 +1037,7 @@ namespace MacMBoxExport
                                         try
                                         {
                                             if (messageVal.From.ToString().Length > 0)
-                                            { tempString2 = messageVal.From.ToString(); tempString2 = tempString2.Replace("<", ""); tempString2 = tempString2.Replace(">", ""); MsgSubject = MsgSubject + "<b>From : " + tempString2 + "</b><br />"; }
+                                            { strAddress = messageVal.From.ToString(); strAddress = strAddress.Replace("<", ""); strAddress = strAddress.Replace(">", ""); strMsgHtml = strMsgHtml + "<b>From : " + strAddress + "</b><br />"; }
                                         }
                                         catch (Exception ex1) { 
                                             string resultString = String.Format("{0} exception caught", ex1);
@@ -1048,7 +1046,7 @@ namespace MacMBoxExport
                                         try
                                         {
                                             if (messageVal.To.ToString().Length > 0)
-                                            { tempString2 = messageVal.To.ToString(); tempString2 = tempString2.Replace("<", ""); tempString2 = tempString2.Replace(">", ""); MsgSubject = MsgSubject + "<b>To : " + tempString2 + "</b><br />"; }
+                                            { strAddress = messageVal.To.ToString(); strAddress = strAddress.Replace("<", ""); strAddress = strAddress.Replace(">", ""); strMsgHtml = strMsgHtml + "<b>To : " + strAddress + "</b><br />"; }
                                         }
                                         catch (Exception ex1) { 
                                             string resultString = String.Format("{0} exception caught", ex1);
@@ -1057,10 +1055,10 @@ namespace MacMBoxExport
                                         {
                                             if (messageVal.CC.Count > 0)
                                             {
-                                                tempString2 = messageVal.CC.ToString();
-                                                tempString2 = tempString2.Replace("<", "");
-                                                tempString2 = tempString2.Replace(">", "");
-                                                MsgSubject = MsgSubject + "<b>Cc : " + tempString2 + "</b><br />";
+                                                strAddress = messageVal.CC.ToString();
+                                                strAddress = strAddress.Replace("<", "");
+                                                strAddress = strAddress.Replace(">", "");
+                                                strMsgHtml = strMsgHtml + "<b>Cc : " + strAddress + "</b><br />";
                                             }
                                         }
                                         catch (Exception ex1) {
@@ -1071,10 +1069,10 @@ namespace MacMBoxExport
                                         {
                                             if (messageVal.Bcc.Count > 0)
                                             {
-                                                tempString2 = messageVal.Bcc.ToString();
-                                                tempString2 = tempString2.Replace("<", "");
-                                                tempString2 = tempString2.Replace(">", "");
-                                                MsgSubject = MsgSubject + "<b>BCc : " + tempString2 + "</b><br />";
+                                                strAddress = messageVal.Bcc.ToString();
+                                                strAddress = strAddress.Replace("<", "");
+                                                strAddress = strAddress.Replace(">", "");
+                                                strMsgHtml = strMsgHtml + "<b>BCc : " + strAddress + "</b><br />";
                                             }
                                         }
                                         catch (Exception ex1) { 
@@ -1085,7 +1083,7 @@ namespace MacMBoxExport
                                         {
                                             if (messageVal.Subject.ToString().Length > 0)
                                             {
-                                                MsgSubject = MsgSubject + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageVal.Subject.ToString()) + "</b><br />";
+                                                strMsgHtml = strMsgHtml + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageVal.Subject.ToString()) + "</b><br />";
                                                 curSubject1 = messageVal.Subject.ToString();
 
                                                 curSubject1.Trim();
@@ -1111,13 +1109,13 @@ namespace MacMBoxExport
 
                                         if (AttachmentName.Length > 0)
                                         {
-                                            MsgSubject = MsgSubject + "<b>Attachment : " + System.Net.WebUtility.HtmlEncode(AttachmentName.ToString()) + "</b><br />";
+                                            strMsgHtml = strMsgHtml + "<b>Attachment : " + System.Net.WebUtility.HtmlEncode(AttachmentName.ToString()) + "</b><br />";
                                         }
-                                        MsgSubject = MsgSubject + "\r\n";
-                                        MsgSubject = MsgSubject + Encoding.UTF8.GetString(bytes);
-                                        MsgSubject = MsgSubject + "</body></html>";
+                                        strMsgHtml = strMsgHtml + "\r\n";
+                                        strMsgHtml = strMsgHtml + Encoding.UTF8.GetString(bytes);
+                                        strMsgHtml = strMsgHtml + "</body></html>";
 
-                                        System.IO.File.WriteAllBytes(fileName3, Encoding.UTF8.GetBytes(MsgSubject));
+                                        System.IO.File.WriteAllBytes(fileName3, Encoding.UTF8.GetBytes(strMsgHtml));
                                     }
                                     catch (Exception ex1)
                                     {
@@ -1406,11 +1404,9 @@ namespace MacMBoxExport
                                         string attachmentPath = pdfAttachDir + "/" + fName;
                                         attachment.Save(attachmentPath);
                                     }
-                                    string MsgSubject = string.Empty;
+                                    string strMsgHtml = string.Empty;
                                     string curSubject1 = string.Empty;
-                                    string tempString2 = string.Empty;
-                                    curSubject1 = string.Empty;
-                                    tempString2 = string.Empty;
+                                    string strAddress = string.Empty;
                                     string charset = string.Empty;
                                     string curMsgBody = string.Empty;
                                     try
@@ -1422,13 +1418,13 @@ namespace MacMBoxExport
                                         Log.WriteErrorLog(" " + resultString + " in VC.TPR69"); 
                                     }
 
-                                    MsgSubject = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + charset + "\"></head><body>";
+                                    strMsgHtml = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + charset + "\"></head><body>";
                                     try
                                     {
                                         if (messageValDest.DeliveryTime.ToString().Length > 0)
-                                        { MsgSubject = MsgSubject + "<b>Date : " + messageValDest.DeliveryTime.ToString() + "</b><br />"; }
+                                        { strMsgHtml = strMsgHtml + "<b>Date : " + messageValDest.DeliveryTime.ToString() + "</b><br />"; }
                                         else if (messageVal.Date.ToString().Length > 0)
-                                        { MsgSubject = MsgSubject + "<b>Date : " + messageVal.Date.ToString() + "</b><br />"; }
+                                        { strMsgHtml = strMsgHtml + "<b>Date : " + messageVal.Date.ToString() + "</b><br />"; }
                                     }
                                     catch (Exception ex1) { 
                                         string resultString = String.Format("{0} exception caught", ex1);
@@ -1437,7 +1433,7 @@ namespace MacMBoxExport
                                     try
                                     {
                                         if (messageVal.From.ToString().Length > 0)
-                                        { tempString2 = messageVal.From.ToString(); tempString2 = tempString2.Replace("<", ""); tempString2 = tempString2.Replace(">", ""); MsgSubject = MsgSubject + "<b>From : " + tempString2 + "</b><br />"; }
+                                        { strAddress = messageVal.From.ToString(); strAddress = strAddress.Replace("<", ""); strAddress = strAddress.Replace(">", ""); strMsgHtml = strMsgHtml + "<b>From : " + strAddress + "</b><br />"; }
                                     }
                                     catch (Exception ex1) { 
                                         string resultString = String.Format("{0} exception caught", ex1);
@@ -1446,7 +1442,7 @@ namespace MacMBoxExport
                                     try
                                     {
                                         if (messageVal.To.ToString().Length > 0)
-                                        { tempString2 = messageVal.To.ToString(); tempString2 = tempString2.Replace("<", ""); tempString2 = tempString2.Replace(">", ""); MsgSubject = MsgSubject + "<b>To : " + tempString2 + "</b><br />"; }
+                                        { strAddress = messageVal.To.ToString(); strAddress = strAddress.Replace("<", ""); strAddress = strAddress.Replace(">", ""); strMsgHtml = strMsgHtml + "<b>To : " + strAddress + "</b><br />"; }
                                     }
                                     catch (Exception ex1) { 
                                         string resultString = String.Format("{0} exception caught", ex1);
@@ -1456,10 +1452,10 @@ namespace MacMBoxExport
                                     {
                                         if (messageVal.CC.Count > 0)
                                         {
-                                            tempString2 = messageVal.CC.ToString();
-                                            tempString2 = tempString2.Replace("<", "");
-                                            tempString2 = tempString2.Replace(">", "");
-                                            MsgSubject = MsgSubject + "<b>Cc : " + tempString2 + "</b><br />";
+                                            strAddress = messageVal.CC.ToString();
+                                            strAddress = strAddress.Replace("<", "");
+                                            strAddress = strAddress.Replace(">", "");
+                                            strMsgHtml = strMsgHtml + "<b>Cc : " + strAddress + "</b><br />";
                                         }
                                     }
                                     catch (Exception ex1) { 
@@ -1470,10 +1466,10 @@ namespace MacMBoxExport
                                     {
                                         if (messageVal.Bcc.Count > 0)
                                         {
-                                            tempString2 = messageVal.Bcc.ToString();
-                                            tempString2 = tempString2.Replace("<", "");
-                                            tempString2 = tempString2.Replace(">", "");
-                                            MsgSubject = MsgSubject + "<b>BCc : " + tempString2 + "</b><br />";
+                                            strAddress = messageVal.Bcc.ToString();
+                                            strAddress = strAddress.Replace("<", "");
+                                            strAddress = strAddress.Replace(">", "");
+                                            strMsgHtml = strMsgHtml + "<b>BCc : " + strAddress + "</b><br />";
                                         }
                                     }
                                     catch (Exception ex1) { 
@@ -1485,7 +1481,7 @@ namespace MacMBoxExport
                                     {
                                         if (messageVal.Subject.ToString().Length > 0)
                                         {
-                                            MsgSubject = MsgSubject + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageVal.Subject.ToString()) + "</b><br />";
+                                            strMsgHtml = strMsgHtml + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageVal.Subject.ToString()) + "</b><br />";
                                             curSubject1 = messageVal.Subject.ToString();
 
                                             curSubject1.Trim();
@@ -1510,13 +1506,13 @@ namespace MacMBoxExport
 
                                     if (AttachmentName.Length > 0)
                                     {
-                                        MsgSubject = MsgSubject + "<b>Attachment : " + System.Net.WebUtility.HtmlEncode(AttachmentName.ToString()) + "</b><br />";
+                                        strMsgHtml = strMsgHtml + "<b>Attachment : " + System.Net.WebUtility.HtmlEncode(AttachmentName.ToString()) + "</b><br />";
                                     }
-                                    MsgSubject = MsgSubject + "\r\n";
-                                    MsgSubject = MsgSubject + Encoding.UTF8.GetString(bytes);
-                                    MsgSubject = MsgSubject + "</body></html>";
+                                    strMsgHtml = strMsgHtml + "\r\n";
+                                    strMsgHtml = strMsgHtml + Encoding.UTF8.GetString(bytes);
+                                    strMsgHtml = strMsgHtml + "</body></html>";
 
-                                    System.IO.File.WriteAllBytes(fileName3, Encoding.UTF8.GetBytes(MsgSubject));
+                                    System.IO.File.WriteAllBytes(fileName3, Encoding.UTF8.GetBytes(strMsgHtml));
 
                                     string fileName4 = "";
                                     fileName4 = strDestFilePath + "/" + curFolderList[iFolderIndex] + "/" + fileName + ".pdf";
@@ -1555,8 +1551,8 @@ namespace MacMBoxExport
 
                                     try
                                     {
-                                        MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(MsgSubject));
-                                        StreamWriter writer = new StreamWriter(stream); writer.Write(MsgSubject); writer.Flush();
+                                        MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(strMsgHtml));
+                                        StreamWriter writer = new StreamWriter(stream); writer.Write(strMsgHtml); writer.Flush();
                                         LoadOptions loadOptions = new LoadOptions();
                                         loadOptions.Encoding = System.Text.Encoding.UTF8;
 
@@ -2056,11 +2052,9 @@ namespace MacMBoxExport
                                         Log.WriteErrorLog(" " + resultString + " in VC.TPR106"); 
                                     }
 
-                                    string MsgSubject = string.Empty;
+                                    string strMsgHtml = string.Empty;
                                     string curSubject1 = string.Empty;
-                                    string tempString2 = string.Empty;
-                                    curSubject1 = string.Empty;
-                                    tempString2 = string.Empty;
+                                    string strAddress = string.Empty;
                                     string charset = string.Empty;
                                     string curMsgBody = string.Empty;
                                     try
@@ -2071,13 +2065,13 @@ namespace MacMBoxExport
                                         string resultString = String.Format("{0} exception caught", ex1);
                                         Log.WriteErrorLog(" " + resultString + " in VC.TPR107"); }
 
-                                    MsgSubject = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + charset + "\"></head><body>";
+                                    strMsgHtml = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + charset + "\"></head><body>";
                                     try
                                     {
                                         if (messageValDest.DeliveryTime.ToString().Length > 0)
-                                        { MsgSubject = MsgSubject + "<b>Date : " + messageValDest.DeliveryTime.ToString() + "</b><br />"; }
+                                        { strMsgHtml = strMsgHtml + "<b>Date : " + messageValDest.DeliveryTime.ToString() + "</b><br />"; }
                                         else if (messageVal.Date.ToString().Length > 0)
-                                        { MsgSubject = MsgSubject + "<b>Date : " + messageVal.Date.ToString() + "</b><br />"; }
+                                        { strMsgHtml = strMsgHtml + "<b>Date : " + messageVal.Date.ToString() + "</b><br />"; }
                                     }
                                     catch (Exception ex1) { 
                                         string resultString = String.Format("{0} exception caught", ex1);
@@ -2086,7 +2080,7 @@ namespace MacMBoxExport
                                     try
                                     {
                                         if (messageVal.From.ToString().Length > 0)
-                                        { tempString2 = messageVal.From.ToString(); tempString2 = tempString2.Replace("<", ""); tempString2 = tempString2.Replace(">", ""); MsgSubject = MsgSubject + "<b>From : " + tempString2 + "</b><br />"; }
+                                        { strAddress = messageVal.From.ToString(); strAddress = strAddress.Replace("<", ""); strAddress = strAddress.Replace(">", ""); strMsgHtml = strMsgHtml + "<b>From : " + strAddress + "</b><br />"; }
                                     }
                                     catch (Exception ex1) { 
                                         string resultString = String.Format("{0} exception caught", ex1);
@@ -2095,7 +2089,7 @@ namespace MacMBoxExport
                                     try
                                     {
                                         if (messageVal.To.ToString().Length > 0)
-                                        { tempString2 = messageVal.To.ToString(); tempString2 = tempString2.Replace("<", ""); tempString2 = tempString2.Replace(">", ""); MsgSubject = MsgSubject + "<b>To : " + tempString2 + "</b><br />"; }
+                                        { strAddress = messageVal.To.ToString(); strAddress = strAddress.Replace("<", ""); strAddress = strAddress.Replace(">", ""); strMsgHtml = strMsgHtml + "<b>To : " + strAddress + "</b><br />"; }
                                     }
                                     catch (Exception ex1) { 
                                         string resultString = String.Format("{0} exception caught", ex1);
@@ -2105,10 +2099,10 @@ namespace MacMBoxExport
                                     {
                                         if (messageVal.CC.Count > 0)
                                         {
-                                            tempString2 = messageVal.CC.ToString();
-                                            tempString2 = tempString2.Replace("<", "");
-                                            tempString2 = tempString2.Replace(">", "");
-                                            MsgSubject = MsgSubject + "<b>Cc : " + tempString2 + "</b><br />";
+                                            strAddress = messageVal.CC.ToString();
+                                            strAddress = strAddress.Replace("<", "");
+                                            strAddress = strAddress.Replace(">", "");
+                                            strMsgHtml = strMsgHtml + "<b>Cc : " + strAddress + "</b><br />";
                                         }
                                     }
                                     catch (Exception ex1) { 
@@ -2119,10 +2113,10 @@ namespace MacMBoxExport
                                     {
                                         if (messageVal.Bcc.Count > 0)
                                         {
-                                            tempString2 = messageVal.Bcc.ToString();
-                                            tempString2 = tempString2.Replace("<", "");
-                                            tempString2 = tempString2.Replace(">", "");
-                                            MsgSubject = MsgSubject + "<b>BCc : " + tempString2 + "</b><br />";
+                                            strAddress = messageVal.Bcc.ToString();
+                                            strAddress = strAddress.Replace("<", "");
+                                            strAddress = strAddress.Replace(">", "");
+                                            strMsgHtml = strMsgHtml + "<b>BCc : " + strAddress + "</b><br />";
                                         }
                                     }
                                     catch (Exception ex1) { 
@@ -2134,7 +2128,7 @@ namespace MacMBoxExport
                                     {
                                         if (messageVal.Subject.ToString().Length > 0)
                                         {
-                                            MsgSubject = MsgSubject + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageVal.Subject.ToString()) + "</b><br />";
+                                            strMsgHtml = strMsgHtml + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageVal.Subject.ToString()) + "</b><br />";
                                             curSubject1 = messageVal.Subject.ToString();
 
                                             curSubject1.Trim();
@@ -2159,11 +2153,11 @@ namespace MacMBoxExport
 
                                     if (AttachmentName.Length > 0)
                                     {
-                                        MsgSubject = MsgSubject + "<b>Attachment : " + System.Net.WebUtility.HtmlEncode(AttachmentName.ToString()) + "</b><br />";
+                                        strMsgHtml = strMsgHtml + "<b>Attachment : " + System.Net.WebUtility.HtmlEncode(AttachmentName.ToString()) + "</b><br />";
                                     }
-                                    MsgSubject = MsgSubject + "\r\n";
-                                    MsgSubject = MsgSubject + Encoding.UTF8.GetString(bytes);
-                                    MsgSubject = MsgSubject + "</body></html>";
+                                    strMsgHtml = strMsgHtml + "\r\n";
+                                    strMsgHtml = strMsgHtml + Encoding.UTF8.GetString(bytes);
+                                    strMsgHtml = strMsgHtml + "</body></html>";
                                     try
                                     {
 
@@ -2175,9 +2169,9 @@ namespace MacMBoxExport
                                             i3++;
                                         }
 
-                                        MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(MsgSubject));
+                                        MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(strMsgHtml));
                                         {
-                                            StreamWriter writer = new StreamWriter(stream); writer.Write(MsgSubject); writer.Flush();
+                                            StreamWriter writer = new StreamWriter(stream); writer.Write(strMsgHtml); writer.Flush();
                                             LoadOptions loadOptions = new LoadOptions();
                                             loadOptions.Encoding = System.Text.Encoding.UTF8;
 
@@ -2470,11 +2464,9 @@ namespace MacMBoxExport
                                         Log.WriteErrorLog(" " + resultString + " in VC.TPR129"); 
                                     }
 
-                                    string MsgSubject = string.Empty;
+                                    string strMsgHtml = string.Empty;
                                     string curSubject1 = string.Empty;
-                                    string tempString2 = string.Empty;
-                                    curSubject1 = string.Empty;
-                                    tempString2 = string.Empty;
+                                    string strAddress = string.Empty;
                                     string charset = string.Empty;
                                     string curMsgBody = string.Empty;
                                     try
@@ -2486,14 +2478,14 @@ namespace MacMBoxExport
                                         Log.WriteErrorLog(" " + resultString + " in VC.TPR130"); 
                                     }
 
-                                    MsgSubject = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + charset + "\"></head><body>";
+                                    strMsgHtml = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + charset + "\"></head><body>";
 
                                     try
                                     {
                                         if (messageValDest.DeliveryTime.ToString().Length > 0)
-                                        { MsgSubject = MsgSubject + "<b>Date : " + messageValDest.DeliveryTime.ToString() + "</b><br />"; }
+                                        { strMsgHtml = strMsgHtml + "<b>Date : " + messageValDest.DeliveryTime.ToString() + "</b><br />"; }
                                         else if (messageVal.Date.ToString().Length > 0)
-                                        { MsgSubject = MsgSubject + "<b>Date : " + messageVal.Date.ToString() + "</b><br />"; }
+                                        { strMsgHtml = strMsgHtml + "<b>Date : " + messageVal.Date.ToString() + "</b><br />"; }
                                     }
                                     catch (Exception ex1) { 
                                         string resultString = String.Format("{0} exception caught", ex1);
@@ -2502,7 +2494,7 @@ namespace MacMBoxExport
                                     try
                                     {
                                         if (messageVal.From.ToString().Length > 0)
-                                        { tempString2 = messageVal.From.ToString(); tempString2 = tempString2.Replace("<", ""); tempString2 = tempString2.Replace(">", ""); MsgSubject = MsgSubject + "<b>From : " + tempString2 + "</b><br />"; }
+                                        { strAddress = messageVal.From.ToString(); strAddress = strAddress.Replace("<", ""); strAddress = strAddress.Replace(">", ""); strMsgHtml = strMsgHtml + "<b>From : " + strAddress + "</b><br />"; }
                                     }
                                     catch (Exception ex1) { 
                                         string resultString = String.Format("{0} exception caught", ex1);
@@ -2510,7 +2502,7 @@ namespace MacMBoxExport
                                     try
                                     {
                                         if (messageVal.To.ToString().Length > 0)
-                                        { tempString2 = messageVal.To.ToString(); tempString2 = tempString2.Replace("<", ""); tempString2 = tempString2.Replace(">", ""); MsgSubject = MsgSubject + "<b>To : " + tempString2 + "</b><br />"; }
+                                        { strAddress = messageVal.To.ToString(); strAddress = strAddress.Replace("<", ""); strAddress = strAddress.Replace(">", ""); strMsgHtml = strMsgHtml + "<b>To : " + strAddress + "</b><br />"; }
                                     }
                                     catch (Exception ex1) {
                                         string resultString = String.Format("{0} exception caught", ex1);
@@ -2519,10 +2511,10 @@ namespace MacMBoxExport
                                     {
                                         if (messageVal.CC.Count > 0)
                                         {
-                                            tempString2 = messageVal.CC.ToString();
-                                            tempString2 = tempString2.Replace("<", "");
-                                            tempString2 = tempString2.Replace(">", "");
-                                            MsgSubject = MsgSubject + "<b>Cc : " + tempString2 + "</b><br />";
+                                            strAddress = messageVal.CC.ToString();
+                                            strAddress = strAddress.Replace("<", "");
+                                            strAddress = strAddress.Replace(">", "");
+                                            strMsgHtml = strMsgHtml + "<b>Cc : " + strAddress + "</b><br />";
                                         }
                                     }
                                     catch (Exception ex1) { 
@@ -2533,10 +2525,10 @@ namespace MacMBoxExport
                                     {
                                         if (messageVal.Bcc.Count > 0)
                                         {
-                                            tempString2 = messageVal.Bcc.ToString();
-                                            tempString2 = tempString2.Replace("<", "");
-                                            tempString2 = tempString2.Replace(">", "");
-                                            MsgSubject = MsgSubject + "<b>BCc : " + tempString2 + "</b><br />";
+                                            strAddress = messageVal.Bcc.ToString();
+                                            strAddress = strAddress.Replace("<", "");
+                                            strAddress = strAddress.Replace(">", "");
+                                            strMsgHtml = strMsgHtml + "<b>BCc : " + strAddress + "</b><br />";
                                         }
                                     }
                                     catch (Exception ex1) {
@@ -2548,7 +2540,7 @@ namespace MacMBoxExport
                                     {
                                         if (messageVal.Subject.ToString().Length > 0)
                                         {
-                                            MsgSubject = MsgSubject + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageVal.Subject.ToString()) + "</b><br />";
+                                            strMsgHtml = strMsgHtml + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageVal.Subject.ToString()) + "</b><br />";
                                             curSubject1 = messageVal.Subject.ToString();
 
                                             curSubject1.Trim();
@@ -2573,11 +2565,11 @@ namespace MacMBoxExport
 
                                     if (AttachmentName.Length > 0)
                                     {
-                                        MsgSubject = MsgSubject + "<b>Attachment : " + System.Net.WebUtility.HtmlEncode(AttachmentName.ToString()) + "</b><br />";
+                                        strMsgHtml = strMsgHtml + "<b>Attachment : " + System.Net.WebUtility.HtmlEncode(AttachmentName.ToString()) + "</b><br />";
                                     }
-                                    MsgSubject = MsgSubject + "\r\n";
-                                    MsgSubject = MsgSubject + Encoding.UTF8.GetString(bytes);
-                                    MsgSubject = MsgSubject + "</body></html>";
+                                    strMsgHtml = strMsgHtml + "\r\n";
+                                    strMsgHtml = strMsgHtml + Encoding.UTF8.GetString(bytes);
+                                    strMsgHtml = strMsgHtml + "</body></html>";
                                     try
                                     {
 
@@ -2590,9 +2582,9 @@ namespace MacMBoxExport
                                         }
 
 
-                                        MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(MsgSubject));
+                                        MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(strMsgHtml));
                                         {
-                                            StreamWriter writer = new StreamWriter(stream); writer.Write(MsgSubject); writer.Flush();
+                                            StreamWriter writer = new StreamWriter(stream); writer.Write(strMsgHtml); writer.Flush();
                                             LoadOptions loadOptions = new LoadOptions();
                                             loadOptions.Encoding = System.Text.Encoding.UTF8;
 

@@ -411,12 +411,12 @@ namespace MacMBoxExport
             return strMessageCSVRecord;
         }
 
-        public string GetSavingName(MapiMessage mapiMessage, MailMessage mailMessages, int iFileNo)
+        public string GetSavingName(MapiMessage mapiMessage, MailMessage mailMessage, int iFileNo)
         {
             string strMessageFileName = string.Empty;
 
-            string namingCon1 = string.Empty;
-            string namingCon2 = string.Empty;
+            string strSubjectPart = string.Empty;
+            string strFromPart = string.Empty;
             string strDay = string.Empty;
             string strMonth = string.Empty;
             string strYear = string.Empty;
@@ -426,21 +426,21 @@ namespace MacMBoxExport
 
             try
             {
-                if (((object)mailMessages.Subject).ToString().Length > 0)
+                if (mailMessage.Subject.ToString().Length > 0)
                 {
-                    namingCon1 = ((object)mailMessages.Subject).ToString();
-                    namingCon1.Trim();
-                    namingCon1 = namingCon1.Replace(':', '_');
-                    namingCon1 = namingCon1.Replace('*', '_');
-                    namingCon1 = namingCon1.Replace('?', '_');
-                    namingCon1 = namingCon1.Replace('>', '_');
-                    namingCon1 = namingCon1.Replace('<', '_');
-                    namingCon1 = namingCon1.Replace('|', '_');
-                    namingCon1 = namingCon1.Replace('\"', '_');
-                    namingCon1 = namingCon1.Replace('\\', '_');
-                    namingCon1 = namingCon1.Replace('/', '_');
-                    namingCon1 = namingCon1.Replace('\t', '_');
-                    namingCon1 = namingCon1.Replace('\n', '_');
+                    strSubjectPart = mailMessage.Subject.ToString();
+                    strSubjectPart.Trim();
+                    strSubjectPart = strSubjectPart.Replace(':', '_');
+                    strSubjectPart = strSubjectPart.Replace('*', '_');
+                    strSubjectPart = strSubjectPart.Replace('?', '_');
+                    strSubjectPart = strSubjectPart.Replace('>', '_');
+                    strSubjectPart = strSubjectPart.Replace('<', '_');
+                    strSubjectPart = strSubjectPart.Replace('|', '_');
+                    strSubjectPart = strSubjectPart.Replace('\"', '_');
+                    strSubjectPart = strSubjectPart.Replace('\\', '_');
+                    strSubjectPart = strSubjectPart.Replace('/', '_');
+                    strSubjectPart = strSubjectPart.Replace('\t', '_');
+                    strSubjectPart = strSubjectPart.Replace('\n', '_');
                 }
             }
             catch (Exception ex)
@@ -451,21 +451,21 @@ namespace MacMBoxExport
 
             try
             {
-                if (((object)mailMessages.From).ToString().Length > 0)
+                if (mailMessage.From.ToString().Length > 0)
                 {
-                    namingCon2 = ((object)mailMessages.From).ToString();
-                    namingCon2.Trim();
-                    namingCon2 = namingCon2.Replace(':', '_');
-                    namingCon2 = namingCon2.Replace('*', '_');
-                    namingCon2 = namingCon2.Replace('?', '_');
-                    namingCon2 = namingCon2.Replace('>', '_');
-                    namingCon2 = namingCon2.Replace('<', '_');
-                    namingCon2 = namingCon2.Replace('|', '_');
-                    namingCon2 = namingCon2.Replace('\"', '_');
-                    namingCon2 = namingCon2.Replace('\\', '_');
-                    namingCon2 = namingCon2.Replace('/', '_');
-                    namingCon2 = namingCon2.Replace('\t', '_');
-                    namingCon2 = namingCon2.Replace('\n', '_');
+                    strFromPart = mailMessage.From.ToString();
+                    strFromPart.Trim();
+                    strFromPart = strFromPart.Replace(':', '_');
+                    strFromPart = strFromPart.Replace('*', '_');
+                    strFromPart = strFromPart.Replace('?', '_');
+                    strFromPart = strFromPart.Replace('>', '_');
+                    strFromPart = strFromPart.Replace('<', '_');
+                    strFromPart = strFromPart.Replace('|', '_');
+                    strFromPart = strFromPart.Replace('\"', '_');
+                    strFromPart = strFromPart.Replace('\\', '_');
+                    strFromPart = strFromPart.Replace('/', '_');
+                    strFromPart = strFromPart.Replace('\t', '_');
+                    strFromPart = strFromPart.Replace('\n', '_');
                 }
             }
             catch (Exception ex)
@@ -499,39 +499,39 @@ namespace MacMBoxExport
             catch (Exception ex)
             {
                 string ExceptionInfo = string.Format("{0} exception caught", ex);
-                strDay = mailMessages.Date.Day.ToString();
+                strDay = mailMessage.Date.Day.ToString();
 
-                strMonth = mailMessages.Date.Month.ToString();
-                strYear = mailMessages.Date.Year.ToString();
-                strHour = mailMessages.Date.Hour.ToString();
-                strMin = mailMessages.Date.Minute.ToString();
-                strSec = mailMessages.Date.Second.ToString();
+                strMonth = mailMessage.Date.Month.ToString();
+                strYear = mailMessage.Date.Year.ToString();
+                strHour = mailMessage.Date.Hour.ToString();
+                strMin = mailMessage.Date.Minute.ToString();
+                strSec = mailMessage.Date.Second.ToString();
                 Log.WriteErrorLog(" " + ExceptionInfo + " in GetSavingName03 func");
             }
 
             if (SelectedNamingCon == 0)
             {
-                strMessageFileName = namingCon1 + "_" + strDay + "-" + strMonth + "-" + strYear;
+                strMessageFileName = strSubjectPart + "_" + strDay + "-" + strMonth + "-" + strYear;
             }
             // From - Subject - Date (year first)
             else if (SelectedNamingCon == 1)
             {
-                strMessageFileName = namingCon2 + "_" + namingCon1 + "_" + strYear + "-" + strMonth + "-" + strDay;
+                strMessageFileName = strFromPart + "_" + strSubjectPart + "_" + strYear + "-" + strMonth + "-" + strDay;
             }
             // From - Subject - Date
             else if (SelectedNamingCon == 2)
             {
-                strMessageFileName = namingCon2 + "_" + namingCon1 + "_" + strDay + "-" + strMonth + "-" + strYear;
+                strMessageFileName = strFromPart + "_" + strSubjectPart + "_" + strDay + "-" + strMonth + "-" + strYear;
             }
             // Date - From - Subject
             else if (SelectedNamingCon == 3)
             {
-                strMessageFileName = strDay + "-" + strMonth + "-" + strYear + "_" + namingCon2 + "_" + namingCon1;
+                strMessageFileName = strDay + "-" + strMonth + "-" + strYear + "_" + strFromPart + "_" + strSubjectPart;
             }
             // Date - time - From - Subject
             else if (SelectedNamingCon == 4)
             {
-                strMessageFileName = strYear + "-" + strMonth + "-" + strDay + " " + strHour + "_" + strMin + "_" + strSec + "_" + namingCon2 + "_" + namingCon1;
+                strMessageFileName = strYear + "-" + strMonth + "-" + strDay + " " + strHour + "_" + strMin + "_" + strSec + "_" + strFromPart + "_" + strSubjectPart;
             }
             // Date - time
             else if (SelectedNamingCon == 5)
@@ -541,17 +541,17 @@ namespace MacMBoxExport
             // From - Date - time
             else if (SelectedNamingCon == 6)
             {
-                strMessageFileName = namingCon2 + "_" + strYear + "-" + strMonth + "-" + strDay + "-" + strHour + strMin;
+                strMessageFileName = strFromPart + "_" + strYear + "-" + strMonth + "-" + strDay + "-" + strHour + strMin;
             }
             // Date - Subject - From
             else if (SelectedNamingCon == 7)
             {
-                strMessageFileName = strMonth + "-" + strDay + "-" + strYear + "_" + namingCon1 + "_" + namingCon2;
+                strMessageFileName = strMonth + "-" + strDay + "-" + strYear + "_" + strSubjectPart + "_" + strFromPart;
             }
             // Date - from - subject
             else if (SelectedNamingCon == 8)
             {
-                strMessageFileName = strYear + "-" + strMonth + "-" + strDay + "_" + namingCon2 + "_" + namingCon1;
+                strMessageFileName = strYear + "-" + strMonth + "-" + strDay + "_" + strFromPart + "_" + strSubjectPart;
             }
             // FileNumber only
             else if (SelectedNamingCon == 9)
