@@ -571,7 +571,7 @@ namespace MacMBoxExport
                         string token = authResult.AccessToken;
 
                         credentialsSource = new Aspose.Email.Clients.OAuthNetworkCredential(token);
-                        publicClientAppBkpTarget = publicClientApp;
+                        publicClientAppBkpSource = publicClientApp;
                     }
                     else
                     {
