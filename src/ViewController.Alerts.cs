@@ -36,10 +36,10 @@ namespace MacMBoxExport
 		#region Event Handlers
 		private void ShowTab1ProgressBar(object sender, DoWorkEventArgs e)
 		{
-			BeginInvokeOnMainThread(() => ShowTab1ProgressBar1());			 
+			BeginInvokeOnMainThread(() => ShowTab1ProgressBarOnMainThread());			 
 		}
 
-		public void ShowTab1ProgressBar1()
+		public void ShowTab1ProgressBarOnMainThread()
 		{
 			Tab1ProgressBar.Hidden = false;
 			Tab1ProgressBar.StartAnimation (this);
