@@ -536,7 +536,7 @@ namespace MacMBoxExport
             try
             {
                 int portInt = Int32.Parse(Tab1SourcePort);
-                #region Amazon Workmail16
+                #region Amazon Workmail
                 if (selectedSource == "Amazon Workmail")
                 {
                     try
@@ -603,7 +603,7 @@ namespace MacMBoxExport
                     }
                 }
                 #endregion
-                #region GoDaddy16
+                #region GoDaddy
                 else if (selectedSource == "GoDaddy")
                 {
                     try
