@@ -61,7 +61,7 @@ namespace MacMBoxExport
 			{
 				string folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
 
-				folder += "/TalsaTix" + "/" + Constants.PRODUCTNAMEDIR + "/" + Constants.PRODUCTNAMEDIR + "ErrorLog.txt";
+				folder += "/TalsaTix" + "/" + Constants.PRODUCTNAMEDIR + "/" + Constants.PRODUCTNAMEDIR + "MessageInfo.txt";
 
 				FileStream fs = new FileStream(folder, FileMode.Append, FileAccess.Write);
 				StreamWriter sw = new StreamWriter(fs);
@@ -125,12 +125,12 @@ namespace MacMBoxExport
 				}
 
 				FileStream destfs = new FileStream(tmpdestFile, FileMode.Append, FileAccess.Write);
-				StreamWriter destwriter = new StreamWriter(destfs);
+				using StreamWriter destwriter = new StreamWriter(destfs);
 
 				// Info file
 				string srcName = folder + "/" + Constants.Info_File;
 				FileStream srcfs = new FileStream(srcName, FileMode.Open, FileAccess.Read);
-				StreamReader srcreader = new StreamReader(srcfs);
+				using StreamReader srcreader = new StreamReader(srcfs);
 				string readText;
 
 				int i = 0;
@@ -140,7 +140,8 @@ namespace MacMBoxExport
 					{
 						// decryption of line
 						string decLine = Security.Decrypt(readText, Constants.ENC_DEC_KEY);
-						if (decLine.IndexOf(sScanInfoData) != -1) //found string
+						int offset = decLine.LastIndexOf(",");
+						if (offset != -1 && decLine.Substring(0, offset) == sScanInfoData) //found string
 						{
 							bFound = true;
 							//encryption of Line entry
@@ -189,7 +190,7 @@ namespace MacMBoxExport
 				folder = folder + "/TalsaTix" + "/" + Constants.PRODUCTNAMEDIR;
 				string strFileName = folder + "/" + Constants.Info_File + "";
 				FileStream fs = new FileStream(strFileName, FileMode.Open, FileAccess.Read);
-				StreamReader reader = new StreamReader(fs);
+				using StreamReader reader = new StreamReader(fs);
 				string readText;
 
 				int i = 0;
@@ -226,7 +227,7 @@ namespace MacMBoxExport
 					return 0;
 				}
 				FileStream fs = new FileStream(strFileName, FileMode.Open, FileAccess.Read);
-				StreamReader reader = new StreamReader(fs);
+				using StreamReader reader = new StreamReader(fs);
 				string readText;
 
 				int i = 0;
@@ -276,12 +277,12 @@ namespace MacMBoxExport
 					File.Delete(destFile);
 				}
 				FileStream destfs = new FileStream(destFile, FileMode.Append, FileAccess.Write);
-				StreamWriter destwriter = new StreamWriter(destfs);
+				using StreamWriter destwriter = new StreamWriter(destfs);
 
 				// Info file
 				string srcName = folder + "/" + Constants.Info_File;
 				FileStream srcfs = new FileStream(srcName, FileMode.Open, FileAccess.Read);
-				StreamReader srcreader = new StreamReader(srcfs);
+				using StreamReader srcreader = new StreamReader(srcfs);
 				string readText;
 
 				int i = 0;
@@ -291,7 +292,8 @@ namespace MacMBoxExport
 					if (i > 0)
 					{
 						string checkStr = Security.Decrypt(readText, Constants.ENC_DEC_KEY);
-						if (checkStr.IndexOf(sScanInfoData) != -1) //found string
+						int offset = checkStr.LastIndexOf(",");
+						if (offset != -1 && checkStr.Substring(0, offset) == sScanInfoData) //found string
 						{
 							i++;
 							continue;
@@ -330,7 +332,7 @@ namespace MacMBoxExport
 					return 0;
 				}
 				FileStream fs = new FileStream(strFileName, FileMode.Open, FileAccess.Read);
-				StreamReader reader = new StreamReader(fs);
+				using StreamReader reader = new StreamReader(fs);
 				string readText;
 
 				int i = 0;
@@ -342,7 +344,8 @@ namespace MacMBoxExport
 						foreach (string str in lList)
 						{
 							string id = folder + "," + str;
-							if (checkStr.IndexOf(id) != -1)
+							int offset = checkStr.LastIndexOf(",");
+							if (offset != -1 && checkStr.Substring(0, offset) == id)
 							{
 								flag = true;
 								return 0;

@@ -65,6 +65,7 @@ namespace MacMBoxExport
 				cellControl.Editable = false;
 				cellControl.Cell.LineBreakMode = NSLineBreakMode.TruncatingTail;
 			}
+			cellControl.ToolTip = null;
 			switch (tableColumn.Title)
 			{
 				case "Folders":

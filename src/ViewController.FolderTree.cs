@@ -93,6 +93,7 @@ namespace MacMBoxExport
                                 strTemp = (i == 0) ? strSubStr[i] : strTemp + MailBeeDelimiter + strSubStr[i];
 
                                 //This code is added to avoid exception in case of non-selectable folders
+                                iMsgCount = 0;
                                 try
                                 {
                                     if (objMailBee.SelectFolder(strTemp))
@@ -146,6 +147,7 @@ namespace MacMBoxExport
                                     strTemp = strTemp + MailBeeDelimiter + strSub;
                                 }
 
+                                iMsgCount = 0;
                                 try
                                 {
                                     //This code is added to avoid exception in case of non-selectable folders
@@ -626,7 +628,7 @@ namespace MacMBoxExport
 
                             bFlag = false;
                             string strHost = Tab1SourceHost;
-                            strHost = strHost.Replace("mail.", "");
+                            strHost = strHost.StartsWith("mail.") ? strHost.Substring("mail.".Length) : strHost;
                             if (objMailBee.Connect(strHost, srcPort))
                             {
                                 if (objMailBee.Login(Tab1SourceEmail, Tab1SourcePass))
@@ -860,7 +862,7 @@ namespace MacMBoxExport
 
                             bFlag = false;
                             string strHost = Tab1SourceHost;
-                            strHost = strHost.Replace("mail.", "");
+                            strHost = strHost.StartsWith("mail.") ? strHost.Substring("mail.".Length) : strHost;
                             if (objMailBee.Connect(strHost, srcPort))
                             {
                                 if (objMailBee.Login(Tab1SourceEmail, Tab1SourcePass))

@@ -227,7 +227,7 @@ namespace MacMBoxExport
                         {
                             isloginrequired = false;
                             string strHost = Tab1SourceHost;
-                            strHost = strHost.Replace("mail.", "");
+                            strHost = strHost.StartsWith("mail.") ? strHost.Substring("mail.".Length) : strHost;
                             if (objMailBeeL.Connect(strHost, portInt))
                             {
                                 if (objMailBeeL.Login(Tab1SourceEmail, Tab1SourcePass))
@@ -432,7 +432,7 @@ namespace MacMBoxExport
                         {
                             isloginrequired = false;
                             string strHost = Tab1SourceHost;
-                            strHost = strHost.Replace("mail.", "");
+                            strHost = strHost.StartsWith("mail.") ? strHost.Substring("mail.".Length) : strHost;
                             if (objMailBeeL.Connect(strHost, portInt))
                             {
                                 if (objMailBeeL.Login(Tab1SourceEmail, Tab1SourcePass))
@@ -569,21 +569,21 @@ namespace MacMBoxExport
                                 string mee2 = string.Format("{0} exception caught", tt2);
                                 Log.WriteErrorLog(" " + mee2 + " in VC.T1NT_L01003");
                                 imapClient?.Dispose();
-                                if (mee.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                if (mee2.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (mee.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (mee2.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (mee.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (mee2.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
@@ -636,21 +636,21 @@ namespace MacMBoxExport
                                 string mee2 = string.Format("{0} exception caught", tt2);
                                 Log.WriteErrorLog(" " + mee2 + " in VC.T1NT_L01006");
                                 imapClient?.Dispose();
-                                if (mee.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                if (mee2.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (mee.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (mee2.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (mee.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (mee2.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
@@ -686,7 +686,7 @@ namespace MacMBoxExport
                         {
                             imapClient?.Dispose();
                             string strHost = Tab1SourceHost;
-                            strHost = strHost.Replace("mail.", "");
+                            strHost = strHost.StartsWith("mail.") ? strHost.Substring("mail.".Length) : strHost;
                             imapClient = new Aspose.Email.Clients.Imap.ImapClient(strHost, portInt, Tab1SourceEmail, Tab1SourcePass);
                             imapClient.Timeout = 15000;
                         }
@@ -711,21 +711,21 @@ namespace MacMBoxExport
                                 string mee2 = string.Format("{0} exception caught", tt2);
                                 Log.WriteErrorLog(" " + mee2 + " in VC.T1NT_L01009");
                                 imapClient?.Dispose();
-                                if (mee.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                if (mee2.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (mee.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (mee2.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (mee.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (mee2.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
@@ -778,21 +778,21 @@ namespace MacMBoxExport
                                 string mee2 = string.Format("{0} exception caught", tt2);
                                 Log.WriteErrorLog(" " + mee2 + " in VC.T1NT_L010012");
                                 imapClient?.Dispose();
-                                if (mee.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                if (mee2.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (mee.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (mee2.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (mee.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (mee2.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
@@ -831,7 +831,7 @@ namespace MacMBoxExport
                         {
                             imapClient?.Dispose();
                             string strHost = Tab1SourceHost;
-                            strHost = strHost.Replace("mail.", "");
+                            strHost = strHost.StartsWith("mail.") ? strHost.Substring("mail.".Length) : strHost;
                             imapClient = new Aspose.Email.Clients.Imap.ImapClient(strHost, portInt, Tab1SourceEmail, Tab1SourcePass);
                             imapClient.Timeout = 15000;
                         }
@@ -856,21 +856,21 @@ namespace MacMBoxExport
                                 string mee2 = string.Format("{0} exception caught", tt2);
                                 Log.WriteErrorLog(" " + mee2 + " in VC.T1NT_L010015");
                                 imapClient?.Dispose();
-                                if (mee.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                if (mee2.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (mee.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (mee2.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (mee.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (mee2.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {

@@ -59,21 +59,21 @@ namespace MacMBoxExport
                                 Log.WriteErrorLog(" " + strEvent2 + " in VC.T1NT_L01003");
                                 imapClientObj.Dispose();
 
-                                if (strEvent.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                if (strEvent2.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (strEvent.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (strEvent2.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (strEvent.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (strEvent2.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
@@ -126,21 +126,21 @@ namespace MacMBoxExport
                                 Log.WriteErrorLog(" " + strEvent2 + " in VC.T1NT_L01006");
                                 imapClientObj.Dispose();
 
-                                if (strEvent.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                if (strEvent2.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (strEvent.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (strEvent2.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (strEvent.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (strEvent2.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
@@ -175,7 +175,7 @@ namespace MacMBoxExport
                         {
                             imapClientObj.Dispose();
                             string strHost = Tab1SourceHost;
-                            strHost = strHost.Replace("mail.", "");
+                            strHost = strHost.StartsWith("mail.") ? strHost.Substring("mail.".Length) : strHost;
                             imapClientObj = new ImapClient(strHost, iPort, Tab1SourceEmail, Tab1SourcePass);
                             imapClientObj.Timeout = 15000;
                         }
@@ -201,21 +201,21 @@ namespace MacMBoxExport
                                 Log.WriteErrorLog(" " + strEvent2 + " in VC.T1NT_L01009");
                                 imapClientObj.Dispose();
 
-                                if (strEvent.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                if (strEvent2.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (strEvent.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (strEvent2.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (strEvent.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (strEvent2.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
@@ -268,21 +268,21 @@ namespace MacMBoxExport
                                 Log.WriteErrorLog(" " + strEvent2 + " in VC.T1NT_L010012");
                                 imapClientObj.Dispose();
 
-                                if (strEvent.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                if (strEvent2.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (strEvent.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (strEvent2.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (strEvent.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (strEvent2.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
@@ -321,7 +321,7 @@ namespace MacMBoxExport
                         {
                             imapClientObj.Dispose();
                             string strHost = Tab1SourceHost;
-                            strHost = strHost.Replace("mail.", "");
+                            strHost = strHost.StartsWith("mail.") ? strHost.Substring("mail.".Length) : strHost;
                             imapClientObj = new ImapClient(strHost, iPort, Tab1SourceEmail, Tab1SourcePass);
                             imapClientObj.Timeout = 15000;
                         }
@@ -347,21 +347,21 @@ namespace MacMBoxExport
                                 Log.WriteErrorLog(" " + strEvent2 + " in VC.T1NT_L010015");
                                 imapClientObj.Dispose();
 
-                                if (strEvent.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                if (strEvent2.IndexOf("Invalid Credentials", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (strEvent.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (strEvent2.IndexOf("NO LOGIN failed", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {
                                         IMAPLoginAlert();
                                     });
                                 }
-                                else if (strEvent.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                else if (strEvent2.IndexOf("TimeoutException", StringComparison.CurrentCultureIgnoreCase) != -1)
                                 {
                                     BeginInvokeOnMainThread(() =>
                                     {

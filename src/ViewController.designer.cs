@@ -175,7 +175,7 @@ namespace MacMBoxExport
                             alert.MessageText = "Enter profile";
                             alert.Icon = NSImage.ImageNamed(NSImageName.Caution);
                             nint button = alert.RunModal();
-                            AuthCombo.StringValue = "Enter google drive profile email id";
+                            AuthCombo.PlaceholderString = "Enter google drive profile email id";
                             return;
                         }
                         else

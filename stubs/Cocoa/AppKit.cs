@@ -102,6 +102,7 @@ namespace AppKit
 		public bool Bordered { get; set; }
 		public bool Editable { get; set; } = true;
 		public bool Selectable { get; set; } = true;
+		public string PlaceholderString { get; set; }
 	}
 
 	public class NSSecureTextField : NSTextField { }

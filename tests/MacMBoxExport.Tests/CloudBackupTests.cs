@@ -54,11 +54,11 @@ namespace MacMBoxExport.Tests
 		[Fact]
 		public void GoogleDriveAsksForAProfileAuthorizesATypedOneKeepsItInTheListAndUploadsToIt()
 		{
-			string output = App.Run(App.SignIn(user).Then("pick Tab2Combo GoogleDrive", "click DestPopupAuth",
+			string output = App.Run(App.SignIn(user).Then("pick Tab2Combo GoogleDrive", "click DestPopupAuth", "click DestPopupAuth",
 				"set AuthCombo p1@gmail.com", "click DestPopupAuth", "show",
 				"click AuthReset", "pick AuthCombo p1@gmail.com", "click DestPopupAuth",
 				"answer 1001", "click Tab2StartBackup", "wait StopButton Show 60", "show"));
-			Assert.Contains("ALERT: Enter profile | Please enter google drive profile email id.", output);
+			Assert.Equal(2, Regex.Matches(output, "ALERT: Enter profile \\| Please enter google drive profile email id.").Count);
 			Assert.Contains("DestPopupAuth (NSButton, disabled): Authorize GoogleDrive", output);
 			Assert.DoesNotContain("NO ITEM", output);
 			// picking the listed profile signs in with its kept token: still one account, holding the backup

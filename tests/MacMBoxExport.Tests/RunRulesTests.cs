@@ -109,6 +109,13 @@ namespace MacMBoxExport.Tests
 			Log.FindEntryInInfoFile("GMX,me@gmx.com,Work", ref last, ref found);
 			Assert.True(found);
 			Assert.Equal(20, last);
+
+			// a folder whose path starts another's keeps an entry of its own, and removing it leaves the other
+			Log.AddEntryToInfoFile("GMX,me@gmx.com,Work/2024", 40);
+			Log.AddEntryToInfoFile("GMX,me@gmx.com,Work", 50);
+			Log.RemoveEntryFromInfoFile("GMX,me@gmx.com,Work");
+			Log.FindEntryInInfoFile("GMX,me@gmx.com,Work/2024", ref last, ref found);
+			Assert.Equal(40, last);
 		}
 
 		[Fact]
