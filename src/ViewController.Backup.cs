@@ -327,9 +327,10 @@ namespace MacMBoxExport
                         {
                             if (ii % 10 == 0)
                             {
+                                int iLastDone = ii - 1;
                                 BeginInvokeOnMainThread(() =>
                                 {
-                                    Log.AddEntryToInfoFile(sScanInfoStr, ii - 1);
+                                    Log.AddEntryToInfoFile(sScanInfoStr, iLastDone);
                                 });
                             }
                             string strUserInfo = string.Empty;
@@ -587,6 +588,7 @@ namespace MacMBoxExport
                                                 string strMsg2 = string.Format("{0} exception caught", exTP08);
                                                 Log.WriteErrorLog(" " + strMsg2 + " in VC.TP08");
                                             }
+                                            continue;
                                         }
                                         try
                                         {
@@ -818,6 +820,11 @@ namespace MacMBoxExport
                             {
                                 break;
                             }
+                            if (imapMessageInfoCollection == null)
+                            {
+                                iPageListStatus = 2;
+                                break;
+                            }
 
                             foreach (Aspose.Email.Clients.Imap.ImapMessageInfo fInfo in imapMessageInfoCollection)
                             {
@@ -993,6 +1000,7 @@ namespace MacMBoxExport
                                                     string strMsg2 = string.Format("{0} exception caught", exTPN08);
                                                     Log.WriteErrorLog(" " + strMsg2 + " in VC.TPN08");
                                                 }
+                                                continue;
                                             }
                                             if (iExportType == 13 || iExportType == 14 || iExportType == 15 || iExportType == 16 || iExportType == 17 || iExportType == 18 || iExportType == 19 || iExportType == 23)
                                             {
@@ -1129,8 +1137,12 @@ namespace MacMBoxExport
                                         iProcessedCount++;
                                     }
                                 }
-                                catch (Exception)
+                                catch (Exception exTPN96)
                                 {
+                                    string strMsg = string.Format("{0} exception caught", exTPN96);
+                                    Log.WriteErrorLog(" " + strMsg + " in VC.TPN96");
+                                    iTotFailedEmailsCount++;
+                                    FailedEMailsPerFolderCountList[iForIndex]++;
                                     try
                                     {
                                         string temp1 = "Mail not converted number : " + iTotalMessages;

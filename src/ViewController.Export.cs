@@ -301,6 +301,7 @@ namespace MacMBoxExport
                                     string resultString1 = String.Format("{0} exception caught", ex1);
                                     Log.WriteErrorLog(" " + resultString1 + " in VC.TPR08"); 
                                 }
+                                continue;
                             }
 
                             if (iExportType == 0)
@@ -365,7 +366,7 @@ namespace MacMBoxExport
                                                 UpdateIntermediateProgressBar();
                                             });
                                         }
-                                        catch (Exception ex2) { string.Format("{0} exception caught", ex2); Log.WriteErrorLog(" " + resultString + " in VC.TPR10-01"); }
+                                        catch (Exception ex2) { string resultString2 = string.Format("{0} exception caught", ex2); Log.WriteErrorLog(" " + resultString2 + " in VC.TPR10-01"); }
 
 
                                         if (strProductType == "1" && ConvertedEMailsPerFolderCountList[iFolderIndex] + FailedEMailsPerFolderCountList[iFolderIndex] >= 25)
@@ -986,7 +987,7 @@ namespace MacMBoxExport
                                                     AttachmentName = AttachmentName + fName;
                                                     AttachmentName = AttachmentName + ";";
                                                 }
-                                                fName.Trim();
+                                                fName = fName.Trim();
                                                 fName = fName.Replace(':', '_');
                                                 fName = fName.Replace('*', '_');
                                                 fName = fName.Replace('?', '_');
@@ -1086,7 +1087,7 @@ namespace MacMBoxExport
                                                 strMsgHtml = strMsgHtml + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageVal.Subject.ToString()) + "</b><br />";
                                                 curSubject1 = messageVal.Subject.ToString();
 
-                                                curSubject1.Trim();
+                                                curSubject1 = curSubject1.Trim();
                                                 curSubject1 = curSubject1.Replace(':', '_');
                                                 curSubject1 = curSubject1.Replace('*', '_');
                                                 curSubject1 = curSubject1.Replace('?', '_');
@@ -1388,7 +1389,7 @@ namespace MacMBoxExport
                                             AttachmentName = AttachmentName + fName;
                                             AttachmentName = AttachmentName + ";";
                                         }
-                                        fName.Trim();
+                                        fName = fName.Trim();
                                         fName = fName.Replace(':', '_');
                                         fName = fName.Replace('*', '_');
                                         fName = fName.Replace('?', '_');
@@ -1484,7 +1485,7 @@ namespace MacMBoxExport
                                             strMsgHtml = strMsgHtml + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageVal.Subject.ToString()) + "</b><br />";
                                             curSubject1 = messageVal.Subject.ToString();
 
-                                            curSubject1.Trim();
+                                            curSubject1 = curSubject1.Trim();
                                             curSubject1 = curSubject1.Replace(':', '_');
                                             curSubject1 = curSubject1.Replace('*', '_');
                                             curSubject1 = curSubject1.Replace('?', '_');
@@ -2030,7 +2031,7 @@ namespace MacMBoxExport
                                                 AttachmentName = AttachmentName + fName;
                                                 AttachmentName = AttachmentName + ";";
                                             }
-                                            fName.Trim();
+                                            fName = fName.Trim();
                                             fName = fName.Replace(':', '_');
                                             fName = fName.Replace('*', '_');
                                             fName = fName.Replace('?', '_');
@@ -2131,7 +2132,7 @@ namespace MacMBoxExport
                                             strMsgHtml = strMsgHtml + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageVal.Subject.ToString()) + "</b><br />";
                                             curSubject1 = messageVal.Subject.ToString();
 
-                                            curSubject1.Trim();
+                                            curSubject1 = curSubject1.Trim();
                                             curSubject1 = curSubject1.Replace(':', '_');
                                             curSubject1 = curSubject1.Replace('*', '_');
                                             curSubject1 = curSubject1.Replace('?', '_');
@@ -2161,7 +2162,7 @@ namespace MacMBoxExport
                                     try
                                     {
 
-                                        string docPathStem = fileName5.Substring(0, fileName5.Length - 5);
+                                        string docPathStem = fileName5.Substring(0, fileName5.Length - 4);
                                         int i3 = 1;
                                         while (System.IO.File.Exists(fileName5))
                                         {
@@ -2442,7 +2443,7 @@ namespace MacMBoxExport
                                                 AttachmentName = AttachmentName + fName;
                                                 AttachmentName = AttachmentName + ";";
                                             }
-                                            fName.Trim();
+                                            fName = fName.Trim();
                                             fName = fName.Replace(':', '_');
                                             fName = fName.Replace('*', '_');
                                             fName = fName.Replace('?', '_');
@@ -2543,7 +2544,7 @@ namespace MacMBoxExport
                                             strMsgHtml = strMsgHtml + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageVal.Subject.ToString()) + "</b><br />";
                                             curSubject1 = messageVal.Subject.ToString();
 
-                                            curSubject1.Trim();
+                                            curSubject1 = curSubject1.Trim();
                                             curSubject1 = curSubject1.Replace(':', '_');
                                             curSubject1 = curSubject1.Replace('*', '_');
                                             curSubject1 = curSubject1.Replace('?', '_');
@@ -2573,7 +2574,7 @@ namespace MacMBoxExport
                                     try
                                     {
 
-                                        string txtPathStem = fileName7.Substring(0, fileName7.Length - 5);
+                                        string txtPathStem = fileName7.Substring(0, fileName7.Length - 4);
                                         int i3 = 1;
                                         while (System.IO.File.Exists(fileName7))
                                         {

@@ -154,7 +154,7 @@ namespace MacMBoxExport
 
                     if (strSubjectToSave.Length > 0)
                     {
-                        strSubjectToSave.Trim();
+                        strSubjectToSave = strSubjectToSave.Trim();
                         strSubjectToSave = strSubjectToSave.Replace(':', '_');
                         strSubjectToSave = strSubjectToSave.Replace('*', '_');
                         strSubjectToSave = strSubjectToSave.Replace('?', '_');
@@ -185,7 +185,7 @@ namespace MacMBoxExport
 
                     if (strFromToSave.Length > 0)
                     {
-                        strFromToSave.Trim();
+                        strFromToSave = strFromToSave.Trim();
                         strFromToSave = strFromToSave.Replace(':', '_');
                         strFromToSave = strFromToSave.Replace('*', '_');
                         strFromToSave = strFromToSave.Replace('?', '_');
@@ -216,7 +216,7 @@ namespace MacMBoxExport
 
                     if (strToToSave.Length > 0)
                     {
-                        strToToSave.Trim();
+                        strToToSave = strToToSave.Trim();
                         strToToSave = strToToSave.Replace(':', '_');
                         strToToSave = strToToSave.Replace('*', '_');
                         strToToSave = strToToSave.Replace('?', '_');
@@ -359,7 +359,7 @@ namespace MacMBoxExport
 
                             try
                             {
-                                attachmentFileName.Trim();
+                                attachmentFileName = attachmentFileName.Trim();
                                 attachmentFileName = attachmentFileName.Replace(':', '_');
                                 attachmentFileName = attachmentFileName.Replace('*', '_');
                                 attachmentFileName = attachmentFileName.Replace('?', '_');
@@ -429,7 +429,7 @@ namespace MacMBoxExport
                 if (mailMessage.Subject.ToString().Length > 0)
                 {
                     strSubjectPart = mailMessage.Subject.ToString();
-                    strSubjectPart.Trim();
+                    strSubjectPart = strSubjectPart.Trim();
                     strSubjectPart = strSubjectPart.Replace(':', '_');
                     strSubjectPart = strSubjectPart.Replace('*', '_');
                     strSubjectPart = strSubjectPart.Replace('?', '_');
@@ -454,7 +454,7 @@ namespace MacMBoxExport
                 if (mailMessage.From.ToString().Length > 0)
                 {
                     strFromPart = mailMessage.From.ToString();
-                    strFromPart.Trim();
+                    strFromPart = strFromPart.Trim();
                     strFromPart = strFromPart.Replace(':', '_');
                     strFromPart = strFromPart.Replace('*', '_');
                     strFromPart = strFromPart.Replace('?', '_');
@@ -499,13 +499,13 @@ namespace MacMBoxExport
             catch (Exception ex)
             {
                 string ExceptionInfo = string.Format("{0} exception caught", ex);
-                strDay = mailMessage.Date.Day.ToString();
+                strDay = mailMessage.Date.Day.ToString("00");
 
-                strMonth = mailMessage.Date.Month.ToString();
-                strYear = mailMessage.Date.Year.ToString();
-                strHour = mailMessage.Date.Hour.ToString();
-                strMin = mailMessage.Date.Minute.ToString();
-                strSec = mailMessage.Date.Second.ToString();
+                strMonth = mailMessage.Date.Month.ToString("00");
+                strYear = mailMessage.Date.Year.ToString("0000");
+                strHour = mailMessage.Date.Hour.ToString("00");
+                strMin = mailMessage.Date.Minute.ToString("00");
+                strSec = mailMessage.Date.Second.ToString("00");
                 Log.WriteErrorLog(" " + ExceptionInfo + " in GetSavingName03 func");
             }
 

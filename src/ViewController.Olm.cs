@@ -660,7 +660,7 @@ namespace MacMBoxExport
                 string[] fileNames = System.IO.Directory.GetFileSystemEntries(strFolderPath, "*", System.IO.SearchOption.AllDirectories);
 
                 // create OLM
-                FileStream olmFile = File.Create(strOLMPath);
+                using FileStream olmFile = File.Create(strOLMPath);
 
                 byte[] buffer = { 0x50, 0x4B, 0x03, 0x04, 0x2D, 0x00, 0x00, 0x08, 0x00, 0x00 };
 
@@ -675,7 +675,7 @@ namespace MacMBoxExport
                         string strFileName = string.Empty;
                         strFileName = fileName.Remove(0, strFolderPath.Length + 1);
 
-                        if (fiElement.Attributes == FileAttributes.Directory)
+                        if (fiElement.Attributes.HasFlag(FileAttributes.Directory))
                         {
                             strFileName += "/";
                         }
@@ -708,7 +708,7 @@ namespace MacMBoxExport
 
                         try
                         {
-                            if (fiElement.Attributes != FileAttributes.Directory)
+                            if (!fiElement.Attributes.HasFlag(FileAttributes.Directory))
                             {
                                 byte[] fs = File.ReadAllBytes(fileName);
                                 uint iResult = Crc32.CountCrc(fs);
@@ -771,7 +771,7 @@ namespace MacMBoxExport
                         olmFile.Write(fileLength, 0, 4);
                         olmFile.Write(buffer6, 0, 4);
 
-                        if (fiElement.Attributes != FileAttributes.Directory)
+                        if (!fiElement.Attributes.HasFlag(FileAttributes.Directory))
                         {
                             byte[] bFiledata = File.ReadAllBytes(fileName);
                             olmFile.Write(bFiledata, 0, bFiledata.Length);
@@ -805,7 +805,7 @@ namespace MacMBoxExport
                         string strFileName = string.Empty;
                         strFileName = fileName.Remove(0, strFolderPath.Length + 1);
 
-                        if (fiElement.Attributes == FileAttributes.Directory)
+                        if (fiElement.Attributes.HasFlag(FileAttributes.Directory))
                         {
                             strFileName += "/";
                         }
@@ -832,7 +832,7 @@ namespace MacMBoxExport
 
                         try
                         {
-                            if (fiElement.Attributes != FileAttributes.Directory)
+                            if (!fiElement.Attributes.HasFlag(FileAttributes.Directory))
                             {
                                 byte[] fs = File.ReadAllBytes(fileName);
                                 uint iResult = Crc32.CountCrc(fs);
@@ -844,7 +844,7 @@ namespace MacMBoxExport
                                 buffer1[0] = (byte)(iResult & 0xFF);
                                 olmFile.Write(buffer1, 0, 4);
 
-                                if (fiElement.Attributes != FileAttributes.Directory)
+                                if (!fiElement.Attributes.HasFlag(FileAttributes.Directory))
                                 {
                                     iLength = fs.Length;
                                     fileData = System.Text.Encoding.UTF8.GetString(fs);

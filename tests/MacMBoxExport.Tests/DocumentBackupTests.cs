@@ -78,10 +78,14 @@ namespace MacMBoxExport.Tests
 			Assert.False(Directory.Exists(Path.Combine(run, "Local")));
 		}
 
+		// two messages of the same name: the second file takes the whole name and a number
 		[Fact]
 		public void DocHoldsTheMessage()
 		{
-			string doc = File.ReadAllText(Directory.GetFiles(Path.Combine(Backup("DOC"), "Work"), "First note*.doc").Single());
+			string[] docs = Directory.GetFiles(Path.Combine(Backup("DOC", "Work", Mailbox.Message("First note", "Hello body one", Date),
+				Mailbox.Message("First note", "Hello body one", Date)), "Work"), "*.doc").OrderBy(f => f.Length).ToArray();
+			Assert.Equal(Path.ChangeExtension(docs[0], null) + "_1.doc", docs[1]);
+			string doc = File.ReadAllText(docs[0]);
 			Assert.Contains("First note", doc);
 			Assert.Contains("Hello body one", doc);
 		}
