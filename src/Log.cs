@@ -341,10 +341,10 @@ namespace MacMBoxExport
 					if (i > 0)
 					{
 						string checkStr = Security.Decrypt(readText, Constants.ENC_DEC_KEY);
+						int offset = checkStr.LastIndexOf(",");
 						foreach (string str in lList)
 						{
 							string id = folder + "," + str;
-							int offset = checkStr.LastIndexOf(",");
 							if (offset != -1 && checkStr.Substring(0, offset) == id)
 							{
 								flag = true;
